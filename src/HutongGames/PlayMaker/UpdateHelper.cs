@@ -1,0 +1,9 @@
+namespace HutongGames.PlayMaker
+{
+    public class UpdateHelper
+    {
+        public static void SetDirty(Fsm fsm)
+        {
+        }
+    }
+}

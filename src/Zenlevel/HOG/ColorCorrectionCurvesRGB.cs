@@ -1,0 +1,61 @@
+namespace Zenlevel.HOG {
+using UnityEngine;
+using Zenlevel.HOG;
+
+/// <summary>
+/// Fills colour lookup textures from three per-channel curves.
+/// </summary>
+public class ColorCorrectionCurvesRGB : MonoBehaviour
+{
+    [SerializeField]
+    private AnimationCurve colorCorrectionR;
+    [SerializeField]
+    private AnimationCurve colorCorrectionG;
+    [SerializeField]
+    private AnimationCurve colorCorrectionB;
+
+    public void PopulateLUT(Texture3D lut)
+    {
+        if(lut.height != lut.width)
+            Debug.LogWarning("Color correction lookup texture is not square.");
+
+        // Allocates width³ entries, so this assumes a cube. A non-square texture only gets a
+        // warning.
+        Color[] pixels = new Color[lut.width*lut.width*lut.width];
+        int pixelCount=0;
+        // r varies fastest, then g, then b, to match the order SetPixels expects for a 3D texture.
+        for(int b = 0; b < lut.width; b++)
+        {
+            for(int g = 0; g < lut.width; g++)
+            {
+                for(int r = 0; r < lut.width; r++)
+                {
+                    // Dividing by width never reaches 1.0. For width 16, inputs run 0, 0.0625, …
+                    // 0.9375.
+                    Color pixel = new Color(colorCorrectionR.Evaluate((float)r/(float)lut.width), colorCorrectionG.Evaluate((float)g/(float)lut.width), colorCorrectionB.Evaluate((float)b/(float)lut.width));
+                    pixels[pixelCount]=pixel;
+                    pixelCount++;
+                }
+            }
+        }
+
+        lut.SetPixels(pixels);
+        lut.Apply();
+    }
+
+    public void PopulateLUT2D(Texture2D lut)
+    {
+        // One row: only the first width pixels are written, so this assumes height 1.
+        Color[] pixels = new Color[lut.width];
+        for(int e = 0; e < lut.width; e++)
+        {
+            float user = (float)e/(float)lut.width;
+            Color col = new Color(colorCorrectionR.Evaluate(user), colorCorrectionG.Evaluate(user), colorCorrectionB.Evaluate(user));
+            pixels[e]=col;
+        }
+
+        lut.SetPixels(pixels);
+        lut.Apply();
+    }
+}
+}

@@ -1,0 +1,8 @@
+using Zenlevel.HOG.Messaging;
+
+namespace Zenlevel.HOG.GameMode
+{
+    public class EnableHintsSignal : ASignal
+    {
+    }
+}

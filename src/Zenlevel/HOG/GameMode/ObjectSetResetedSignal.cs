@@ -1,0 +1,9 @@
+using Zenlevel.HOG.Messaging;
+
+namespace Zenlevel.HOG.GameMode
+{
+    public class ObjectSetResetedSignal : ASignal<IGameModeStartupData>
+    {
+
+    }
+}

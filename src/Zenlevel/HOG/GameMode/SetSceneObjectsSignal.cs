@@ -1,0 +1,7 @@
+using Zenlevel.HOG.Messaging;
+
+namespace Zenlevel.HOG.GameMode
+{
+    public class SetSceneObjectsSignal : ASignal<HiddenObjectListConfig>
+    { }
+}

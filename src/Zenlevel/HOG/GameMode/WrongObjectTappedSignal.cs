@@ -1,0 +1,10 @@
+using Zenlevel.HOG.Messaging;
+using Zenlevel.HOG.GameMode;
+
+namespace Zenlevel.HOG.GameMode
+{
+    public class WrongObjectTappedSignal : ASignal<HiddenObject>
+    {
+
+    }
+}

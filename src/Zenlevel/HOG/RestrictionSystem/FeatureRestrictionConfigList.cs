@@ -1,0 +1,10 @@
+using Zenlevel.HOG.Inventory.Items;
+using System;
+
+namespace Zenlevel.HOG.RestrictionSystem
+{
+    [Serializable]
+    public class FeatureRestrictionConfigList : ReorderableList<FeatureRestrictionConfigEntry>
+    {
+    }
+}

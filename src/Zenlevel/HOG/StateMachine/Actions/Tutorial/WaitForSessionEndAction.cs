@@ -1,0 +1,38 @@
+using Zenlevel.HOG.GameSession;
+using Zenlevel.HOG.Messaging;
+using UnityEngine;
+using HutongGames.PlayMaker;
+
+namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
+{
+	[ActionCategory("Deadline - Tutorial")]
+	public class WaitForSessionEndAction : FsmStateAction
+	{
+        public FsmEvent OnSuccess;
+        public FsmEvent OnFailure;
+
+        private bool registered = false;
+
+		/// <summary>
+		/// There is no OnExit, so the listener stays until a session end arrives, even if the state
+		/// is left first.
+		/// </summary>
+		public override void OnEnter()
+		{
+		    if (!registered)
+		    {
+		        Signals.Get<GameSessionEndedSignal>().AddListener(OnGameSessionEnded);
+		    }
+		}
+
+	    /// <summary>
+	    /// The listener removes itself before firing, so one session end sends at most one event.
+	    /// </summary>
+	    private void OnGameSessionEnded(bool success)
+	    {
+	        Signals.Get<GameSessionEndedSignal>().RemoveListener(OnGameSessionEnded);
+	        registered = false;
+	        Fsm.Event(success ? OnSuccess : OnFailure);
+	    }
+	}
+}

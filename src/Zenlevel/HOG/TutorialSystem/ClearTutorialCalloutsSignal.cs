@@ -1,0 +1,11 @@
+using Zenlevel.HOG.Messaging;
+
+namespace Zenlevel.HOG.TutorialSystem
+{
+    /// <summary>
+    /// Payload-less signal asking listeners to remove every tutorial callout.
+    /// </summary>
+    public class ClearTutorialCalloutsSignal : ASignal
+    {
+    }
+}

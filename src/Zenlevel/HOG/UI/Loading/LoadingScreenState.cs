@@ -1,0 +1,16 @@
+namespace Zenlevel.HOG.UI.Loading
+{
+    /// <summary>
+    /// No explicit values. None is 0 and the rest count up to 6.
+    /// </summary>
+    public enum LoadingScreenState
+    {
+        None,
+        FirstLoading,
+        FirstTime,
+        CanAutoPlay,
+        LatestBeatLocked,
+        InGameLoading,
+        InGameLoadingFinished
+    }
+}
