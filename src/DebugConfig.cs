@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 [CreateAssetMenu(fileName = "DebugConfig", menuName = "Configuration/Debug Config")]

@@ -5,7 +5,6 @@ using System.Reflection;
 using Zenlevel.HOG.IO;
 using Zenlevel.HOG.Model;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Model;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace Zenlevel.HOG.GameMode
 {
