@@ -14,7 +14,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
-using DG.Tweening.Plugins.Core.PathCore;
 
 namespace Zenlevel.HOG.UI
 {
