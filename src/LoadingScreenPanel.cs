@@ -5,7 +5,6 @@ using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Scenes;
 using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.Utils.Collections;
-using Zenlevel.HOG.Utils.HOGLog;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -208,7 +208,7 @@ namespace Zenlevel.HOG
             {
                 if (!GraphicsUtil.GetGlobalShaderKeywordState("COLOR_CORRECTION"))
                 {
-                    Logging.HogLog.LogWarning("Color Correction should be ON to see the effect of UV Light");
+                    Zenlevel.Logging.HogLog.LogWarning("Color Correction should be ON to see the effect of UV Light");
                 }
                 // Assumes the main camera carries a PostProcessor; there is no null check here.
                 var pp = Camera.main.GetComponent<PostProcessor>();

@@ -1,7 +1,7 @@
 namespace Zenlevel.HOG.Logging
 {
     /// <summary>
-    /// Explicit numbers 0 to 18 fix each channel's value. New channels start at 19.
+    /// Explicit numbers 0 to 21 fix each channel's value. New channels start at 22.
     /// </summary>
     public enum LogChannel
     {
@@ -23,6 +23,9 @@ namespace Zenlevel.HOG.Logging
         Tracking = 15,
         Audio = 16,
         Ads = 17,
-        EventStream = 18
+        EventStream = 18,
+        FB = 19,
+        SocialHTTP = 20,
+        StateMachine = 21
     }
 }

@@ -25,6 +25,7 @@ namespace Zenlevel.HOG.Messaging {
 			// Dispatching with no listeners does nothing.
 			if (callback != null)
 				callback.Invoke();
+			Signals.DispatchToHash(hash);
 		}
 	}
 
@@ -48,6 +49,7 @@ namespace Zenlevel.HOG.Messaging {
 		public void Dispatch(T arg1) {
 			if (callback != null)
 				callback.Invoke(arg1);
+			Signals.DispatchToHash(hash);
 		}
 	}
 
@@ -68,6 +70,7 @@ namespace Zenlevel.HOG.Messaging {
 		public void Dispatch(T arg1, U arg2) {
 			if (callback != null)
 				callback.Invoke(arg1, arg2);
+			Signals.DispatchToHash(hash);
 		}
 	}
 
@@ -88,6 +91,7 @@ namespace Zenlevel.HOG.Messaging {
 		public void Dispatch(T arg1, U arg2, V arg3) {
 			if (callback != null)
 				callback.Invoke(arg1, arg2, arg3);
+			Signals.DispatchToHash(hash);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.Loca;
-using Zenlevel.HOG.Localization;
 
 namespace Zenlevel.HOG.DialogueSystem.Actions
 {
