@@ -142,9 +142,9 @@ namespace Zenlevel.HOG.UI
 		/// <param name="dialogProp">Properties used to show the panel.</param>
 		private bool ShouldEnqueue(IDialogScreenController screenController, IDialogProperties dialogProp)
 		{
-			// Nothing is queued when no dialog is open or the queue is empty, so a dialog opened
-			// over the current one shows at once. Later ones wait behind those already queued.
-			if (this.CurrentDialog == null || this.dialogQueue.Count == 0)
+			// Nothing is queued when no dialog is open. Over an open one, a dialog waits behind
+			// those already queued unless it is ForceForeground.
+			if (this.CurrentDialog == null)
 			{
 				return false;
 			}
