@@ -9,7 +9,8 @@ namespace Zenlevel.Logging
 	/// <summary>
 	/// The game's log. A message on a channel (a LogChannel value, -1 for none) is printed only
 	/// while that channel is enabled, prefixed with the channel's tag in the channel's colour.
-	/// Plain logs are printed in debug builds only; LogRelease also in release builds.
+	/// Plain logs are printed in debug builds only, LogRelease also in release builds, warnings and
+	/// errors in every build.
 	/// </summary>
 	public static class HogLog
 	{
@@ -111,17 +112,17 @@ namespace Zenlevel.Logging
 
 		public static void LogError(string message, int channel = -1)
 		{
-			Write(LogType.Error, message, channel, true);
+			Write(LogType.Error, message, channel, false);
 		}
 
 		public static void LogError(string message, LogChannel channel)
 		{
-			Write(LogType.Error, message, (int)channel, true);
+			Write(LogType.Error, message, (int)channel, false);
 		}
 
 		private static void Write(LogType type, string message, int channel, bool release)
 		{
-			if (!release && !Debug.isDebugBuild)
+			if (type == LogType.Log && !release && !Debug.isDebugBuild)
 			{
 				return;
 			}
