@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Internal;
 
 namespace HutongGames.PlayMaker
 {
@@ -112,7 +113,7 @@ namespace HutongGames.PlayMaker
                 foreach (FsmStateAction a in s.Actions)
                 {
                     a.fsm = this;
-                    foreach (FieldInfo f in a.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+                    foreach (FieldInfo f in SerializationRules.Fields(a.GetType()))
                     {
                         if (!typeof(NamedVariable).IsAssignableFrom(f.FieldType)) continue;
                         NamedVariable v = (NamedVariable)f.GetValue(a) ?? (NamedVariable)Activator.CreateInstance(f.FieldType);

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace HutongGames.PlayMaker
 {
     [Serializable]
-    public abstract class FsmStateAction
+    public class FsmStateAction
     {
         [NonSerialized] internal Fsm fsm;
         [NonSerialized] internal bool finished;

@@ -5,7 +5,6 @@ using UnityEngine;
 public class PlayMakerFSM : MonoBehaviour
 {
     [SerializeField] private Fsm fsm = new Fsm();
-    private bool started;
 
     public Fsm Fsm { get { return fsm; } }
     public FsmState[] FsmStates { get { return fsm.States; } }
@@ -18,7 +17,6 @@ public class PlayMakerFSM : MonoBehaviour
 
     private void Start()
     {
-        started = true;
         fsm.Start(gameObject);
     }
 

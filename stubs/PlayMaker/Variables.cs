@@ -5,7 +5,7 @@ using UnityEngine;
 namespace HutongGames.PlayMaker
 {
     [Serializable]
-    public abstract class NamedVariable
+    public class NamedVariable
     {
         public string Name;
     }
