@@ -543,7 +543,7 @@ namespace Zenlevel.HOG.GameMode
     {
       if (animData.preAction != null)
       {
-        animData.preAction();
+        animData.preAction.Invoke();
       }
       yield return null;
 
@@ -567,7 +567,7 @@ namespace Zenlevel.HOG.GameMode
 
       if (animData.postAction != null)
       {
-        animData.postAction();
+        animData.postAction.Invoke();
       }
     }
 
