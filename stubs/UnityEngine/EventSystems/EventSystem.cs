@@ -16,16 +16,16 @@ namespace UnityEngine.EventSystems
 
         public int pixelDragThreshold { get { return m_DragThreshold; } }
         public GameObject currentSelectedGameObject { get; private set; }
-        public BaseInputModule currentInputModule { get; private set; }
+        /// <summary>The first enabled input module beside this event system.</summary>
+        public BaseInputModule currentInputModule { get { return gameObject.components.OfType<BaseInputModule>().FirstOrDefault(m => m.enabled); } }
 
         protected override void OnEnable() { base.OnEnable(); systems.Add(this); }
         protected override void OnDisable() { systems.Remove(this); base.OnDisable(); }
 
         protected virtual void Update()
         {
-            if (current != this) return;
-            currentInputModule = gameObject.components.OfType<BaseInputModule>().FirstOrDefault(m => m.enabled);
-            if (currentInputModule != null) currentInputModule.Process();
+            var module = currentInputModule;
+            if (current == this && module != null) module.Process();
         }
 
         public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }

@@ -48,16 +48,19 @@ namespace UnityEngine
             if (m_RenderMode == RenderMode.WorldSpace || rootCanvas != this) return;
             var rt = (RectTransform)transform;
             rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 0.5f);
-            rt.sizeDelta = new Vector2(Screen.width, Screen.height) / m_ScaleFactor;
+            var screen = Vector2.zero;
+            ScreenSize(ref screen);
+            rt.sizeDelta = screen / m_ScaleFactor;
             bool placed = false;
-            PlaceBeforeCamera(ref placed);
+            PlaceBeforeCamera(screen, ref placed);
             if (placed) return;
             rt.localScale = Vector3.one * m_ScaleFactor;
             rt.rotation = Quaternion.identity;
-            rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            rt.position = screen / 2f;
         }
 
-        partial void PlaceBeforeCamera(ref bool placed);
+        partial void ScreenSize(ref Vector2 size);
+        partial void PlaceBeforeCamera(Vector2 screen, ref bool placed);
         partial void CameraToScreen(Vector3 world, ref Vector2 screen);
         partial void CameraToWorld(Vector2 screen, ref Vector3 world);
 

@@ -16,13 +16,13 @@ namespace UnityEngine
             }
         }
 
-        partial void PlaceBeforeCamera(ref bool placed)
+        partial void PlaceBeforeCamera(Vector2 screen, ref bool placed)
         {
             var cam = EventCamera;
             if (cam == null) return;
             var rt = (RectTransform)transform;
             float viewHeight = cam.orthographic ? 2f * cam.orthographicSize : 2f * m_PlaneDistance * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
-            rt.localScale = Vector3.one * (viewHeight * m_ScaleFactor / Screen.height);
+            rt.localScale = Vector3.one * (viewHeight * m_ScaleFactor / screen.y);
             rt.rotation = cam.transform.rotation;
             rt.position = cam.transform.position + cam.transform.forward * m_PlaneDistance;
             placed = true;
