@@ -39,8 +39,9 @@ namespace UnityEngine
             var cam = EventCamera;
             if (cam == null) return;
             var ray = cam.ScreenPointToRay(screen);
-            float d;
-            if (new Plane(transform.forward, transform.position).Raycast(ray, out d)) world = ray.GetPoint(d);
+            var normal = transform.forward;
+            float along = Vector3.Dot(normal, ray.direction);
+            if (Mathf.Abs(along) > 1e-6f) world = ray.origin + ray.direction * (Vector3.Dot(normal, transform.position - ray.origin) / along);
         }
     }
 }
