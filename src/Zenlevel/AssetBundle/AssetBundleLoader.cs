@@ -244,7 +244,7 @@ namespace Zenlevel.AssetBundle
                     if (netReach == NetworkReachability.NotReachable || (!IsAllowedToDownloadUnderAvailableNetwork && !download.Force3GDownload)) {
                         i--;
                         if (download.AutoRetry) {
-                            download.StopDownload(force: true, dependencies: true);
+                            download.StopDownload(autoRetry: true, stopDependencies: true);
                         } else {
                             download.MarkAsFailed();
                         }
@@ -258,7 +258,7 @@ namespace Zenlevel.AssetBundle
                 {
                     if (download.IsScheduled)
                     {
-                        download.SetDownloadProgressAndRaiseCallbacks();
+                        download.SetDownloadProgressAndRaiseCallbacks(0);
                     }
                     continue;
                 }
@@ -697,7 +697,7 @@ namespace Zenlevel.AssetBundle
             {
                 return download;
             }
-            download.StopDownload(force: false, dependencies: dependencies);
+            download.StopDownload(autoRetry: false, stopDependencies: dependencies);
             return download;
         }
 
@@ -712,7 +712,7 @@ namespace Zenlevel.AssetBundle
                 return download;
             }
 
-            download.RestartDownloadAndRaiseProgressCallbacks(force3GDownload, dependencies: dependencies);
+            download.RestartDownloadAndRaiseProgressCallbacks(force3GDownload, restartDependencies: dependencies);
             if (!bundleLoadingOps.Contains(download))
             {
                 bundleLoadingOps.Add(download);
@@ -971,7 +971,7 @@ namespace Zenlevel.AssetBundle
             foreach(var kv in bundleDownloadRef)
             {
                 var download = kv.Value;
-                download.MarkTbDisposed(disposeTextures: true);
+                download.MarkTbDisposed(disposeAll: true);
                 download.DisposeAndRaiseCallbacks();
             }
 

@@ -154,6 +154,41 @@ namespace Zenlevel.AssetBundle
         }
 
         /// <summary>
+        /// Asynchronously loads a Prefab from a AssetBundle and hands it to the given callback.
+        /// <code>LoadAssetPrefab(assetName, (name, prefab) => {...})</code>
+        /// </summary>
+        /// <param name="assetName">Asset name.</param>
+        /// <param name="OnLoaded">When the asset is loaded</param>
+        /// <param name="unloadMode">Defines whether the AssetBundle should be unloaded after loading or whether all loaded instances should be destroyed, too.</param>
+        public static IAssetBundleLoadAssetCallback<T> LoadAssetPrefab<T>(string assetName, Action<string, T> OnLoaded, BundleUnloadMode unloadMode = BundleUnloadMode.UnloadInactive) where T : UnityEngine.Object
+        {
+            return LoadAssetPrefab<T>(assetName, OnLoaded, null, unloadMode);
+        }
+
+        /// <summary>
+        /// Asynchronously loads a Prefab from a AssetBundle and calls the given callbacks.
+        /// </summary>
+        /// <param name="assetName">Asset name.</param>
+        /// <param name="OnLoaded">When the asset is loaded</param>
+        /// <param name="OnProgress">Receives a float concerning the loading progress of the asset</param>
+        /// <param name="unloadMode">Defines whether the AssetBundle should be unloaded after loading or whether all loaded instances should be destroyed, too.</param>
+        public static IAssetBundleLoadAssetCallback<T> LoadAssetPrefab<T>(string assetName, Action<string, T> OnLoaded, Action<string, float> OnProgress, BundleUnloadMode unloadMode = BundleUnloadMode.UnloadInactive) where T : UnityEngine.Object
+        {
+            var loadCall = LoadAssetPrefab<T>(assetName, unloadMode);
+
+            // No bundle holds the asset: the callbacks never fire, as with the plain overload.
+            if (loadCall == null) { return null; }
+
+            loadCall.OnLoaded += OnLoaded;
+            if (OnProgress != null)
+            {
+                loadCall.OnProgress += OnProgress;
+            }
+
+            return loadCall;
+        }
+
+        /// <summary>
         /// Downloads a bundle in the background and calls the given callbacks
         /// </summary>
         /// <param name="bundleName"></param>

@@ -24,7 +24,7 @@ namespace UnityEngine.Internal
             return cache[type] = fields;
         }
 
-        /// <summary>Primitives, strings, enums, Unity structs, Object references, [Serializable] own types, and one-level arrays and List&lt;T&gt; of those.</summary>
+        /// <summary>Primitives, strings, enums, Unity structs, Object references, [Serializable] own types (an abstract one holds its subclasses, as PlayMaker's actions), and one-level arrays and List&lt;T&gt; of those.</summary>
         internal static bool IsSerializable(Type t)
         {
             var element = t.IsArray && t.GetArrayRank() == 1 ? t.GetElementType()
@@ -32,7 +32,7 @@ namespace UnityEngine.Internal
             if (element != null) return !element.IsArray && !typeof(IList).IsAssignableFrom(element) && IsSerializable(element);
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsValueType && t.Namespace == "UnityEngine") return true;
-            return t.IsSerializable && !t.IsAbstract && !t.IsGenericType && !(t.Namespace ?? "").StartsWith("System");
+            return t.IsSerializable && !t.IsGenericType && !(t.Namespace ?? "").StartsWith("System");
         }
 
         /// <summary>As Unity's serializer leaves no serialized field null: strings become "", arrays and lists empty, [Serializable] classes new instances.</summary>
@@ -42,14 +42,14 @@ namespace UnityEngine.Internal
             foreach (var f in Fields(obj.GetType()))
             {
                 var t = f.FieldType;
-                if (f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
+                if (f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType || t.IsAbstract) continue;
                 var value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : New(t);
                 f.SetValue(obj, value);
                 if (!(value is string) && !(value is IList)) FillNulls(value, depth + 1);
             }
         }
 
-        private static object New(Type t)
+        internal static object New(Type t)
         {
             return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(t, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);

@@ -6,7 +6,6 @@ namespace Zenlevel.HOG.UI.Metagame
     using UI;
     using UnityEngine;
     using UnityEngine.UI;
-    using Resources;
 
     /// <summary>
     /// A character card: portrait, name and trust level. A locked character shows as a black

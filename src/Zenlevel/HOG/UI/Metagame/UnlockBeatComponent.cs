@@ -16,7 +16,6 @@ namespace Zenlevel.HOG.UI.Metagame
     using HOG.UI.Storymap;
     using UnityEngine;
     using UnityEngine.UI;
-    using Resources;
 
     /// <summary>
     /// One node on the story map. It shows an Unlock's requirements and takes payment. It listens
