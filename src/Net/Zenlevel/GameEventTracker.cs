@@ -13,7 +13,6 @@ using Zenlevel.HOG.Quests;
 using Zenlevel.HOG.Shop;
 using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.UI;
-using Net.Zenlevel.Analytics.HOG;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -24,7 +23,6 @@ using Zenlevel.HOG.Network;
 using Zenlevel.HOG.Ads;
 using Zenlevel.HOG.EnergySystem;
 using Zenlevel.HOG.Timer;
-using Net.Zenlevel.Core.Storage;
 
 
 namespace Net.Zenlevel
@@ -173,6 +171,7 @@ namespace Net.Zenlevel
         {
             EventStream.Instance.Logger = new HogLogger(LogChannel.EventStream);
             EventStream.Instance.ContextPid = HOGBootstrap.Instance.GameConfig.Project.pid;
+            EventStream.Instance.Url = string.Format("{0}://{1}:{2}/track", HOGBootstrap.Instance.GameConfig.Server.auth.protocol, HOGBootstrap.Instance.GameConfig.Server.auth.ip, HOGBootstrap.Instance.GameConfig.Server.auth.port);
             EventStream.Instance.Initialize(true, NetworkLayerManager.Instance);
             EventStream.Instance.Track(new EventStreamHardwareStatiticsEvt());
             EventStream.Instance.Track(new EventStreamLoginEvt(0));

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Net.Zenlevel;
-using Net.Zenlevel.Logger;
 using Zenlevel.Logging;
 using Zenlevel.HOG.Tracking;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using Zenlevel.HOG.Logging;
 using Zenlevel.HOG.Tracking;
 using Net.Zenlevel;
-using Net.Zenlevel.Logger;
 
 namespace Source.Zenlevel.HOG.Tracking
 {
