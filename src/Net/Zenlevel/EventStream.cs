@@ -42,7 +42,7 @@ namespace Net.Zenlevel
             }
         }
 
-        public ILogger Logger { get; set; } = Debug.logger;
+        public ILogger Logger { get; set; } = Debug.unityLogger;
 
         public int ContextPid { get; set; }
 
