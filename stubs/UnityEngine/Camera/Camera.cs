@@ -9,9 +9,6 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        /// <summary>The player's window until the Screen stand-in lands.</summary>
-        internal const int ScreenWidth = 1280, ScreenHeight = 720;
-
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private bool m_Orthographic;
         [SerializeField] private float m_OrthographicSize = 5f;
@@ -44,7 +41,7 @@ namespace UnityEngine
         {
             get
             {
-                float w = targetTexture != null ? targetTexture.width : ScreenWidth, h = targetTexture != null ? targetTexture.height : ScreenHeight;
+                float w = targetTexture != null ? targetTexture.width : Screen.width, h = targetTexture != null ? targetTexture.height : Screen.height;
                 var r = m_NormalizedViewPortRect;
                 return new Rect(r.x * w, r.y * h, r.width * w, r.height * h);
             }

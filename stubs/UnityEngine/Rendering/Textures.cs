@@ -61,11 +61,44 @@ namespace UnityEngine
         /// <summary>Nothing to upload: the pixels are already in use.</summary>
         public void Apply() { }
 
+        /// <summary>Takes the size of PNG or JPEG data; the pixels are not decoded (no caller reads them). False for other data.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            int w = 0, h = 0;
+            if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P')
+            {
+                w = BigEndian(data, 16, 4);
+                h = BigEndian(data, 20, 4);
+            }
+            else if (data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8)
+            {
+                for (int i = 2; i + 9 < data.Length && data[i] == 0xFF; i += 2 + BigEndian(data, i + 2, 2))
+                {
+                    if (data[i + 1] < 0xC0 || data[i + 1] > 0xC3) continue;
+                    h = BigEndian(data, i + 5, 2);
+                    w = BigEndian(data, i + 7, 2);
+                    break;
+                }
+            }
+            if (w <= 0 || h <= 0) return false;
+            m_Width = w;
+            m_Height = h;
+            pixels = null;
+            return true;
+        }
+
+        private static int BigEndian(byte[] b, int at, int count)
+        {
+            int v = 0;
+            for (int i = 0; i < count; i++) v = v << 8 | b[at + i];
+            return v;
+        }
+
         /// <summary>Copies the rectangle of the active render texture (else the screen, where nothing is drawn) to (destX, destY); what lies outside either is left.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
             var from = RenderTexture.active;
-            int fw = from != null ? from.width : Camera.ScreenWidth, fh = from != null ? from.height : Camera.ScreenHeight;
+            int fw = from != null ? from.width : Screen.width, fh = from != null ? from.height : Screen.height;
             for (int j = 0; j < (int)source.height; j++)
             {
                 for (int i = 0; i < (int)source.width; i++)
