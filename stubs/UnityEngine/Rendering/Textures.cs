@@ -35,6 +35,8 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        private Texture2D() { }
+
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
