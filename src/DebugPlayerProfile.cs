@@ -245,7 +245,7 @@ public class DebugPlayerProfile : CheatMenu.Item
         var tutorials = ASingleton<ModelManager>.Instance.ItemDatabase.GetAllItemsOfType<Tutorial>(ItemType.Tutorial);
         for (int i = 0; i < tutorials.Count; ++i)
         {
-            trans.Overwrites.Add(new TransactionElement(tutorials[i].Id, (int)Tutorial.TutorialState.Complete));
+            trans.Overwrites.Add(new TransactionElement(tutorials[i].Id, (int)TutorialState.Finished));
         }
 
         ASingleton<TransactionManager>.Instance.AttemptTransaction(trans);

@@ -1,10 +1,6 @@
-using Zenlevel.HOG.AssetQueue;
-using Zenlevel.HOG.Loading;
-using Zenlevel.HOG.LocalSafe;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Scenes;
 using Zenlevel.HOG.TutorialSystem;
-using Zenlevel.HOG.Utils.Collections;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenlevel.HOG;
 using Zenlevel.HOG.Audio;
 
 public class OutroAudioController : MonoBehaviour

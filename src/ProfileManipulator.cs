@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenlevel.HOG.OverviewPanel;
 using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.Inventory.Items;

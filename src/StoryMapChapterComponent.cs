@@ -2,14 +2,12 @@ using System.Collections;
 using System.Collections.Generic;
 using Zenlevel.HOG;
 using Zenlevel.HOG.Ads;
-using Zenlevel.HOG.AI;
 using Zenlevel.HOG.Audio;
 using Zenlevel.HOG.Config;
 using Zenlevel.HOG.DownloadManager;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.Noob;
 using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.RestrictionSystem;
 using Zenlevel.HOG.Shop;
@@ -447,7 +445,7 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
     private void CheckAds()
     {
         bool adReadyFromFeature = ASingleton<AdManager>.Instance.AdReadyToBeDisplayed(AdFeature.TimerDiscount);
-        videoAdTimer.Setup(ASingleton<AdManager>.Instance.AdTokenItem, showWatchCounter: false, ready: UnityEngine.Advertisements.Advertisement.IsReady(), noAdsText: "chapter.blocker.no.ads.available");
+        videoAdTimer.Setup(ASingleton<AdManager>.Instance.AdTokenItem, hasReachedCap: false, isChapterBlocker: !UnityEngine.Advertisements.Advertisement.IsReady(), capLocaString: "chapter.blocker.no.ads.available");
 
         smallVideoButton.gameObject.SetActive(adReadyFromFeature);
         // With no ad, the pay button always shows. With an ad ready, it shows only if

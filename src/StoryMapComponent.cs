@@ -208,7 +208,7 @@ public class StoryMapComponent : AStateBasedElement<StoryMapComponentStateConfig
     private void CheckAds()
     {
         var canDisplayAd = Zenlevel.HOG.ASingleton<AdManager>.Instance.AdReadyToBeDisplayed(AdFeature.TimerDiscount);
-        videoAdTimer.Setup(Zenlevel.HOG.ASingleton<AdManager>.Instance.AdTokenItem, false, Advertisement.IsReady(), "chapter.blocker.no.ads.available");
+        videoAdTimer.Setup(Zenlevel.HOG.ASingleton<AdManager>.Instance.AdTokenItem, false, !Advertisement.IsReady(), "chapter.blocker.no.ads.available");
         smallVideoButton.gameObject.SetActive(canDisplayAd);
 
         // Without a ready ad the pay button is shown along with its text.

@@ -1,6 +1,5 @@
 using Zenlevel.HOG;
 using Zenlevel.HOG.Config;
-using Zenlevel.HOG.Core;
 using Zenlevel.HOG.GameSession;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;

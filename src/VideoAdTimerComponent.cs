@@ -44,7 +44,7 @@ public class VideoAdTimerComponent : MonoBehaviour
             }
             else
             {
-                videoAdMoreIn.text = capLocaString;
+                videoAdMoreIn.text = Zenlevel.Loca.Localization.GetLocaText(capLocaString);
             }
         }
     }

@@ -17,7 +17,6 @@ using Net.Zenlevel.Analytics.HOG;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using Zenlevel.HOG.Inventory.Items.Requirements;
 using Zenlevel.HOG.Messaging;
 using UnityEngine.Analytics;
 using Zenlevel.HOG.Network;

@@ -3,6 +3,7 @@ using Net.Zenlevel;
 using Net.Zenlevel.Logger;
 using Zenlevel.Logging;
 using Zenlevel.HOG.Tracking;
+using Zenlevel.HOG.Logging;
 
 namespace Zenlevel.HOG
 {

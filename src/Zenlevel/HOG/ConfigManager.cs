@@ -2,11 +2,8 @@
 
 using UnityEngine;
 using Zenlevel.AssetBundle;
-using Zenlevel.HOG.Commands;
-using Zenlevel.HOG.Network.ItemShop;
 using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Inventory.Items;
-using Zenlevel.HOG.GameItemReward;
 using Zenlevel.HOG.Settings;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.Scenes;
@@ -19,19 +16,12 @@ using Zenlevel.HOG.Network;
 using Zenlevel.HOG.Markup;
 using Zenlevel.HOG.GameMode;
 using Zenlevel.HOG.DownloadManager;
-using Zenlevel.HOG.MonetizationSystem;
 using Zenlevel.HOG.EnergySystem;
 using Zenlevel.Loca;
-using Zenlevel.HOG.PiggyBank;
 using Zenlevel.Logging;
 using Zenlevel.HOG.Timer;
-using Zenlevel.HOG.Sound;
 using Zenlevel.HOG.RestrictionSystem;
 using Zenlevel.HOG.GameSession;
-using Zenlevel.HOG.FeatureUnlockedSystem;
-using Zenlevel.HOG.RateUsSystem;
-using Zenlevel.HOG.CurrencyCarrierSystem;
-using Zenlevel.HOG.DLC;
 
 namespace Zenlevel.HOG
 {

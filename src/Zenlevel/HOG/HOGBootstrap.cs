@@ -9,7 +9,6 @@ using UnityEngine.Analytics;
 using UnityEngine.Networking;
 using Zenlevel.AssetBundle;
 using Zenlevel.HOG.Audio;
-using Zenlevel.HOG.Commands;
 using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Logging;
@@ -17,46 +16,25 @@ using Zenlevel.HOG.Network;
 using Zenlevel.HOG.Scenes;
 using Zenlevel.HOG.CheatMenu;
 using Zenlevel.HOG.Messaging;
-using Zenlevel.HOG.Modals;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.Storages;
-using Zenlevel.HOG.SystemInfo;
-using Zenlevel.HOG.Tweening;
 using Zenlevel.HOG.Config;
 using Zenlevel.HOG.Settings;
 using Zenlevel.HOG.UI.Loading;
 using Zenlevel.HOG.Timer;
 using Zenlevel.HOG.UI;
-using Zenlevel.HOG.UI.Primitives;
 using Zenlevel.HOG.GameMode;
-using Zenlevel.HOG.Sound;
+using Zenlevel.HOG.Markup;
 using Zenlevel.HOG.Ads;
-using Zenlevel.HOG.Network.ItemShop;
-using Zenlevel.HOG.PiggyBank;
-using Zenlevel.HOG.LivesSystem;
-using Zenlevel.HOG.Magic;
-using Zenlevel.HOG.Input;
-using Zenlevel.HOG.Xp;
-using Zenlevel.HOG.Technical;
-using Zenlevel.HOG.UI.Sidekick;
 using Zenlevel.HOG.DownloadManager;
 using Zenlevel.HOG.Tracking;
-using Zenlevel.HOG.UI.SceneLoader;
 using Zenlevel.Logging;
 using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.GameSession;
 using Zenlevel.HOG.EnergySystem;
 using Zenlevel.Loca;
 using Zenlevel.HOG.RestrictionSystem;
-using Zenlevel.HOG.UI.Primitives.Tooltip;
-using Zenlevel.HOG.UI.Primitives.Resource;
 using Zenlevel.HOG.DialogueSystem;
-using Zenlevel.HOG.UI.Background;
-using Zenlevel.HOG.PopupSystem;
 using HOG.NativePopup;
-using Zenlevel.HOG.CurrencyCarrierSystem;
-using Zenlevel.HOG.TipsAndTricksSystem;
-using Zenlevel.HOG.DLC;
 
 namespace Zenlevel.HOG
 {
@@ -245,9 +223,9 @@ namespace Zenlevel.HOG
 
             downloadBlock.OnCompleted += InitialDownloadCompleted;
             downloadBlock.OnFailed += InitialPatchDownloadFailed;
-            // forceStart starts the download even if the block is already cached. Completion still
-            // goes through InitialDownloadCompleted, so the rest of startup runs either way.
-            downloadBlock.StartDownload(forceStart: true);
+            // A cached block completes at once. Completion still goes through
+            // InitialDownloadCompleted, so the rest of startup runs either way.
+            downloadBlock.StartDownload(inForeground: true);
         }
 
         /// <summary>
@@ -269,7 +247,7 @@ namespace Zenlevel.HOG
 
             downloadBlock.OnCompleted += InitialDownloadCompleted;
             downloadBlock.OnFailed += InitialPatchDownloadFailed;
-            downloadBlock.StartDownload(forceStart: true);
+            downloadBlock.StartDownload(inForeground: true, force3GDownload: true);
         }
 
         /// <summary>
@@ -333,7 +311,7 @@ namespace Zenlevel.HOG
         public void RestartGame()
         {
             UIManager.Instance.HideAll();
-            HOGSceneManager.Instance.Load(startingScene, null, new[] { new UILoaderAsyncOp(loadGameUi: false, showLoader: true) }, false, "Loader");
+            HOGSceneManager.Instance.Load(startingScene, null, new[] { new UILoaderAsyncOp(loadGameUI: false, loadMetagameUI: true) }, false, "Loader");
             Signals.Get<FlushTutorialSystemSignal>().Dispatch(true);
             RestrictionManager.Instance.Flush();
             RestrictionManager.Instance.Initialize();
@@ -362,7 +340,7 @@ namespace Zenlevel.HOG
                 StartFTUE();
             }
             else {
-                HOGSceneManager.Instance.Load(startingScene, OnFirstLoad, new[] { new UILoaderAsyncOp(loadGameUi: false, showLoader: true, waitForAds: true, showAds: false) }, false );
+                HOGSceneManager.Instance.Load(startingScene, OnFirstLoad, new[] { new UILoaderAsyncOp(loadGameUI: false, loadMetagameUI: true) }, false );
             }
         }
 

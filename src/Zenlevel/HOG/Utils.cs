@@ -138,7 +138,7 @@ public static class Utils
     /// <summary>
     /// Keeps the sign and caps the size: x=-5, maxVal=3 gives -3.
     /// </summary>
-    public static float ClampMagnitude(float x, float maxVal) {
+    public static float ClampMagnitude(this float x, float maxVal) {
         return Mathf.Sign(x) * Mathf.Min(Mathf.Abs(x), maxVal);
     }
     public static bool ApproximatelyEqualTo(this Vector3 v, Vector3 w) {
@@ -435,7 +435,7 @@ public static class Utils
     /// Drops everything from '&lt;' to '&gt;' inclusive, e.g. "a&lt;b&gt;c&lt;/b&gt;" gives "ac";
     /// an unclosed '&lt;' drops the rest of the string.
     /// </summary>
-    public static string StripHTMLTags(string source)
+    public static string StripHTMLTags(this string source)
     {
         char[] array = new char[source.Length];
         int arrayIndex = 0;

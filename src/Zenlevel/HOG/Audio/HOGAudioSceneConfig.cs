@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Zenlevel.BootstrapExtensions;
 
 namespace Zenlevel.HOG.Audio
 {

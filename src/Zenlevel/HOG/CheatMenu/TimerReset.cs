@@ -1,5 +1,4 @@
 using Zenlevel.HOG.CheatMenu;
-using Zenlevel.HOG.Core;
 using Zenlevel.HOG.Timer;
 
 namespace Zenlevel.HOG.CheatMenu

@@ -2,7 +2,6 @@ using System.Collections;
 using Zenlevel.HOG.Logging;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.UI;
-using Zenlevel.HOG.UI.Panels;
 using Zenlevel.Logging;
 using UnityEngine;
 

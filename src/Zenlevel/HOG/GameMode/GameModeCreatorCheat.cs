@@ -9,7 +9,6 @@ using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.UI;
-using Zenlevel.HOG.UI.HalloweenInspectables;
 using UnityEngine;
 using Zenlevel.HOG.GameSession;
 using Zenlevel.Logging;

@@ -104,6 +104,7 @@ namespace Zenlevel.HOG.GameMode
 			activeNotification = vo;
 			switch (vo.NotificationType)
 			{
+				default:
 				case GameNotificationType.None:
 				case GameNotificationType.StandardNotification:
 				case GameNotificationType.GameModeNotification:

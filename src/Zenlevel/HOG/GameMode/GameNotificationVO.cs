@@ -63,5 +63,19 @@ namespace Zenlevel.HOG.GameMode
 			Callback = callback;
 			NotificationType = GameNotificationType.CountdownTimer;
 		}
+
+		/// <summary>
+		/// Plain banner for a game event; the text is the loca id screen.notification.&lt;type&gt;,
+		/// lowercased.
+		/// </summary>
+		public GameNotificationVO(GameNotificationType notificationType, Action callback = null, float transitionDuration = 0.5f, float yieldDuration = 2f)
+		{
+			LocaId = string.Format("screen.notification.{0}", notificationType).ToLower();
+			TransitionDuration = transitionDuration;
+			YieldDuration = yieldDuration;
+			GameModeType = HOGGameModeType.None;
+			Callback = callback;
+			NotificationType = notificationType;
+		}
 	}
 }

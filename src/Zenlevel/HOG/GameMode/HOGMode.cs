@@ -71,6 +71,8 @@ namespace Zenlevel.HOG.GameMode
         StandardNotification,
         GameModeNotification,
         CountdownTimer,
+        EnergyDepleted,
+        UnPausePlease,
     }
 
     public enum HintType

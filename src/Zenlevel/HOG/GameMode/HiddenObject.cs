@@ -109,7 +109,7 @@ namespace Zenlevel.HOG.GameMode
 				}
 
 				// Just in case the difficulties were not set!
-				if (this.objectDifficulty == HiddenObjectDifficulty.none)
+				if (this.objectDifficulty == HiddenObjectDifficulty.None)
 				{
 					objectDifficulty = HiddenObjectDifficulty.Easy;
 				}

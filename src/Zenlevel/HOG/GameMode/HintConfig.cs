@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Zenlevel.HOG.Gameplay;
 using Zenlevel.HOG.Shop;
 using DG.Tweening;
 using Zenlevel.HOG.Inventory.Items;
@@ -10,7 +9,6 @@ using Zenlevel.HOG.UI.Metagame;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.Timer;
 using Zenlevel.HOG.Audio;
-using Zenlevel.HOG.GUI.CursorRelated;
 using Zenlevel.HOG.Messaging;
 
 namespace Zenlevel.HOG.GameMode

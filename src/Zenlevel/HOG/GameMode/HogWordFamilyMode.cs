@@ -47,7 +47,7 @@ namespace Zenlevel.HOG.GameMode
             for (int i = 0; i < familyTypes.Count; i++)
             {
                 // Undefined objects never form a family.
-                if (familyTypes[i] == ObjectFamilyType.Undefined)
+                if (familyTypes[i] == ObjectFamilyType.None)
                 {
                     continue;
                 }

@@ -1,4 +1,3 @@
-using Zenlevel.HOG.AssetHandlers;
 using Zenlevel.HOG.Audio;
 using Zenlevel.HOG.Messaging;
 using System.Collections.Generic;

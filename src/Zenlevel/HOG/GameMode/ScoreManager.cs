@@ -4,13 +4,11 @@ using Zenlevel.HOG.Config;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.XRay;
 using UnityEngine;
 using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Audio;
 using Zenlevel.HOG.Timer;
 using Zenlevel.HOG.GameSession;
-using Zenlevel.HOG.StoryMode;
 
 namespace Zenlevel.HOG.GameMode
 {

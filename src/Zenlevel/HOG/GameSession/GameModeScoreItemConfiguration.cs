@@ -1,7 +1,7 @@
 using Zenlevel.HOG.GameMode;
+using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.Logging;
-using Zenlevel.Unity.Extensions;
 using System.Collections.Generic;
 
 namespace Zenlevel.HOG.GameSession

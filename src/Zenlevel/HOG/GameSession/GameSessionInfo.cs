@@ -1,5 +1,4 @@
 using Zenlevel.HOG.GameMode;
-using Zenlevel.Unity.Extensions;
 
 namespace Zenlevel.HOG.GameSession
 {

@@ -7,7 +7,6 @@ using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Tracking;
 using Zenlevel.HOG.Transactions;
-using Zenlevel.PlayMaker.Actions;
 
 namespace Zenlevel.HOG.NotificationSystem
 {

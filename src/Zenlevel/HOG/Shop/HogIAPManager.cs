@@ -10,6 +10,7 @@ using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Source.Zenlevel.HOG.UI.Metagame;
 using Zenlevel.HOG.UI;
+using Zenlevel.HOG.UI.Metagame;
 using Zenlevel.Logging;
 using Zenlevel.HOG.Network;
 using Zenlevel.HOG.Model;
@@ -95,7 +96,7 @@ namespace Zenlevel.HOG.Shop {
 		/// </summary>
 		public void Purchase( string productId ) {
 
-			if( ( ModelManager.Instance.Player.AuthenticationProvider != AuthenticationProvider.Guest && Facebook.Unity.FB.IsInitialized && !Facebook.Unity.FB.IsLoggedIn ) || ModelManager.Instance.Player.AuthenticationProvider == AuthenticationProvider.Guest ) {
+			if( ( ModelManager.Instance.Player.AuthenticationProvider != AuthenticationProvider.Guest && global::Facebook.Unity.FB.IsInitialized && !global::Facebook.Unity.FB.IsLoggedIn ) || ModelManager.Instance.Player.AuthenticationProvider == AuthenticationProvider.Guest ) {
 				var props = new Source.Zenlevel.HOG.UI.Metagame.ConfirmationPopupProperties();
 				props.MessageLocaId = "ui.shop.facebook.notconnected";
 				UIManager.Instance.OpenDialog<ConfirmationPopupProperties>( "ConfirmationPopup" ,props );

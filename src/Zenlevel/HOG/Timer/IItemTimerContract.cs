@@ -21,7 +21,8 @@ namespace Zenlevel.HOG.Timer
         None,
         Default,
         Scheduled,
-        Incremental
+        Incremental,
+        ChapterUnlockBlocker
     }
 
     public interface ITimedExtension

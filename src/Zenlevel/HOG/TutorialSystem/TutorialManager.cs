@@ -6,7 +6,6 @@ using Zenlevel.Logging;
 using Zenlevel.HOG.Logging;
 using Zenlevel.HOG.StateMachine;
 using Zenlevel.HOG.GameMode;
-using Zenlevel.HOG.Analytics;
 using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;

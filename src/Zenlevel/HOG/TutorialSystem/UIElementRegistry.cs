@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using UI = UnityEngine.UI;
 
 using Zenlevel.Logging;
 using Zenlevel.HOG.Logging;
@@ -9,6 +8,7 @@ using Zenlevel.HOG.Model;
 
 namespace Zenlevel.HOG.TutorialSystem
 {
+    using UI = UnityEngine.UI;
     /// <summary>
     /// Maps element ids to scene objects so tutorials can find them. Each id maps to one object,
     /// and the first registration wins.

@@ -1,15 +1,14 @@
 using UnityEngine;
-using UI = UnityEngine.UI;
 
 using Zenlevel.HOG.Audio;
 using Zenlevel.HOG.GameMode;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.Notification;
 using Zenlevel.HOG.RestrictionSystem;
 
 namespace Zenlevel.HOG.UI
 {
+    using UI = UnityEngine.UI;
     /// <summary>
     /// The simple camera overlay controller. Handles several effects like entering camera.
     /// </summary>

@@ -37,7 +37,7 @@ namespace Zenlevel.HOG.UI {
             get { return text; }
         }
 
-        public void Setup(bool active , string mainText, ReorderableListValue costs , Func<Item , string> getCustomSpriteName = null) {
+        public void Setup(bool active , string mainText, ReorderableListValue costs = null , Func<Item , string> getCustomSpriteName = null) {
             if(text != null) {
                 text.text = mainText;
             }

@@ -1,4 +1,5 @@
 using Zenlevel.Loca;
+using Zenlevel.HOG.DialogueSystem;
 using Zenlevel.HOG.DialogueSystem.Actions;
 using Zenlevel.HOG.Messaging;
 using DG.Tweening;

@@ -5,7 +5,6 @@ using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Shop;
 using Zenlevel.HOG.Transactions;
-using Zenlevel.HOG.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

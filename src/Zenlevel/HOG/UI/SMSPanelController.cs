@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Zenlevel.Loca;
-using Zenlevel.Utils;
-using Zenlevel.HOG.Career;
 using Zenlevel.HOG.DialogueSystem;
 using Zenlevel.HOG.DialogueSystem.Actions;
 using Zenlevel.HOG.GameMode;
 using Zenlevel.HOG.GameSession;
 using Zenlevel.HOG.Audio;
 using Zenlevel.HOG.Messaging;
-using Zenlevel.HOG.Game;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

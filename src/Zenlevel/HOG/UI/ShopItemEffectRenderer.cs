@@ -1,4 +1,3 @@
-using Zenlevel.HOG.Core.UI;
 using UnityEngine.UI;
 using UnityEngine;
 

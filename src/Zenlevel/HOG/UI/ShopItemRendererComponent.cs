@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zenlevel.HOG.Core.UI.Metagame;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Shop;
@@ -12,7 +11,6 @@ using Zenlevel.HOG.EnergySystem;
 using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Ads;
 using Zenlevel.HOG.Timer;
-using Zenlevel.HOG.Hints;
 using Zenlevel.HOG.Messaging;
 using System;
 using Zenlevel.HOG.Profile;

@@ -16,7 +16,7 @@ namespace Zenlevel.HOG.Inventory.Items
 		private ShopCategory shopCategory;
 
 		[SerializeField]
-		private CurrencyType currency = CurrencyType.Free;
+		private CurrencyType currency = CurrencyType.None;
 
 		[SerializeField]
 		private int price = 0;
@@ -103,7 +103,7 @@ namespace Zenlevel.HOG.Inventory.Items
 			}
 			
 			// Free packs add no currency debit, so price has no effect for them.
-			if(Currency != CurrencyType.Free)
+			if(Currency != CurrencyType.None)
 			{
 				tx.Debits.Add(new TransactionElement(Currency.GetItemId(), price));
 			}

@@ -114,7 +114,7 @@ namespace Zenlevel.HOG.Inventory.Items
 					AdToken adToken;
 					if (ModelManager.Instance.ItemDatabase.TryGetItemById(itemId, out adToken))
 					{
-						long cap = adToken.Cap;
+						long cap = (long) adToken.Cap;
 						if (ModelManager.Instance.Player.HasAmount(itemId, cap, PlayerInventoryType.Inventory))
 						{
 							// cap is reached, don't grant reward

@@ -1,7 +1,6 @@
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Profile;
-using Zenlevel.HOG.Progress;
 using Zenlevel.HOG.StateMachine;
 using Zenlevel.HOG.Transactions;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Zenlevel.Scene;
 using HutongGames.PlayMaker;
 
 namespace Zenlevel.HOG.StateMachine.Actions

@@ -7,7 +7,6 @@ using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.Model.Storage;
 using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Shop;
 using Zenlevel.HOG.Timer;

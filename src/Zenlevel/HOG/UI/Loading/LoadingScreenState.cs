@@ -1,7 +1,7 @@
 namespace Zenlevel.HOG.UI.Loading
 {
     /// <summary>
-    /// No explicit values. None is 0 and the rest count up to 6.
+    /// No explicit values. None is 0 and the rest count up to 8.
     /// </summary>
     public enum LoadingScreenState
     {
@@ -11,6 +11,8 @@ namespace Zenlevel.HOG.UI.Loading
         CanAutoPlay,
         LatestBeatLocked,
         InGameLoading,
-        InGameLoadingFinished
+        InGameLoadingFinished,
+        WelcomeBack,
+        FirstPlayLoading
     }
 }

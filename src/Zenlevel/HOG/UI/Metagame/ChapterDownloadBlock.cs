@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zenlevel.HOG.DownloadManager;
-using Zenlevel.HOG.Entities;
 using Zenlevel.HOG.Network;
 using Zenlevel.Loca;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Timer;

@@ -10,7 +10,6 @@ using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Quests;
 using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
-using Zenlevel.HOG.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenlevel.HOG.Model;

@@ -5,7 +5,6 @@ namespace Zenlevel.HOG.UI.Metagame
 	using UnityEngine;
 	using Inventory.Items;
 	using Messaging;
-	using Model.IAP;
 	using Config;
 	using DownloadManager;
 	using Model;
@@ -229,14 +228,14 @@ namespace Zenlevel.HOG.UI.Metagame
 			{
 				Item item;
 
-				// Each quest notification replaces any earlier one with the same id; Finished ones
-				// are just removed.
+				// Each quest notification replaces any earlier one with the same id; cleared (None)
+				// ones are just removed.
 				if (ModelManager.Instance.ItemDatabase.TryGetItemById(notifications [i].Id, out item) && item.Type == Inventory.ItemType.Quest)
 				{
 					// Needs a Quests entry in the config; without one this is null.
 					NavigationBarItemComponent navbarItem = this.navigationButtons.Find(e => e.Destination == NavbarDestination.Quests);
 					navbarItem.Notifications.RemoveAll(e => e.Id == notifications[i].Id);
-					if (notifications [i].NotificationType != Zenlevel.HOG.NotificationSystem.NotificationType.Finished)
+					if (notifications [i].NotificationType != Zenlevel.HOG.NotificationSystem.NotificationType.None)
 					{
 						navbarItem.Notifications.Add(notifications[i]);
 					}

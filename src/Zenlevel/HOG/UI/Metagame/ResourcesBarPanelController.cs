@@ -8,7 +8,6 @@ using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.RestrictionSystem;
 using Zenlevel.HOG.TutorialSystem;
-using Zenlevel.HOG.Utils.Extensions;
 using Zenlevel.HOG.Timer;
 using Zenlevel.HOG.Scenes;
 using Zenlevel.HOG.EnergySystem;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Zenlevel.HOG.Config;
 using Zenlevel.HOG.GameMode;
 using Zenlevel.HOG.GameSession;
-using Zenlevel.HOG.Hints;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
@@ -163,7 +162,7 @@ namespace Zenlevel.HOG.UI.Metagame
             {
                 // While a session is running, the player is shown an unpause notification after
                 // the shop closes.
-                Signals.Get<DisplayGameNotificationSignal>().Dispatch(new GameMode.GameNotificationVO(Config.GameNotificationType.UnPausePlease, null));
+                Signals.Get<DisplayGameNotificationSignal>().Dispatch(new GameMode.GameNotificationVO(GameMode.GameNotificationType.UnPausePlease, null));
             }
         }
         #endregion

@@ -3,7 +3,6 @@ using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Logging;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.UI.UIElements;
 using Zenlevel.Loca;
 using Zenlevel.Logging;
 using UnityEngine;

@@ -2,12 +2,10 @@ using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.UI.Loading;
-using Zenlevel.HOG.org.json;
 using Zenlevel.Loca;
 using net.zenlevel.batman.hog.com.module.inventory;
 using UnityEngine;
 using UnityEngine.UI;
-using org.json;
 using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.Network;
 

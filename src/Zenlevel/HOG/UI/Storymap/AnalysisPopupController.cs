@@ -6,7 +6,6 @@ using Zenlevel.HOG.UI.Metagame;
 using Zenlevel.HOG.Timer;
 using System;
 using Zenlevel.Loca;
-using Zenlevel.Shops;
 using UnityEngine;
 using UnityEngine.UI;
 

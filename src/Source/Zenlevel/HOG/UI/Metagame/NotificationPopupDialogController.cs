@@ -1,6 +1,5 @@
 using System;
 using Zenlevel.HOG.UI;
-using Zenlevel.HOG.Utils.Extensions;
 using Zenlevel.Loca;
 using UnityEngine;
 using UnityEngine.UI;

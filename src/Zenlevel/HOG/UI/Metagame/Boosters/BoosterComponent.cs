@@ -1,4 +1,5 @@
 using Zenlevel.HOG.Inventory.Items;
+using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Transactions;

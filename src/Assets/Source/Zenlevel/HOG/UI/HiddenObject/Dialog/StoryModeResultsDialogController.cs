@@ -4,7 +4,6 @@ using Zenlevel.HOG;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.UI;
-using Zenlevel.HOG.UI.HiddenObject;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
