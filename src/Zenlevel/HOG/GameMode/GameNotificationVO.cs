@@ -65,15 +65,14 @@ namespace Zenlevel.HOG.GameMode
 		}
 
 		/// <summary>
-		/// Plain banner for a game event; the text is the loca id screen.notification.&lt;type&gt;,
-		/// lowercased.
+		/// Plain banner for a game event, timed like the text banner; the text is the loca id
+		/// screen.notification.&lt;type&gt;, lowercased.
 		/// </summary>
-		public GameNotificationVO(GameNotificationType notificationType, Action callback = null, float transitionDuration = 0.5f, float yieldDuration = 2f)
+		public GameNotificationVO(GameNotificationType notificationType, Action callback = null)
 		{
 			LocaId = string.Format("screen.notification.{0}", notificationType).ToLower();
-			TransitionDuration = transitionDuration;
-			YieldDuration = yieldDuration;
-			GameModeType = HOGGameModeType.None;
+			TransitionDuration = 0.5f;
+			YieldDuration = 2f;
 			Callback = callback;
 			NotificationType = notificationType;
 		}
