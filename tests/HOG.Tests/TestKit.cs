@@ -1,0 +1,30 @@
+// Shared by the tests: reaching the serialized private fields that the editor would set on scene objects.
+using System;
+using System.Reflection;
+
+public static class TestKit
+{
+    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+    /// <summary>Sets a field declared on the object's class or one of its bases, as the inspector would.</summary>
+    public static T Set<T>(this T target, string field, object value)
+    {
+        Field(target.GetType(), field).SetValue(target, value);
+        return target;
+    }
+
+    public static TValue Get<TValue>(this object target, string field)
+    {
+        return (TValue)Field(target.GetType(), field).GetValue(target);
+    }
+
+    static FieldInfo Field(Type type, string name)
+    {
+        for (var t = type; t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
+            if (f != null) return f;
+        }
+        throw new MissingFieldException(type.Name, name);
+    }
+}
