@@ -53,7 +53,7 @@ namespace UnityEngine
                 foreach (var p in pending) Fill(p.Key, p.Value);
                 return obj;
             }
-            loaded[name] = obj = (Object)Activator.CreateInstance(type, true);
+            loaded[name] = obj = (Object)SerializationRules.New(type);
             obj.name = entry.Name;
             Fill(obj, node["fields"] as JObject);
             if (obj is ScriptableObject)

@@ -31,13 +31,17 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
 
+        private static NetworkReachability? reachability;
+
+        /// <summary>The machine's network, as a LAN; the host or a test may set another (e.g. carrier data).</summary>
         public static NetworkReachability internetReachability
         {
             get
             {
-                return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable()
-                    ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+                return reachability ?? (System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable()
+                    ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable);
             }
+            set { reachability = value; }
         }
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
@@ -59,6 +63,7 @@ namespace UnityEngine
         {
             logMessageReceived = null;
             targetFrameRate = -1;
+            reachability = null;
         }
     }
 }

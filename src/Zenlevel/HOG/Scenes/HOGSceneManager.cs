@@ -150,8 +150,7 @@ namespace Zenlevel.HOG.Scenes
                     yield return null;
                 }
 
-                // Waits for the scene's bundle. A scene with no bundle name never reaches progress
-                // 1 here, so it waits forever.
+                // Waits for the scene's bundle.
                 while (!sceneInLoading.IsSceneBundleReady)
                 {
                     Signals.Get<SceneLoadProgressSignal>().Dispatch(sceneInLoading.Name, sceneInLoading.TotalLoadingProgress);
@@ -368,9 +367,10 @@ namespace Zenlevel.HOG.Scenes
         public void LoadBundle()
         {
             bundleName = AssetBundleLoader.GetBundleNameForAsset<Scene>(Name);
-            // No bundle name means progress stays at 0.
+            // A scene in no bundle is built into the player, so it is ready at once.
             if (bundleName == null)
             {
+                SceneBundleLoadingProgress = 1;
                 return;
             }
 
