@@ -25,6 +25,7 @@ public static class InitScene
 
     public static void Build(string persistentDataPath, bool mobileData = false)
     {
+        System.Reflection.Assembly.Load("HOG"); // the game's scripts, loaded at start as Unity does
         Application.persistentDataPath = persistentDataPath;
         Application.streamingAssetsPath = Path.Combine(Root, "host", "StreamingAssets");
         if (mobileData) Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
