@@ -5,9 +5,20 @@
 using System.Collections.Concurrent;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Zenlevel.HOG.Messaging;
+using Zenlevel.HOG.Network;
+using Zenlevel.HOG.Scenes;
+using Zenlevel.HOG.UI.Loading;
+using Zenlevel.Loca;
 
 float seconds = args.Length > 0 && float.TryParse(args[0], out var s) ? s : 0;
 InitScene.Build(Path.Combine(InitScene.Root, "host", "run"), args.Contains("--mobile-data"));
+
+// The steps the game's own log leaves unnamed.
+Signals.Get<LoginSuccessfulSignal>().AddListener(provider => Debug.Log("Logged in: " + provider));
+Signals.Get<SceneLoadStartedSignal>().AddListener(scene => Debug.Log("Loading scene " + scene));
+Signals.Get<SceneLoadFinishedSignal>().AddListener(scene => Debug.Log("Scene loaded: " + scene));
+Signals.Get<GameReadyToBeginSignal>().AddListener(() => Debug.Log("GameReadyToBeginSignal sent; ui.global.play reads " + Localization.GetLocaText("ui.global.play")));
 
 var buttons = new ConcurrentQueue<string>();
 new Thread(() => { for (string line; (line = Console.ReadLine()) != null;) buttons.Enqueue(line.Trim()); }) { IsBackground = true }.Start();
