@@ -31,6 +31,7 @@ namespace Zenlevel.HOG.Network {
 		private long readStreamPosition;
 		private BigEndianBinaryReader reader;
 		private volatile AsyncNetworkState state;
+		private volatile bool reading;
 		private object readStreamLock = new object();
 
 
@@ -142,9 +143,10 @@ namespace Zenlevel.HOG.Network {
 		}
 
 		public void Update() {
-			if (state == AsyncNetworkState.Connected) {
-				// One read is issued per Update while connected, reusing a cached buffer when one
+			if (state == AsyncNetworkState.Connected && !reading) {
+				// One read at a time is issued while connected, reusing a cached buffer when one
 				// is available.
+				reading = true;
 				byte[] bufferUsedForReading;
 				lock (bufferCache) {
 					if (bufferCache.Count > 0) {
@@ -248,6 +250,7 @@ namespace Zenlevel.HOG.Network {
 			// Clears both streams, queued modules and the client. Cached read buffers are kept.
 			// Connect can be called again afterwards.
 			state = AsyncNetworkState.Disconnected;
+			reading = false;
 			lock (readStreamLock) {
 				readStreamMain.Seek(0, SeekOrigin.Begin);
 				readStreamMain.SetLength(0);
@@ -334,6 +337,7 @@ namespace Zenlevel.HOG.Network {
 				lock (bufferCache) {
 					bufferCache.Enqueue(ai.Buffer);
 				}
+				reading = false;
 			}
 		}
 	}

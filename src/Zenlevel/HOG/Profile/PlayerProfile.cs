@@ -542,9 +542,9 @@ namespace Zenlevel.HOG.Profile
 
 		public void ResetPlayerInventoryFromServerData(HogInventoryModuleResponse module)
 		{
-			// Clear swaps in fresh data, so the provider is kept here and written back afterwards.
-			AuthenticationProvider authenticationProvider = data.AuthenticationProvider;
-			Clear();
+			// Only the inventories and the pending steps are replaced; the ids and the provider stay.
+			ResetPending();
+			inventories.ForEach(inventory => inventory.Clear());
 			for (int i = 0; i < module.items.Count; i++)
 			{
 				// Add throws when the server sends the same item id twice.
@@ -562,7 +562,6 @@ namespace Zenlevel.HOG.Profile
 			}
 			SetInventoryDirty(PlayerInventoryType.Timers);
 			data.ServerTimestamp = module.timestamp;
-			data.AuthenticationProvider = authenticationProvider;
 			Save();
 			Signals.Get<RestorePlayerProfileSignal>().Dispatch();
 		}

@@ -123,6 +123,7 @@ namespace Zenlevel.HOG.Timer
             }
 
             fallback = true;
+            Signals.Get<SeverTimerUpdateSignal>().AddListener(UpdateTimeBatmanCallback);
             initialized = true;
         }
 

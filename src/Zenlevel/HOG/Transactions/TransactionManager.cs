@@ -189,6 +189,8 @@ namespace Zenlevel.HOG.Transactions
         {
             if (!NetworkLayerManager.Instance.CanSendPendingInventoryTransactions)
             {
+                // Steps whose answer was lost with the link go again once traffic is unlocked.
+                ModelManager.Instance.Player.PendingTransactions.ForEach(step => step.Sent = false);
                 return;
             }
 
@@ -205,7 +207,7 @@ namespace Zenlevel.HOG.Transactions
                 }
 
                 //test if amount of transactions per frame reached max
-                if (transactionCount > maxTransactionsUploadPerFrame)
+                if (transactionCount >= maxTransactionsUploadPerFrame)
                 {
                     break;
                 }
