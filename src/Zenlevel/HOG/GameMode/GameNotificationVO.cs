@@ -63,5 +63,18 @@ namespace Zenlevel.HOG.GameMode
 			Callback = callback;
 			NotificationType = GameNotificationType.CountdownTimer;
 		}
+
+		/// <summary>
+		/// Plain banner for a game event, timed like the text banner; the text is the loca id
+		/// screen.notification.&lt;type&gt;, lowercased.
+		/// </summary>
+		public GameNotificationVO(GameNotificationType notificationType, Action callback = null)
+		{
+			LocaId = string.Format("screen.notification.{0}", notificationType).ToLower();
+			TransitionDuration = 0.5f;
+			YieldDuration = 2f;
+			Callback = callback;
+			NotificationType = notificationType;
+		}
 	}
 }
