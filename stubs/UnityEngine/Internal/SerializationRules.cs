@@ -24,7 +24,7 @@ namespace UnityEngine.Internal
             return cache[type] = fields;
         }
 
-        /// <summary>Primitives, strings, enums, Unity structs, Object references, [Serializable] own types (an abstract one holds its subclasses, as PlayMaker's actions), and one-level arrays and List&lt;T&gt; of those.</summary>
+        /// <summary>Primitives, strings, enums, Unity structs, Object references, [Serializable] own types but delegates (an abstract one holds its subclasses, as PlayMaker's actions), and one-level arrays and List&lt;T&gt; of those.</summary>
         internal static bool IsSerializable(Type t)
         {
             var element = t.IsArray && t.GetArrayRank() == 1 ? t.GetElementType()
@@ -32,7 +32,7 @@ namespace UnityEngine.Internal
             if (element != null) return !element.IsArray && !typeof(IList).IsAssignableFrom(element) && IsSerializable(element);
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsValueType && t.Namespace == "UnityEngine") return true;
-            return t.IsSerializable && !t.IsGenericType && !(t.Namespace ?? "").StartsWith("System");
+            return t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System");
         }
 
         /// <summary>As Unity's serializer leaves no serialized field null: strings become "", arrays and lists empty, [Serializable] classes new instances.</summary>

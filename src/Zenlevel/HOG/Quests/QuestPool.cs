@@ -360,8 +360,8 @@ namespace Zenlevel.HOG.Quests
 
 
 		/// <summary>
-		/// Outside initialization, q is removed from Locked if that list has entries, otherwise
-		/// from Claimed. Locked and Completed are cleared so a redrawn quest starts over.
+		/// Outside initialization, q is removed from the Locked and Claimed lists. Locked, Completed
+		/// and Claimed are cleared so a redrawn quest starts over.
 		/// </summary>
 		private void Unlock(Quest q, bool isInitialization = false)
 		{
@@ -373,20 +373,14 @@ namespace Zenlevel.HOG.Quests
 				List<Quest> locked = GetPool(QuestState.Locked);
 				List<Quest> completed = GetPool(QuestState.Claimed);
 
-				if (locked.Count > 0)
-				{
-					locked.Remove(q);
-				}
-				else if (completed.Count > 0)
-				{
-					completed.Remove(q);
-				}
+				locked.Remove(q);
+				completed.Remove(q);
 			}
 
 			unlocked.Add(q);
 			visibles.Add(q);
 
-			OverwriteState(q, (q.AllStates | QuestState.Unlocked) & ~QuestState.Locked & ~QuestState.Completed);
+			OverwriteState(q, (q.AllStates | QuestState.Unlocked) & ~QuestState.Locked & ~QuestState.Completed & ~QuestState.Claimed);
 		}
 
 		public void Activate(Quest q) { ChangeState(q, QuestState.Unlocked, QuestState.Active); }

@@ -53,7 +53,7 @@ namespace Zenlevel.HOG.Shop {
 		/// </summary>
 		bool initialized = false;
 
-		public bool Initialized { get { if ( !initialized ) InitStore(); return initialized; } }
+		public bool Initialized { get { return initialized; } }
 
 		string receipt;
 		string signature;
@@ -409,7 +409,7 @@ namespace Zenlevel.HOG.Shop {
 		public void OnPurchaseFailed (Product i, PurchaseFailureReason p) {
 			HogLog.LogWarning( string.Format("Purchase id: {0} Reason: {1}", i.definition.id, p), LogChannel.Shop );
 
-			TrackingRelay.LogPurchasedCancelledEvent(1,i.definition.id,i.definition.type.ToString(),i.metadata.isoCurrencyCode,(double)i.metadata.localizedPrice,p.ToString());
+			TrackingRelay.LogPurchasedCancelledEvent(1,i.definition.type.ToString(),i.definition.id,i.metadata.isoCurrencyCode,(double)i.metadata.localizedPrice,p.ToString());
 
 			Signals.Get<HideLockPanelSignal>().Dispatch();
 		}

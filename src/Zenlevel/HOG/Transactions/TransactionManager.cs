@@ -100,14 +100,15 @@ namespace Zenlevel.HOG.Transactions
             }
         }
         /// <summary>
-        /// Only debits are checked; credits and overwrites are assumed always possible. Duplicate
-        /// debits of one item are each checked against the full balance, not the sum.
+        /// Only debits are checked; credits and overwrites are assumed always possible. Debits of
+        /// one item are checked together against its balance.
         /// </summary>
         public bool IsTransactionPossible(Transaction transaction)
         {
             for (var index = 0; index < transaction.Debits.Count; index++)
             {
-                if (!inventory.HasAmount(transaction.Debits[index].ItemId, transaction.Debits[index].Quantity, transaction.Inventory))
+                var itemId = transaction.Debits[index].ItemId;
+                if (!inventory.HasAmount(itemId, transaction.Debits.Where(debit => debit.ItemId == itemId).Sum(debit => debit.Quantity), transaction.Inventory))
                 {
                     return false;
                 }

@@ -152,8 +152,7 @@ namespace Zenlevel.HOG.UI
         /// </summary>
         private void Start()
         {
-            // The listener is never removed in the code shown, so it keeps firing after this
-            // object is destroyed.
+            // Removed again in OnDestroy.
             Signals.Get<TransactionSuccesfulSignal>().AddListener(this.HandleTransactionSuccesful);
 
             List<ShopItemPack> shopItemPacks = ModelManager.Instance.ItemDatabase.GetAllItemsOfType<ShopItemPack>(ItemType.ShopItemPack);
@@ -188,6 +187,14 @@ namespace Zenlevel.HOG.UI
             SetupShopCategoryInventoryItems(currentCategoryInventory, this.inventoryItemsUseable);
             UpdateShopCategoryInventoryItems(currentCategoryInventory, this.inventoryItemsUseable);
             // -- inventory generation
+        }
+
+        /// <summary>
+        /// Called when the object is destroyed. Stops listening to transactions.
+        /// </summary>
+        private void OnDestroy()
+        {
+            Signals.Get<TransactionSuccesfulSignal>().RemoveListener(this.HandleTransactionSuccesful);
         }
 
         /// <summary>

@@ -320,7 +320,7 @@ namespace Zenlevel.HOG.UI
                 // the spend animation's destination, then this card.
                 if (!ModelManager.Instance.UIElementRegistry.TryGetRectTransform("shop_container_" + flyingVO.Item.ItemName, out flyingVO.Destination))
                 {
-                    if (ModelManager.Instance.UIElementRegistry.TryGetRectTransform(vo.DestinationId, out vo.Destination))
+                    if (vo.Destination != null)
                     {
                         flyingVO.Destination = vo.Destination;
                     }

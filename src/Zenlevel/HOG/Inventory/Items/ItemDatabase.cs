@@ -219,8 +219,8 @@ namespace Zenlevel.HOG.Inventory.Items
                 item = null;
                 return false;
             }
-            // This performs no node bounds check, unlike ItemExists; the node cast in
-            // TryGetItemById throws if the stored item is not a T.
+            // This performs no node bounds check, unlike ItemExists; an item that is not a T is not
+            // found.
             return ((ItemDatabaseNode)inventoryNodes[GetNodeIndex(id)]).TryGetItemById(id, out item);
         }
 
@@ -319,13 +319,13 @@ namespace Zenlevel.HOG.Inventory.Items
             {
                 if (items[i].Id == id)
                 {
-                    item = (T)items[i];
-                    return true;
+                    item = items[i] as T;
+                    return item != null;
                 }
                 else if (items[endIdx].Id == id)
                 {
-                    item = (T)items[endIdx];
-                    return true;
+                    item = items[endIdx] as T;
+                    return item != null;
                 }
                 endIdx--;
             }

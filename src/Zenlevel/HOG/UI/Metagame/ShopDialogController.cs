@@ -122,15 +122,12 @@ namespace Zenlevel.HOG.UI.Metagame
             currentCategoryContent = null;
             var tabControlsComponent = GetComponent<DialogTabControlsComponent>();
             var idx = 0;
-            for (var i = 0; i < tabControlsComponent.TabsPrefabs.Length; i++)
+            // The tabs the controls made from their prefabs, so the shown one is scrolled.
+            foreach (var contentComponent in GetComponentsInChildren<ShopCategoryContent>(true))
             {
-                var tabPrefab = tabControlsComponent.TabsPrefabs[i];
-                // Every tab prefab is assumed to carry ShopCategoryContent; one without it throws
-                // here.
-                var contentComponent = tabPrefab.GetComponent<ShopCategoryContent>();
                 if (contentComponent.ShopCategory == category)
                 {
-                    idx = i;
+                    idx = tabControlsComponent.GetIdOfTab(contentComponent.GetComponent<DialogTabComponent>());
                     currentCategoryContent = contentComponent;
                     break;
                 }
