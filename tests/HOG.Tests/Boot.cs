@@ -22,6 +22,9 @@ public static class Boot
     public static ItemDatabase Game(params Item[] items)
     {
         EngineLoop.Reset();
+        // A program starts with no signal listeners; those of objects the reset left behind are dropped.
+        foreach (var hub in new[] { "signals", "hashListeners" })
+            ((System.Collections.IDictionary)typeof(Zenlevel.HOG.Messaging.Signals).GetField(hub, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "hog-game-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Application.persistentDataPath);
         var load = AssetBundle.LoadFromFileAsync(Path.Combine(Root, "stubs", "cdn", "Android", "configs"));
@@ -151,10 +154,15 @@ public static class Boot
         var popups = UI<Zenlevel.HOG.UI.DialogProtoLayer>("Popups", dialogs);
         popups.Set("darkenBgObject", UI<RectTransform>("DarkenBG", popups).gameObject);
         dialogs.Set("priorityLayer", popups);
-        canvas.gameObject.AddComponent<Zenlevel.HOG.UI.UIManager>();
+        var camera = new GameObject("UICamera").AddComponent<Camera>();
+        camera.gameObject.AddComponent<PostProcessor>();
+        camera.transform.SetParent(canvas.transform, false);
+        canvas.worldCamera = camera;
+        canvas.gameObject.AddComponent<Zenlevel.HOG.UI.UIManager>().Set("bgParticles", UI<RectTransform>("BGParticles", canvas).gameObject);
         canvas.gameObject.SetActive(true);
         var prefabs = UI<RectTransform>("Prefabs");
         prefabs.gameObject.SetActive(false);
+        UnityEngine.Object.DontDestroyOnLoad(prefabs.gameObject);
         var flying = UI<Zenlevel.HOG.UI.Metagame.FlyingElementComponent>("FlyingElement", prefabs);
         flying.Set("image", UI<UnityEngine.UI.Image>("Image", flying));
         UI<Zenlevel.HOG.UI.Metagame.FlyingElementsPanelController>("FlyingElementsPanel", canvas).Set("template", flying);

@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject
         {
-            var so = (T)System.Activator.CreateInstance(typeof(T), true);
+            var so = (T)Internal.SerializationRules.New(typeof(T));
             so.name = "";
             Internal.SerializationRules.FillNulls(so);
             EngineLoop.Call(so, "Awake");
