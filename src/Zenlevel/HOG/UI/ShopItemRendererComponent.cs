@@ -215,10 +215,9 @@ namespace Zenlevel.HOG.UI
                 {
                     hasReachedCap = ModelManager.Instance.Player.HasAmount(hint.Id, hint.Cap, PlayerInventoryType.Inventory);
                 }
-                else
+                else if (itemInPack is Wallet)
                 {
-                    // Any item that is not a Hint is treated as a Wallet capped at the max timer
-                    // energy.
+                    // A Wallet is capped at the max timer energy; other items have no cap.
                     var wallet = itemInPack as Wallet;
                     hasReachedCap = (ModelManager.Instance.Player.HasAmount(wallet.Id, EnergyManager.Instance.GetMaxEnergyForTimer(), PlayerInventoryType.Inventory));
                 }
