@@ -52,6 +52,17 @@ public class QuestTests
         return dialog;
     }
 
+    static QuestDetailsDialogController Details(Transform prefabs)
+    {
+        var lootRow = Boot.UI<LootItemComponent>("LootRow", prefabs).Wire();
+        lootRow.gameObject.AddComponent<UIRegistryComponent>();
+        var details = Dialog<QuestDetailsDialogController>("QuestDetailsDialog").Set("lootItemPrefab", lootRow);
+        details.Set("trustSlider", Boot.UI<Image>("Trust", details).gameObject.AddComponent<ImageFillAnimator>());
+        var claim = details.Get<Button>("claimButton");
+        claim.onClick.AddListener(details.Collect);
+        return details;
+    }
+
     static NotificationType Badge(int id)
     {
         return NotificationManager.Instance.GetNotification(id).NotificationType;
@@ -69,11 +80,8 @@ public class QuestTests
         var prefabs = Boot.Canvas();
         var row = Boot.UI<QuestComponent>("QuestRow", prefabs).Wire();
         row.gameObject.AddComponent<UIRegistryComponent>();
-        var lootRow = Boot.UI<LootItemComponent>("LootRow", prefabs).Wire();
-        lootRow.gameObject.AddComponent<UIRegistryComponent>();
         var list = Dialog<QuestListDialogController>("QuestListDialog").Set("listItemPrefab", row);
-        var details = Dialog<QuestDetailsDialogController>("QuestDetailsDialog").Set("lootItemPrefab", lootRow);
-        details.Set("trustSlider", Boot.UI<Image>("Trust", details).gameObject.AddComponent<ImageFillAnimator>());
+        var details = Details(prefabs);
         var popup = Dialog<TrustPopupController>("TrustPopup").Set("templateReward", Boot.UI<TrustRewardComponent>("Reward", prefabs).Wire());
         var quest = QuestManager.Instance.GetCharacterPool(Alice).GetVisibleQuests();
         Assert.Empty(quest);
@@ -114,10 +122,9 @@ public class QuestTests
         QuestListDialogController.OpenQuestDialog(necklace, necklace.Character);
         Assert.True(necklace.HasStateActive(QuestState.Claimable));
         Assert.Equal(NotificationType.Unclaimed, Badge(AliceQuest));
-        var claim = details.Get<Button>("claimButton");
-        claim.onClick.AddListener(details.Collect);
-        EventSystem.SendClick(claim.gameObject);
+        EventSystem.SendClick(details.Get<Button>("claimButton").gameObject);
         Assert.True(Boot.Frames(() => popup.gameObject.activeSelf));
+        Assert.Equal("1", popup.Get<Text>("trustLevelLabel").text);
         popup.CollectRewards();
 
         var player = ModelManager.Instance.Player;
@@ -147,5 +154,29 @@ public class QuestTests
         Assert.True(redrawn.HasStateActive(QuestState.Unlocked));
         Assert.False(redrawn.HasStateActive(QuestState.Claimed));
         Assert.DoesNotContain(redrawn, pool.Get<System.Collections.Generic.Dictionary<QuestState, System.Collections.Generic.List<Quest>>>("pools")[QuestState.Claimed]);
+    }
+
+    [Fact]
+    public void QuestOfACharacterAtTopTrustIsClaimedWithoutLevelUp()
+    {
+        Boot.Game(Items());
+        var state = new Transaction();
+        state.Credits.Add(new TransactionElement(Location1, 1));
+        state.Credits.Add(new TransactionElement(Necklace, 1));
+        state.Overwrites.Add(new TransactionElement(Alice, 30));
+        state.Overwrites.Add(new TransactionElement(AliceQuest, (long)QuestState.Completed));
+        TransactionManager.Instance.AttemptTransaction(state);
+        QuestManager.Instance.Initialize();
+        TrustManager.Instance.Initialize();
+        var details = Details(Boot.Canvas());
+        var popup = Dialog<TrustPopupController>("TrustPopup");
+        var necklace = QuestManager.Instance.GetQuestsByCharacter(Alice).Single();
+
+        QuestListDialogController.OpenQuestDialog(necklace, necklace.Character);
+        EventSystem.SendClick(details.Get<Button>("claimButton").gameObject);
+        Assert.True(Boot.Frames(() => necklace.HasStateActive(QuestState.Claimed)));
+        Assert.False(popup.gameObject.activeSelf);
+        Assert.Equal(125, ModelManager.Instance.Player.GetItemValue(Coins));
+        Assert.Equal(30, ModelManager.Instance.Player.GetItemValue(Alice));
     }
 }

@@ -287,6 +287,11 @@ namespace Zenlevel.HOG.UI.Metagame
 						Character character = item as Character;
 						long charCurrentTrust = ModelManager.Instance.Player.GetItemValue(character.Id, PlayerInventoryType.Inventory);
 						int trustLevel = Mathf.FloorToInt(character.CalculateTrustLevel(0));
+						// A character past its last trust level has none left to reach.
+						if(trustLevel >= character.TrustLevelList.Count)
+						{
+							continue;
+						}
 						long nextTrustLevel = character.TrustLevelList[trustLevel].TrustRequirement;
 
 						if((charCurrentTrust + properties.Quest.Rewards[i].Value) >= nextTrustLevel)
