@@ -90,10 +90,12 @@ namespace Zenlevel.HOG.Network {
 			try {
 				client.BeginConnect(hostname, port, OnConnect, new AsyncContextConnect(client, exceptionHandler));
 			} catch (System.Exception err) {
-				// A synchronous BeginConnect failure resets everything to Disconnected, so Connect
-				// can be called again.
+				// A synchronous BeginConnect failure resets everything to Disconnected. On IPv6 it
+				// falls back to IPv4, as OnConnect does.
 				Close();
-				if (exceptionHandler != null)
+				if (ipv6)
+					Connect(hostname, port, timeout, ipv6: false);
+				else if (exceptionHandler != null)
 					exceptionHandler(err);
 			}
 		}
@@ -315,7 +317,7 @@ namespace Zenlevel.HOG.Network {
 		private void OnRead(IAsyncResult ar) {
 			AsyncContextIO ai = (AsyncContextIO) ar.AsyncState;
 			TcpClient c = client;
-			if (c == null || !ai.Stream.Equals(c.GetStream()))
+			if (c == null || !c.Connected || !ai.Stream.Equals(c.GetStream()))
 				return; // Ignore old connections
 
 			try {

@@ -248,6 +248,8 @@ namespace Zenlevel.HOG.Network
         }
         
         canSendPendingInventoryTransactions = false;
+        // Steps sent on the link closed here get no answer, so they go again once traffic is unlocked.
+        ASingleton<ModelManager>.Instance.Player.PendingTransactions.ForEach(step => step.Sent = false);
       
         asyncNetworkLayer.Terminate();
         // The socket is restarted before the HTTP login, so the LoginModule written after the

@@ -189,8 +189,6 @@ namespace Zenlevel.HOG.Transactions
         {
             if (!NetworkLayerManager.Instance.CanSendPendingInventoryTransactions)
             {
-                // Steps whose answer was lost with the link go again once traffic is unlocked.
-                ModelManager.Instance.Player.PendingTransactions.ForEach(step => step.Sent = false);
                 return;
             }
 
