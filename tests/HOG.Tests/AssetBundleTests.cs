@@ -11,7 +11,7 @@ public class AssetBundleTests
     [Fact]
     public void ManagerLoadsBundledAssetFromCdn()
     {
-        EngineLoop.Reset();
+        TestKit.Reset();
         var data = Path.Combine(AppContext.BaseDirectory, "Data", "Bundles");
         Application.streamingAssetsPath = Path.Combine(data, "streaming");
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "hog-assets-" + Guid.NewGuid().ToString("N"));

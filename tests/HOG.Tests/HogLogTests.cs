@@ -10,7 +10,7 @@ public class HogLogTests
     [Fact]
     public void ChannelMessagePrintedOnlyWhileChannelIsOn()
     {
-        EngineLoop.Reset();
+        TestKit.Reset();
         var printed = new List<string>();
         Application.logMessageReceived += (text, stackTrace, type) => printed.Add(text);
         var config = ScriptableObject.CreateInstance<HogLogConfig>();

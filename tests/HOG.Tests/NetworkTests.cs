@@ -63,7 +63,7 @@ public class NetworkTests : IDisposable
             server = Process.Start(new ProcessStartInfo("dotnet", $"Server.dll {httpPort} {socketPort}") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true });
             server.StandardOutput.ReadLine();
         }
-        EngineLoop.Reset();
+        TestKit.Reset();
         InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-net-" + Guid.NewGuid().ToString("N")));
         HOGBootstrap.Instance.GameConfig.Set("server", new Server { ip = "127.0.0.1", port = socketPort,
             auth = new Auth { protocol = "http", ip = "127.0.0.1", port = httpPort, path = "/hogauth" } });

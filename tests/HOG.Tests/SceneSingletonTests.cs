@@ -9,7 +9,7 @@ public class SceneSingletonTests
     [Fact]
     public void PlacedSingletonSurvivesSceneLoad()
     {
-        EngineLoop.Reset();
+        TestKit.Reset();
         var managers = new GameObject("Managers");
         managers.SetActive(false);
         new GameObject("Watcher").transform.SetParent(managers.transform);

@@ -1,10 +1,28 @@
-// Shared by the tests: reaching the serialized private fields that the editor would set on scene objects.
+// Shared by the tests: a fresh game for each test, and the serialized private fields that the editor would set on scene objects.
 using System;
+using System.Collections;
 using System.Reflection;
+using UnityEngine;
+using Zenlevel.AssetBundle;
+using Zenlevel.HOG.Messaging;
 
 public static class TestKit
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+    /// <summary>
+    /// Drops every object and the game's static hubs (signal listeners, loaded bundles) that outlive
+    /// EngineLoop.Reset, which removes objects without their OnDestroy.
+    /// </summary>
+    public static void Reset()
+    {
+        AssetBundleManager.Dispose();
+        foreach (var hub in new[] { "signals", "hashListeners" })
+        {
+            ((IDictionary)typeof(Signals).GetField(hub, Any).GetValue(null)).Clear();
+        }
+        EngineLoop.Reset();
+    }
 
     /// <summary>Sets a field declared on the object's class or one of its bases, as the inspector would.</summary>
     public static T Set<T>(this T target, string field, object value)
