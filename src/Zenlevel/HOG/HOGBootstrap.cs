@@ -256,6 +256,10 @@ namespace Zenlevel.HOG
         /// </summary>
         private void OkOn3gDownload()
         {
+            // The player's OK is kept as the mobile-data setting, so the downloads after the patch
+            // go on too.
+            HOGSettings.SetBool(HOGSettings.DOWNLOAD_3G, true);
+            AssetBundleLoader.IsAllowedToDownloadUnderMobileData = true;
             var downloadBlock = HOGDownloadManager.RegisterBlock("patch", AssetBundleLoader.PatchList);
             if (!downloadBlock.IsCached)
             {
