@@ -16,7 +16,6 @@ using Zenlevel.HOG.UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using Zenlevel.HOG.Inventory.Items.Requirements;
 using Zenlevel.HOG.Messaging;
 using UnityEngine.Analytics;
 using Zenlevel.HOG.Network;

@@ -2,6 +2,7 @@ using UnityEngine;
 using Net.Zenlevel;
 using Zenlevel.Logging;
 using Zenlevel.HOG.Tracking;
+using Zenlevel.HOG.Logging;
 
 namespace Zenlevel.HOG
 {
