@@ -81,9 +81,12 @@ namespace Zenlevel.HOG.GameMode
             Signals.Get<HideObjectListSignal>().Dispatch();
         }
 
-        public override void StartGameMode()
+        /// <summary>
+        /// Builds the steps before the game mode starts, so the list shown at its start has them.
+        /// </summary>
+        public override void Setup(HOGameModeData gameModeData)
         {
-            base.StartGameMode();
+            base.Setup(gameModeData);
 
             // The shuffle happens before filling, so each game gets different objects in each
             // step.

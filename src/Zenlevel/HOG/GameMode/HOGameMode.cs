@@ -416,18 +416,18 @@ namespace Zenlevel.HOG.GameMode
 		/// </summary>
 		protected override void ShowUIScreens()
 		{
-			// Panels listed in both configs are left to the base class, so each panel is shown
-			// once.
-			if (gameModeScreens == null && hogModeVariationScreens == null)
+			base.ShowUIScreens();
+
+			if (hogModeVariationScreens == null)
 			{
 				return;
 			}
 
-			base.ShowUIScreens();
-
+			// Panels listed in both configs are left to the base class, so each panel is shown
+			// once.
 			for (int i = 0; i < hogModeVariationScreens.PanelIds.Length; i++)
 			{
-				if (Array.IndexOf(gameModeScreens.PanelIds, hogModeVariationScreens.PanelIds[i]) < 0)
+				if (gameModeScreens == null || Array.IndexOf(gameModeScreens.PanelIds, hogModeVariationScreens.PanelIds[i]) < 0)
 				{
 					UIManager.Instance.ShowPanel(hogModeVariationScreens.PanelIds[i]);
 				}
@@ -439,17 +439,17 @@ namespace Zenlevel.HOG.GameMode
 		/// </summary>
 		protected override void HideUIScreens()
 		{
-			if (gameModeScreens == null && hogModeVariationScreens == null)
+			base.HideUIScreens();
+
+			if (hogModeVariationScreens == null)
 			{
 				return;
 			}
 
-			base.HideUIScreens();
-
 			for (int i = 0; i < hogModeVariationScreens.PanelIds.Length; i++)
 			{
 				// This is because we will have the album widget that comes from the base game mode, and we just dont want to close it
-				if (Array.IndexOf(gameModeScreens.PanelIds, hogModeVariationScreens.PanelIds[i]) < 0)
+				if (gameModeScreens == null || Array.IndexOf(gameModeScreens.PanelIds, hogModeVariationScreens.PanelIds[i]) < 0)
 				{
 					UIManager.Instance.HidePanel(hogModeVariationScreens.PanelIds[i]);
 				}

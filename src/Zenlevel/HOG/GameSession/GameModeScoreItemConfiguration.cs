@@ -31,6 +31,7 @@ namespace Zenlevel.HOG.GameSession
                 if (!itemIdByGameMode.TryGetValue(gameMode, out itemId))
                 {
                     HogLog.LogWarning(string.Format("There's no itemId registered for GameMode {0}!", gameMode.ToString()), Zenlevel.HOG.Logging.LogChannel.Gameplay);
+                    itemId = -1;
                 }
 
                 return itemId;

@@ -184,10 +184,7 @@ namespace Zenlevel.HOG.UI
 			{
 				ent.ScrambleLetters = true;
 			}
-			else
-			{
-				ent.SetInfo(obj, true);
-			}
+			ent.SetInfo(obj, true);
 			// false keeps the template's local layout instead of its world position.
 			ent.transform.SetParent(listContainer, false);
 			ent.gameObject.SetActive(true);

@@ -1,6 +1,7 @@
 using Zenlevel.HOG.EnergySystem;
 using Zenlevel.HOG.GameMode;
 using Zenlevel.HOG.GameSession;
+using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Logging;
 using Zenlevel.HOG.Model;
@@ -92,6 +93,8 @@ namespace Zenlevel.HOG.UI.Metagame.Boosters
                 levelSlider.fillAmount = locationMasteryLevel - (int)locationMasteryLevel;
             }
 
+            DisplayBoosterComponents();
+
             // Replays start with the game-mode list unless the dialog was already in booster
             // selection; if the location lookup failed, location is null here.
             if (properties.GameSessionVo.IsReplay && properties.dialogState != BoosterDialogState.BoosterSelection)
@@ -118,6 +121,31 @@ namespace Zenlevel.HOG.UI.Metagame.Boosters
 
             gameModeLabel.text = Localization.GetLocaText(Utils.GetLocaId(gameModeType));
             SpriteProviderUtils.LoadSprite(gameModeIcon, Utils.GetSpriteName(gameModeType));
+        }
+
+        /// <summary>
+        /// One tile per booster of the item database, created once and set up on every open with
+        /// its selection state.
+        /// </summary>
+        private void DisplayBoosterComponents()
+        {
+            List<Booster> boosters = ASingleton<ModelManager>.Instance.ItemDatabase.GetAllItemsOfType<Booster>(ItemType.Booster);
+            for (int i = 0; i < boosters.Count; i++)
+            {
+                if (i >= boosterComponents.Count)
+                {
+                    BoosterComponent boosterComponent = Instantiate(boosterComponentPrefab);
+                    boosterComponent.transform.SetParent(layoutGroup.transform, false);
+                    boosterComponents.Add(boosterComponent);
+                }
+
+                if (i >= properties.boostersSelectionStates.Count)
+                {
+                    properties.boostersSelectionStates.Add(false);
+                }
+
+                boosterComponents[i].Setup(boosters[i], properties.boostersSelectionStates[i]);
+            }
         }
 
         /// <summary>
