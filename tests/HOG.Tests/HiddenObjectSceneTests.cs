@@ -1,5 +1,5 @@
-// Plays a hidden-object scene from StartGameSessionSignal to the results dialog: the game booted from the host's
-// Init scene, the location scene and the screens an editor would make built in code.
+// Plays a hidden-object scene from StartGameSessionSignal to the results dialog, one test per variation family: the
+// game booted from the host's Init scene, the location scene and the screens an editor would make built in code.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,10 +21,12 @@ using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Profile;
+using Zenlevel.HOG.Quests;
 using Zenlevel.HOG.Scenes;
+using Zenlevel.HOG.Timer;
+using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Loading;
-using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.UI.Metagame;
 using Zenlevel.HOG.UI.Metagame.Boosters;
 using Object = UnityEngine.Object;
@@ -32,7 +34,24 @@ using Object = UnityEngine.Object;
 public class HiddenObjectSceneTests
 {
     [Fact]
-    public void ClassicSceneScoresCombosWithBoosterAndHint()
+    public void CastPicksTheObjectUnderThePointNotTheOneBeside()
+    {
+        EngineLoop.Reset();
+        var camera = new GameObject("Camera").AddComponent<Camera>();
+        camera.tag = "MainCamera";
+        camera.transform.position = new Vector3(0, 0, -10);
+        var near = Scene.HiddenObject("near", new Vector3(0, 0, 0));
+        var beside = Scene.HiddenObject("beside", new Vector3(1.2f, 0, 0));
+        var objects = new HashSet<HiddenObject> { near, beside };
+        Vector3 point = camera.WorldToScreenPoint(Vector3.zero);
+
+        Assert.Same(near, HOGInput.Cast(point, 0.1f, objects));
+        Assert.Null(HOGInput.Cast(point, 0.1f, new HashSet<HiddenObject> { beside }));
+        Assert.Null(HOGInput.Cast(point, 0.1f, objects, o => o != near));
+    }
+
+    [Fact]
+    public void ClassicFromTheMapScoresCombosBoosterHintAndLoot()
     {
         Scene.Boot();
         Scene.Credit(Scene.HintItem, 1);
@@ -41,30 +60,150 @@ public class HiddenObjectSceneTests
         Signals.Get<DisplayHintSignal>().AddListener((objects, hint) => hinted = objects);
 
         Scene.Start(HOGGameModeType.Classic);
-        Scene.TapNothing();
-        var first = Scene.Current()[0];
-        Scene.Tap(first);
-        Assert.DoesNotContain(first, Scene.Current());
+        Scene.Tap(Scene.Current()[0]);
+        var decoy = Scene.Mode.GetComponentsInChildren<HiddenObject>().First(o => !Scene.Mode.CurrentGameModeData.HiddenObjects.Contains(o));
+        Scene.Tap(decoy);
+        Assert.True(decoy.gameObject.activeSelf);
         Signals.Get<HintConsumedSignal>().Dispatch(Scene.Hint);
         Scene.Tap(hinted[0]);
-        Scene.Finish();
+        var results = Scene.Finish();
 
-        // 100, then 200 at combo 2, then 300 doubled by the booster at the top of the combo, twice.
-        Assert.Equal(1500, Scene.Owned(Scene.ScoreItem));
-        Assert.Equal(1500, Scene.Owned(Scene.Location));
+        // 100; the miss drops the combo; 100, 200, then 300 doubled by the booster at the top of the combo, twice.
+        Assert.Equal(1600, Scene.Owned(Scene.ScoreItem));
+        Assert.Equal(1600, Scene.Owned(Scene.Location));
         Assert.Equal(40, Scene.Owned(Scene.Energy));
         Assert.Equal(0, Scene.Owned(Scene.HintItem));
         Assert.Equal(0, Scene.Owned(Scene.BoosterItem));
+        Assert.Equal(1, Scene.Owned(Scene.LootItem));
+        Assert.Equal("1", results.Get<Text>("masteryLevelText").text);
+        Assert.Equal(1, results.Get<RectTransform>("lootPanel").childCount);
     }
 
-    /// <summary>The location "Location1" (item 3) as a scene: hidden objects in a row before the camera.</summary>
+    [Fact]
+    public void ReverseLettersListShowsAndReplacesReversedNames()
+    {
+        Scene.Boot();
+        var list = Scene.Ui<HiddenObjectListPanelController>("HiddenObjectListPanel");
+        list.Get<HiddenObjectListPanelProperties>("properties").ReverseLetters = true;
+        ConfigManager.Instance.HOGModeConfig.Set("reverseLettersUIConfig", ScriptableObject.CreateInstance<GameModeUIConfig>().Set("panelIds", new[] { "HiddenObjectListPanel" }));
+
+        Scene.Start(HOGGameModeType.ReverseLetters);
+        var entries = list.Get<List<HiddenObjectListEntry>>("objEntries");
+        Assert.All(entries, e => Assert.Equal(Reversed(e.HiddenObject.LocaId), e.NameLabel.text));
+        var found = entries[0].HiddenObject;
+        Scene.Tap(found);
+        var next = entries[0].HiddenObject;
+        Assert.NotSame(found, next);
+        Assert.True(EngineLoop.Run(() => entries[0].NameLabel.text == Reversed(next.LocaId), maxFrames: 300));
+        Scene.Finish();
+
+        Assert.Equal(Scene.Owned(Scene.ScoreItem), Scene.Owned(Scene.Location));
+        Assert.True(Scene.Owned(Scene.ScoreItem) > 0);
+    }
+
+    static string Reversed(string text) { return new string(text.Reverse().ToArray()); }
+
+    [Fact]
+    public void TimeLimitRunsOutAndStillCreditsTheFinds()
+    {
+        Scene.Boot();
+        bool warned = false, succeeded = true;
+        Signals.Get<HOGTimerModeWarning>().AddListener(() => warned = true);
+        Signals.Get<GameSessionEndedSignal>().AddListener(success => succeeded = success);
+
+        Scene.Start(HOGGameModeType.TimeLimit);
+        Scene.Tap(Scene.Current()[0]);
+        Assert.True(EngineLoop.Run(() => !Scene.Mode.IsSetup, 0.25f, 200));
+        Scene.Finish();
+
+        Assert.True(warned);
+        Assert.False(succeeded);
+        Assert.Equal(100, Scene.Owned(Scene.ScoreItem));
+        Assert.Equal(100, Scene.Owned(Scene.Location));
+        Assert.Equal(40, Scene.Owned(Scene.Energy));
+    }
+
+    [Fact]
+    public void ChainGivesEachObjectItsTimeAndTakesTheMissedOnes()
+    {
+        Scene.Boot();
+        int missed = 0;
+        Signals.Get<WrongObjectTappedSignal>().AddListener(o => missed++);
+
+        Scene.Start(HOGGameModeType.Chain);
+        Assert.Single(Scene.Current());
+        Scene.Tap(Scene.Current()[0]);
+        Scene.Tap(Scene.Current()[0]);
+        Assert.True(EngineLoop.Run(() => !Scene.Mode.IsSetup, 0.25f, 400));
+        Scene.Finish();
+
+        Assert.Equal(3, missed);
+        Assert.Equal(300, Scene.Owned(Scene.ScoreItem));
+    }
+
+    [Fact]
+    public void WordFamilyAsksForOneFamily()
+    {
+        Scene.Boot();
+        ObjectFamilyType family = ObjectFamilyType.None;
+        Signals.Get<UpdateHiddenObjectFamilySignal>().AddListener((type, count) => family = type);
+
+        Scene.Start(HOGGameModeType.WordFamily);
+        var asked = Scene.Current();
+        Assert.Equal(2, asked.Length);
+        Assert.All(asked, o => Assert.Equal(family, o.ObjectFamilyType));
+        Scene.Tap(Scene.Mode.GetComponentsInChildren<HiddenObject>().First(o => o.ObjectFamilyType != family));
+        Assert.Equal(2, Scene.Current().Length);
+        Scene.Finish();
+
+        Assert.Equal(300, Scene.Owned(Scene.ScoreItem));
+    }
+
+    [Fact]
+    public void HangmanRevealsLettersAndPaysForTheHiddenOnes()
+    {
+        Scene.Boot();
+        ConfigManager.Instance.HOGModeConfig.Set("freeLetters", new[] { 0 });
+        var letters = new List<char>();
+        Signals.Get<AddNewHangmanLetterSignal>().AddListener(l => letters.AddRange(l));
+
+        Scene.Start(HOGGameModeType.Hangman);
+        var found = Scene.Current()[0];
+        Scene.Tap(found);
+        EngineLoop.Run(() => false, 1f / 60f, 90);
+        Scene.Finish();
+
+        Assert.NotEmpty(letters);
+        // Every letter of "hobj.objN" was still hidden: 9 × 10.
+        Assert.Equal(90, GameSessionController.Instance.GameSessionInfo.ScoreBreakdownVO.BonusScore);
+        Assert.Equal(1200 + 90, Scene.Owned(Scene.ScoreItem));
+    }
+
+    [Fact]
+    public void MemoryShowsItsFirstStepAndSendsToTheShopWithoutHints()
+    {
+        Scene.Boot();
+        HiddenObject[] shown = null;
+        Signals.Get<ShowObjectListSignal>().AddListener(objects => shown = objects);
+
+        Scene.Start(HOGGameModeType.Memory);
+        Assert.Equal(Scene.Current().OrderBy(o => o.name), shown.OrderBy(o => o.name));
+        Signals.Get<HintConsumedSignal>().Dispatch(Scene.Hint);
+        Assert.True(TimerManager.Instance.IsGamePaused);
+        TimerManager.Instance.Resume();
+        Scene.Finish();
+
+        Assert.Equal(300, Scene.Owned(Scene.ScoreItem));
+    }
+
+    /// <summary>The location "Location1" (item 3) as its scene holds it: eight hidden objects in a row before the camera.</summary>
     static class Scene
     {
-        public const int Location = 3, Energy = 6, ScoreItem = 100, HintItem = 101, BoosterItem = 102;
-        public static Hint Hint;
+        public const int Location = 3, Energy = 6, ScoreItem = 100, HintItem = 101, BoosterItem = 102, LootItem = 103;
         static readonly string Root = FindRoot(AppContext.BaseDirectory);
         public static HOGameMode Mode;
-        static HOGResultsDialog Results;
+        public static Hint Hint;
+        static HOGResultsDialog results;
 
         static string FindRoot(string dir)
         {
@@ -75,15 +214,17 @@ public class HiddenObjectSceneTests
         public static void Boot()
         {
             EngineLoop.Reset();
+            // Listeners of the objects an earlier test left, which the reset drops without their OnDestroy.
+            ((System.Collections.IDictionary)typeof(Signals).GetField("signals", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             AssetBundleManager.Dispose();
             Mode = null;
             Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hog-" + Guid.NewGuid().ToString("N"))).FullName;
             Application.streamingAssetsPath = Path.Combine(Root, "host", "StreamingAssets");
-            Screen.SetResolution(1280, 720, true);
+            UnityEngine.Screen.SetResolution(1280, 720, true);
             SceneManager.LoadScene("Init");
             string bundle = Path.Combine(Application.persistentDataPath, "Init");
             File.WriteAllText(bundle, File.ReadAllText(Path.Combine(Root, "host", "Init.json"))
-                .Replace("$CDN", Path.Combine(Root, "stubs", "cdn").TrimStart('/')).Replace("1808", "909"));
+                .Replace("$CDN", Path.Combine(Root, "stubs", "cdn").TrimStart('/')).Replace("\"port\": 1808", "\"port\": 1"));
             var load = AssetBundle.LoadFromFileAsync(bundle);
             EngineLoop.Run(() => load.isDone);
             var init = load.assetBundle.LoadAssetAsync<GameObject>("Init");
@@ -91,11 +232,11 @@ public class HiddenObjectSceneTests
             Object.Instantiate((GameObject)init.asset);
             Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
             Data();
-            Results = Ui<HOGResultsDialog>("HOGResultsDialog");
-            var boosters = Ui<BoosterDialogController>("BoosterDialog");
-            boosters.Get<GameModeComponent>("gameModeComponentPrefab").gameObject.AddComponent<Button>();
+            results = Ui<HOGResultsDialog>("HOGResultsDialog");
+            Ui<BoosterDialogController>("BoosterDialog").Get<GameModeComponent>("gameModeComponentPrefab").gameObject.AddComponent<Button>();
             Ui<FlyingElementsPanelController>("FlyingElementsPanel");
             UIManager.Instance.ShowPanel("FlyingElementsPanel");
+            Ui<GameNotificationController>("GameNotificationPanel");
             new GameObject("LocationScene").AddComponent<LocationScene>();
         }
 
@@ -106,24 +247,42 @@ public class HiddenObjectSceneTests
             db.AddItem(Item<ScoreContainer>(ScoreItem, ItemType.ScoreContainer).Set("gameMode", GameModeType.HiddenObject));
             db.AddItem(Hint = Item<Hint>(HintItem, ItemType.Hint).Set("hintType", HintType.Find));
             db.AddItem(Item<Booster>(BoosterItem, ItemType.Booster).Set("boosterType", BoosterType.MaxComboBonus).Set("multiplier", 2f));
+            var quest = new Quest(LootItem + 1, "quest").Set("lootItems", Values((LootItem, 1))).Set("unlockRequirements", Values()).Set("rewards", Values()).Set("outdateBeat", Values());
+            db.AddItem(new Loot(LootItem, "loot").Set("type", ItemType.Loot).Set("locations", new[] { Location }));
+            db.AddItem(quest);
+            db.AddItem(new Character(LootItem + 2, "character").Set("quests", new[] { quest.Id }));
+            db.TryGetItemById(Location, out Location location);
+            location.MasteryMilestones.Items.Add(new MasteryLevel().Set("score", 1000).Set("hogGameModeType", HOGGameModeType.TimeLimit));
             ConfigManager.Instance.Initialize(db);
+            QuestManager.Instance.Initialize();
+            Signals.Get<MarkQuestAsActiveSignal>().Dispatch(quest);
+
             var config = ConfigManager.Instance;
             config.ScoreConfig.Set("baseScoreValue", 100L).Set("baseComboMultiplier", 1f).Set("comboSteps", new[]
             {
                 new ComboStepConfiguration { Duration = 5, Multiplier = 2 }, new ComboStepConfiguration { Duration = 5, Multiplier = 3 },
             });
-            config.UIConfig.Set("flyingElementConfig", ScriptableObject.CreateInstance<FlyingElementUIConfig>());
             config.MasteryConfig.Set("masteryConfigs", new List<ASceneMasteryConfig>
             {
-                ScriptableObject.CreateInstance<MasteryHiddenObjectsNode>().Set("difficulty", HiddenObjectDifficulty.Easy).Set("pick", 4),
+                ScriptableObject.CreateInstance<MasteryHiddenObjectsNode>().Set("difficulty", HiddenObjectDifficulty.Easy).Set("pick", 5),
             });
+            config.QuestsConfig.Set("defaultLootProbabilities", new[] { 1f, 1f, 1f });
+            config.UIConfig.Set("flyingElementConfig", ScriptableObject.CreateInstance<FlyingElementUIConfig>());
+            config.UIConfig.IngameScreens.Items.Add(new SceneUIConfigEntry().Set("screen", "GameNotificationPanel").Set("openOnSceneLoaded", true));
         }
 
         static T Item<T>(int id, ItemType type) where T : Item
         {
             var item = ScriptableObject.CreateInstance<T>();
             item.Id = id;
-            return item.Set("itemName", typeof(T).Name.ToLower()).Set("type", type);
+            return item.Set("itemName", typeof(T).Name.ToLower() + id).Set("type", type);
+        }
+
+        static ReorderableListValue Values(params (int item, int value)[] values)
+        {
+            var list = new ReorderableListValue();
+            list.Items.AddRange(values.Select(v => new ItemValue(v.item, v.value)));
+            return list;
         }
 
         public static void Credit(int itemId, int amount)
@@ -150,13 +309,13 @@ public class HiddenObjectSceneTests
             if (fromMap)
             {
                 // The classic entry's play button.
-                EngineLoop.Frame(1f / 60f);
                 Object.FindObjectsOfType<GameModeComponent>().First(c => c.GameModeType == HOGGameModeType.Classic).Play();
             }
             Assert.True(EngineLoop.Run(() => Mode != null && Mode.IsSetup, maxFrames: 600));
-            // The loading screen's tap to start.
+            // The loading screen's tap to start; a tap skips the mode's banner, whose end starts the game clock.
             Signals.Get<PlayerStartedGameSignal>().Dispatch();
-            Zenlevel.HOG.Timer.TimerManager.Instance.Resume();
+            EventSystem.SendClick(Object.FindObjectOfType<GameNotificationController>().gameObject);
+            Assert.False(TimerManager.Instance.IsGamePaused);
         }
 
         public static HiddenObject[] Current()
@@ -164,36 +323,43 @@ public class HiddenObjectSceneTests
             return Mode.CurrentGameModeData.CurrentObjects.ToArray();
         }
 
-        public static void TapAt(Vector3 world)
+        public static void Tap(HiddenObject o)
         {
-            Vector2 screen = Camera.main.WorldToScreenPoint(world);
+            Vector2 screen = Camera.main.WorldToScreenPoint(o.transform.position);
             InputSimulation.PointerDown(screen);
             EngineLoop.Frame(1f / 60f);
             InputSimulation.PointerUp(screen);
             EngineLoop.Frame(1f / 60f);
         }
 
-        public static void Tap(HiddenObject o) { TapAt(o.transform.position); }
-
-        public static void TapNothing() { TapAt(new Vector3(0, 3, 0)); }
-
-        /// <summary>Finds what is left, then waits for the results dialog, steps through it and returns to the main menu.</summary>
-        public static void Finish()
+        /// <summary>Finds what is left, goes through the results dialog and returns to the main menu.</summary>
+        public static HOGResultsDialog Finish()
         {
             while (Mode.IsSetup)
             {
                 Tap(Current()[0]);
             }
-            Assert.True(EngineLoop.Run(() => Results.gameObject.activeSelf, maxFrames: 600));
-            EventSystem.SendClick(Results.gameObject);
-            EventSystem.SendClick(Results.gameObject);
-            Results.ReturnToMetagame();
+            Assert.True(EngineLoop.Run(() => results.gameObject.activeSelf, maxFrames: 600));
+            // A tap skips the score; mastery, unlocks and loot follow on their own.
+            EventSystem.SendClick(results.gameObject);
+            Assert.True(EngineLoop.Run(() => results.Get<CanvasGroup>("loot").gameObject.activeSelf, 0.1f, 100));
+            results.ReturnToMetagame();
             Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 600));
+            return results;
+        }
+
+        public static HiddenObject HiddenObject(string name, Vector3 position, Transform parent = null)
+        {
+            var o = new GameObject(name);
+            o.transform.SetParent(parent);
+            o.transform.position = position;
+            o.AddComponent<BoxCollider>();
+            return o.AddComponent<HiddenObject>();
         }
 
         /// <summary>A screen as its prefab holds it: each serialized reference to one of the game's components or to a
         /// UI element filled with a child of its own, registered with the UI as the UI loader does.</summary>
-        static T Ui<T>(string name) where T : Component
+        public static T Ui<T>(string name) where T : Component
         {
             var screen = (T)Build(typeof(T), name, null);
             UIManager.Instance.RegisterScreen(name, (IUIScreenController)screen, screen.transform);
@@ -224,8 +390,8 @@ public class HiddenObjectSceneTests
                     var fieldType = f.FieldType.IsAbstract ? f.FieldType.Assembly.GetTypes().FirstOrDefault(c => !c.IsAbstract && f.FieldType.IsAssignableFrom(c) && c.Assembly != typeof(HOGameMode).Assembly) : f.FieldType;
                     if (fieldType == null) continue;
                     if (typeof(Component).IsAssignableFrom(fieldType)) f.SetValue(component, Build(fieldType, f.Name, go.transform));
-                    else if (f.FieldType == typeof(GameObject)) f.SetValue(component, Build(typeof(Transform), f.Name, go.transform).gameObject);
-                    else if (f.FieldType.IsClass && f.FieldType.IsDefined(typeof(SerializableAttribute)) && f.FieldType.GetConstructor(Type.EmptyTypes) != null) f.SetValue(component, Activator.CreateInstance(f.FieldType));
+                    else if (fieldType == typeof(GameObject)) f.SetValue(component, Build(typeof(Transform), f.Name, go.transform).gameObject);
+                    else if (fieldType.IsClass && fieldType.IsDefined(typeof(SerializableAttribute)) && fieldType.GetConstructor(Type.EmptyTypes) != null) f.SetValue(component, Activator.CreateInstance(fieldType));
                 }
             }
             go.SetActive(parent != null);
@@ -248,11 +414,7 @@ public class HiddenObjectSceneTests
                 var root = new GameObject("Location");
                 for (int i = 0; i < 8; i++)
                 {
-                    var o = new GameObject("obj" + i);
-                    o.transform.SetParent(root.transform);
-                    o.transform.position = new Vector3(-7 + 2 * i, 0, 0);
-                    o.AddComponent<BoxCollider>();
-                    o.AddComponent<HiddenObject>().Set("objectFamilyType", i < 4 ? ObjectFamilyType.Toys : ObjectFamilyType.Food);
+                    HiddenObject("obj" + i, new Vector3(-7 + 2 * i, 0, 0), root.transform).Set("objectFamilyType", i < 4 ? ObjectFamilyType.Toys : ObjectFamilyType.Food);
                 }
                 root.AddComponent<HiddenObjectPoolConfig>().AutoFill();
                 Mode = root.AddComponent<HOGameMode>();
