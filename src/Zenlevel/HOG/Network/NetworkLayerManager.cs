@@ -81,7 +81,7 @@ namespace Zenlevel.HOG.Network
     private string guestId = null;
 
     // config
-    private Zenlevel.HOG.Config.Server serverConfig = null;
+    private Zenlevel.HOG.Config.Server serverConfig;
     
     // cached network status
     private bool wasLastConnected = false;
