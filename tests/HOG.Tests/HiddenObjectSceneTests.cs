@@ -31,8 +31,10 @@ using Zenlevel.HOG.UI.Metagame;
 using Zenlevel.HOG.UI.Metagame.Boosters;
 using Object = UnityEngine.Object;
 
-public class HiddenObjectSceneTests
+public class HiddenObjectSceneTests : IDisposable
 {
+    public void Dispose() { Scene.Clean(); }
+
     [Fact]
     public void CastPicksTheObjectUnderThePointNotTheOneBeside()
     {
@@ -51,6 +53,13 @@ public class HiddenObjectSceneTests
     }
 
     [Fact]
+    public void ModeWithoutScoreItemHasNone()
+    {
+        EngineLoop.Reset();
+        Assert.Equal(-1, new GameModeScoreItemConfiguration(ScriptableObject.CreateInstance<ItemDatabase>())[GameModeType.HiddenObject]);
+    }
+
+    [Fact]
     public void ClassicFromTheMapScoresCombosBoosterHintAndLoot()
     {
         Scene.Boot();
@@ -64,7 +73,7 @@ public class HiddenObjectSceneTests
         var decoy = Scene.Mode.GetComponentsInChildren<HiddenObject>().First(o => !Scene.Mode.CurrentGameModeData.HiddenObjects.Contains(o));
         Scene.Tap(decoy);
         Assert.True(decoy.gameObject.activeSelf);
-        Signals.Get<HintConsumedSignal>().Dispatch(Scene.Hint);
+        Signals.Get<HintConsumedSignal>().Dispatch(Scene.Hint); // the hint button
         Scene.Tap(hinted[0]);
         var results = Scene.Finish();
 
@@ -200,36 +209,25 @@ public class HiddenObjectSceneTests
     static class Scene
     {
         public const int Location = 3, Energy = 6, ScoreItem = 100, HintItem = 101, BoosterItem = 102, LootItem = 103;
-        static readonly string Root = FindRoot(AppContext.BaseDirectory);
         public static HOGameMode Mode;
         public static Hint Hint;
         static HOGResultsDialog results;
 
-        static string FindRoot(string dir)
+        /// <summary>Drops what a started game leaves in the statics: the bundle system, and the listeners of the objects
+        /// that EngineLoop.Reset drops without their OnDestroy.</summary>
+        public static void Clean()
         {
-            return File.Exists(Path.Combine(dir, "HOG.slnx")) ? dir : FindRoot(Path.GetDirectoryName(dir.TrimEnd('/')));
+            AssetBundleManager.Dispose();
+            ((System.Collections.IDictionary)typeof(Signals).GetField("signals", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
-        /// <summary>Starts the game from the host's Init scene, with no game server, and waits for the Metagame scene.</summary>
+        /// <summary>Starts the game from the host's Init scene and waits for the Metagame scene.</summary>
         public static void Boot()
         {
+            Clean();
             EngineLoop.Reset();
-            // Listeners of the objects an earlier test left, which the reset drops without their OnDestroy.
-            ((System.Collections.IDictionary)typeof(Signals).GetField("signals", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            AssetBundleManager.Dispose();
             Mode = null;
-            Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hog-" + Guid.NewGuid().ToString("N"))).FullName;
-            Application.streamingAssetsPath = Path.Combine(Root, "host", "StreamingAssets");
-            UnityEngine.Screen.SetResolution(1280, 720, true);
-            SceneManager.LoadScene("Init");
-            string bundle = Path.Combine(Application.persistentDataPath, "Init");
-            File.WriteAllText(bundle, File.ReadAllText(Path.Combine(Root, "host", "Init.json"))
-                .Replace("$CDN", Path.Combine(Root, "stubs", "cdn").TrimStart('/')).Replace("\"port\": 1808", "\"port\": 1"));
-            var load = AssetBundle.LoadFromFileAsync(bundle);
-            EngineLoop.Run(() => load.isDone);
-            var init = load.assetBundle.LoadAssetAsync<GameObject>("Init");
-            EngineLoop.Run(() => init.isDone);
-            Object.Instantiate((GameObject)init.asset);
+            InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-" + Guid.NewGuid().ToString("N")));
             Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
             Data();
             results = Ui<HOGResultsDialog>("HOGResultsDialog");
