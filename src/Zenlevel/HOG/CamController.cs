@@ -316,9 +316,12 @@ namespace Zenlevel.HOG
         {
             if(Application.isPlaying)
             {
-            	InputManager.Instance.OnDrag += OnDragHandler;
             	InputManager.Instance.OnMouseUp += OnMouseUp;
-			    InputManager.Instance.OnPinch += OnPinch;
+            	if (canDragCamera)
+            	{
+            		InputManager.Instance.OnDrag += OnDragHandler;
+            		InputManager.Instance.OnPinch += OnPinch;
+            	}
             	
             	CheckCameraRestriction();
             }
@@ -681,8 +684,11 @@ namespace Zenlevel.HOG
             {
                 canDragCamera = true;
 
-                InputManager.Instance.OnDrag += OnDragHandler;
-                InputManager.Instance.OnPinch += OnPinch;
+                if (isActiveAndEnabled)
+                {
+                    InputManager.Instance.OnDrag += OnDragHandler;
+                    InputManager.Instance.OnPinch += OnPinch;
+                }
 
             }
         }

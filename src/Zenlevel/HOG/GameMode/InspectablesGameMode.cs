@@ -679,6 +679,10 @@ namespace Zenlevel.HOG.GameMode
 
     private void OnAllImportantHotSpotsFound(bool fadeToBlackAtTheEnd)
     {
+      if (!this.allImportantHotSpotsFound && this.CurrentGameModeData.GetNextImportantHotSpot() == null)
+      {
+        Signals.Get<InspectablesAllHotSpotsFound>().Dispatch();
+      }
       this.allImportantHotSpotsFound = true;
 
       if (!fadeToBlackAtTheEnd)
