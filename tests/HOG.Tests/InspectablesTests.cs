@@ -128,6 +128,18 @@ public class InspectablesTests : SceneTest
         EngineLoop.Run(() => false, Dt, settle);
     }
 
+    /// <summary>Two fingers go down and come up, the second moved to its end point as it lifts.</summary>
+    static void Twist(Vector2 end)
+    {
+        InputSimulation.TouchDown(0, new Vector2(540, 360));
+        InputSimulation.TouchDown(1, new Vector2(740, 360));
+        EngineLoop.Frame(Dt);
+        InputSimulation.TouchMove(1, end);
+        InputSimulation.TouchUp(0);
+        InputSimulation.TouchUp(1);
+        EngineLoop.Run(() => false, Dt, 3);
+    }
+
     static Text Found(Scene s) { return s.Panel.Get<Text>("numHotSpotsFound"); }
 
     [Fact]
@@ -148,15 +160,12 @@ public class InspectablesTests : SceneTest
         CameraInputTests.Drag(new Vector2(200, 600), new Vector2(260, 600));
         Assert.NotEqual(turn, s.Mode.transform.rotation);
         turn = s.Mode.transform.rotation;
-        InputSimulation.TouchDown(0, new Vector2(540, 360));
-        InputSimulation.TouchDown(1, new Vector2(740, 360));
-        EngineLoop.Frame(Dt);
-        InputSimulation.TouchMove(1, new Vector2(740, 460));
-        EngineLoop.Frame(Dt);
-        InputSimulation.TouchUp(0);
-        InputSimulation.TouchUp(1);
-        EngineLoop.Frame(Dt);
+        Twist(new Vector2(740, 460));
         Assert.NotEqual(turn, s.Mode.transform.rotation);
+        // Fingers put down again turn nothing until they move.
+        turn = s.Mode.transform.rotation;
+        Twist(new Vector2(740, 360));
+        Assert.Equal(turn, s.Mode.transform.rotation);
 
         // The clasp is framed, snapped into the first slot and explained in a pop-up.
         Tap(s.Clasp.transform.position);

@@ -142,12 +142,13 @@ namespace Zenlevel.HOG.GameMode
             Signals.Get<CameraClosedSignal>().Dispatch();
             this.hoFilterLookup.Clear();
             Signals.Get<FiltersEnterNoFilterModeSignal>().Dispatch();
-            // Any endVo passed in is dropped, so the base always falls back to ValidateSessionEnd.
-            base.EndGameMode(null);
+            base.EndGameMode(endVo);
         }
 
         public override void Update()
         {
+            base.Update();
+
             if (!GameModeRunning)
             {
                 return;

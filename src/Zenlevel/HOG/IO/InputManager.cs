@@ -243,6 +243,7 @@ namespace Zenlevel.HOG.IO
             }
 
             PinchDeltaNorm = 0.0f;
+            ScrewThetaRadsDelta = 0.0f;
             lastTouchCount = Input.touchCount;
         }
 
