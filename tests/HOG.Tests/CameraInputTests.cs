@@ -1,5 +1,4 @@
 // The scene camera follows drags and pinches through InputManager, within its rig's bounds; a restriction or the UI keeps input from it.
-using System;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,25 +10,20 @@ using Zenlevel.HOG.IO;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.RestrictionSystem;
 
-/// <summary>Scenes built in code are destroyed after each test, so their objects' OnDestroy takes their signal listeners away.</summary>
-public abstract class SceneTest : IDisposable
-{
-    public void Dispose()
-    {
-        foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>()) UnityEngine.Object.Destroy(t.gameObject);
-        EngineLoop.Frame(1f / 60f);
-    }
-}
-
 public class CameraInputTests : SceneTest
 {
-    /// <summary>A location's camera rig as the scenes hold it: the controller, its end points 2 units left/right and 1 up/down, and the main camera with its post processor; with the input manager and event system.</summary>
-    public static CamController Rig()
+    /// <summary>The input manager and event system the Init scene holds.</summary>
+    public static void Input()
     {
         new GameObject("InputManager").AddComponent<InputManager>();
         var es = new GameObject("EventSystem");
         es.AddComponent<EventSystem>();
         es.AddComponent<SelectiveInputModule>();
+    }
+
+    /// <summary>A location's camera rig as the scenes hold it: the controller, its end points 2 units left/right and 1 up/down, and the main camera with its post processor.</summary>
+    public static CamController Rig()
+    {
         var rig = new GameObject("CameraRig");
         rig.SetActive(false);
         var cam = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -49,7 +43,6 @@ public class CameraInputTests : SceneTest
         }
         cc.Set("fov", 60f).Set("minFoV", 40f).Set("maxFoV", 60f);
         rig.SetActive(true);
-        EngineLoop.Frame(1f / 60f);
         return cc;
     }
 
@@ -75,6 +68,7 @@ public class CameraInputTests : SceneTest
     public void DragPinchAndSignalsMoveAndZoomCameraWithinItsBounds()
     {
         EngineLoop.Reset();
+        Input();
         var cc = Rig();
         var cam = Camera.main;
         var pp = cam.GetComponent<PostProcessor>();
@@ -125,6 +119,7 @@ public class CameraInputTests : SceneTest
     public void DragStaysRefusedWhileRestrictedThroughAJumpAndDolly()
     {
         EngineLoop.Reset();
+        Input();
         var cc = Rig();
         Drag(new Vector2(640, 360), new Vector2(660, 360));
         float once = cc.CurrentX;
@@ -158,6 +153,7 @@ public class CameraInputTests : SceneTest
     public void PressOnUiNeverReachesCameraAndBlockerPassesOnlyExceptions()
     {
         EngineLoop.Reset();
+        Input();
         var cc = Rig();
         var canvas = new GameObject("Canvas", typeof(RectTransform)) { layer = 5 };
         canvas.AddComponent<Canvas>();

@@ -29,7 +29,7 @@ using Zenlevel.HOG.UI.Metagame;
 using Zenlevel.HOG.UI.Metagame.Boosters;
 using Object = UnityEngine.Object;
 
-public class HiddenObjectSceneTests
+public class HiddenObjectSceneTests : SceneTest
 {
     [Fact]
     public void ClassicSceneScoresCombosWithBoosterAndHint()
@@ -58,7 +58,7 @@ public class HiddenObjectSceneTests
     }
 
     /// <summary>The location "Location1" (item 3) as a scene: hidden objects in a row before the camera.</summary>
-    static class Scene
+    internal static class Scene
     {
         public const int Location = 3, Energy = 6, ScoreItem = 100, HintItem = 101, BoosterItem = 102;
         public static Hint Hint;

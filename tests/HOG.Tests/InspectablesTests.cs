@@ -15,7 +15,7 @@ public class InspectablesTests : SceneTest
     const float Dt = 1f / 60f;
 
     /// <summary>The game's configs as the CDN serves them (the DataSingletons prefab of the configs bundle).</summary>
-    public static ConfigManager Configs()
+    static void Configs()
     {
         var dir = AppContext.BaseDirectory;
         while (!Directory.Exists(Path.Combine(dir, "stubs", "cdn"))) dir = Path.GetDirectoryName(dir);
@@ -23,14 +23,19 @@ public class InspectablesTests : SceneTest
         EngineLoop.Run(() => bundle.isDone);
         var prefab = bundle.assetBundle.LoadAssetAsync<GameObject>(ConfigManager.ASSET_NAME);
         EngineLoop.Run(() => prefab.isDone);
-        return UnityEngine.Object.Instantiate((GameObject)prefab.asset).GetComponent<ConfigManager>();
+        UnityEngine.Object.Instantiate((GameObject)prefab.asset);
     }
 
-    /// <summary>The UI root with its panel layer, a UI camera, and the mode's panels listed in the UI config.</summary>
-    public static void UiFor(ConfigManager configs, GameModeType mode, string panelId)
+    /// <summary>The mode's panels, as the UI config lists them.</summary>
+    public static void Screens(GameModeType mode, string panelId)
     {
         var screens = ScriptableObject.CreateInstance<GameModeUIConfig>().Set("panelIds", new[] { panelId });
-        configs.UIConfig.Get<GameModeUIConfigList>("uiForGameModes").Items.Add(new GameModeUIConfigEntry().Set("gameModeType", mode).Set("gameModeConfig", screens));
+        ConfigManager.Instance.UIConfig.Get<GameModeUIConfigList>("uiForGameModes").Items.Add(new GameModeUIConfigEntry().Set("gameModeType", mode).Set("gameModeConfig", screens));
+    }
+
+    /// <summary>The UI root with its panel layer and a UI camera.</summary>
+    static void UiRoot()
+    {
         var ui = new GameObject("UI", typeof(RectTransform)) { layer = 5 };
         ui.SetActive(false);
         var uiCam = new GameObject("UICamera").AddComponent<Camera>();
@@ -92,10 +97,12 @@ public class InspectablesTests : SceneTest
     static Scene Start(Action<Scene, InspectablesGameModeData> tune = null)
     {
         EngineLoop.Reset();
-        var configs = Configs();
+        Configs();
+        Screens(GameModeType.Inspectable, ScreenIds.InspectablesOverlayPanelId);
         new GameObject("GraphicsConfig").AddComponent<GraphicsConfig>();
+        CameraInputTests.Input();
         CameraInputTests.Rig();
-        UiFor(configs, GameModeType.Inspectable, ScreenIds.InspectablesOverlayPanelId);
+        UiRoot();
         var s = new Scene { Panel = Overlay() };
         EngineLoop.Frame(Dt);
 

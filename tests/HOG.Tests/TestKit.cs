@@ -1,4 +1,4 @@
-// Shared by the tests: reaching the serialized private fields that the editor would set on scene objects.
+// Shared by the tests: reaching the serialized private fields that the editor would set on scene objects, and clearing built scenes away.
 using System;
 using System.Reflection;
 
@@ -26,5 +26,16 @@ public static class TestKit
             if (f != null) return f;
         }
         throw new MissingFieldException(type.Name, name);
+    }
+}
+
+/// <summary>A test that builds a scene: its objects are destroyed afterwards, so their OnDestroy takes their signal listeners
+/// away (EngineLoop.Reset drops objects without callbacks, and a listener left behind would answer the next test's signals).</summary>
+public abstract class SceneTest : IDisposable
+{
+    public void Dispose()
+    {
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>()) UnityEngine.Object.Destroy(t.gameObject);
+        UnityEngine.EngineLoop.Frame(1f / 60f);
     }
 }
