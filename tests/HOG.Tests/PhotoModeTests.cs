@@ -16,11 +16,13 @@ using Zenlevel.HOG.UI.Loading;
 using Zenlevel.HOG.UI.Tutorial;
 using Scene = HiddenObjectSceneTests.Scene;
 
-public class PhotoModeTests : SceneTest
+public class PhotoModeTests : System.IDisposable
 {
     const float Dt = 1f / 60f;
     CameraOverlayPanelController overlay;
     bool? success;
+
+    public void Dispose() { Scene.Clean(); }
 
     /// <summary>Boots the game with the camera overlay the UI config lists for photo mode, and starts a photo session on the
     /// location (three plain objects and one seen only under UV light), as a quest's loot does; the player taps to start.</summary>
@@ -53,7 +55,7 @@ public class PhotoModeTests : SceneTest
         Signals.Get<StartGameSessionSignal>().Dispatch(session);
         Assert.True(EngineLoop.Run(() => Scene.Mode != null && Scene.Mode.IsSetup, maxFrames: 600));
         Signals.Get<PlayerStartedGameSignal>().Dispatch();
-        Zenlevel.HOG.Timer.TimerManager.Instance.Resume();
+        EventSystem.SendClick(Object.FindObjectOfType<GameNotificationController>().gameObject);
     }
 
     class PhotoLocation : MonoBehaviour
