@@ -21,10 +21,7 @@ public static class Boot
 
     public static ItemDatabase Game(params Item[] items)
     {
-        EngineLoop.Reset();
-        // A program starts with no signal listeners; those of objects the reset left behind are dropped.
-        foreach (var hub in new[] { "signals", "hashListeners" })
-            ((System.Collections.IDictionary)typeof(Zenlevel.HOG.Messaging.Signals).GetField(hub, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        TestKit.Reset();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "hog-game-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Application.persistentDataPath);
         var load = AssetBundle.LoadFromFileAsync(Path.Combine(Root, "stubs", "cdn", "Android", "configs"));
@@ -65,8 +62,10 @@ public static class Boot
                 player.GuestId, player.AuthenticationProvider);
         }
 
+        /// <summary>The game leaves the server first, so no read is left waiting on the stopped one.</summary>
         public void Dispose()
         {
+            NetworkLayerManager.Instance.Disconnect();
             process.Kill();
             process.WaitForExit();
         }

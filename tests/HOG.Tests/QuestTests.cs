@@ -22,8 +22,11 @@ using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
 
-public class QuestTests
+public class QuestTests : System.IDisposable
 {
+    /// <summary>The game's listeners go with the test, so no later test hears them.</summary>
+    public void Dispose() { TestKit.Reset(); }
+
     const int Coins = 4, Gems = 5, Location1 = 3, Alice = 30, AliceQuest = 40, Necklace = 41, AliceLevel1 = 50;
 
     static Item[] Items()

@@ -23,8 +23,11 @@ using Zenlevel.HOG.Shop;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
 
-public class ShopTests
+public class ShopTests : System.IDisposable
 {
+    /// <summary>The game's listeners go with the test, so no later test hears them.</summary>
+    public void Dispose() { TestKit.Reset(); }
+
     const int Coins = 4, Gems = 5;
 
     static ShopItemPack Pack(int id, string name, ShopCategory category, params object[] fields)

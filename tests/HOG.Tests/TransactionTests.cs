@@ -14,8 +14,11 @@ using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Loading;
 using Zenlevel.HOG.UI.Network;
 
-public class TransactionTests
+public class TransactionTests : System.IDisposable
 {
+    /// <summary>The game's listeners go with the test, so no later test hears them.</summary>
+    public void Dispose() { TestKit.Reset(); }
+
     const int Coins = 4, Gems = 5, Energy = 6;
 
     [Fact]

@@ -17,8 +17,11 @@ using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
 
-public class TrustTests
+public class TrustTests : System.IDisposable
 {
+    /// <summary>The game's listeners go with the test, so no later test hears them.</summary>
+    public void Dispose() { TestKit.Reset(); }
+
     const int Coins = 4, Gems = 5, Alice = 30, Level1 = 50, Level2 = 51;
 
     static Item[] Items(string dialogue = null)
@@ -57,7 +60,6 @@ public class TrustTests
         var config = ScriptableObject.CreateInstance<AssetBundleConfig>();
         config.Url = new Uri(cdn).AbsoluteUri;
         bool? ready = null;
-        AssetBundleManager.Dispose();
         AssetBundleManager.Initialize(config, isReady => ready = isReady);
         Assert.True(EngineLoop.Run(() => ready == true, maxFrames: 600));
     }
@@ -82,7 +84,6 @@ public class TrustTests
         Assert.Equal(110, player.GetItemValue(Coins));
         Assert.Equal(2, player.GetItemValue(Level2));
         Assert.Equal(30, player.GetItemValue(Alice));
-        AssetBundleManager.Dispose();
     }
 
     [Fact]
