@@ -86,8 +86,7 @@ public class QuestTests : System.IDisposable
         var list = Dialog<QuestListDialogController>("QuestListDialog").Set("listItemPrefab", row);
         var details = Details(prefabs);
         var popup = Dialog<TrustPopupController>("TrustPopup").Set("templateReward", Boot.UI<TrustRewardComponent>("Reward", prefabs).Wire());
-        var quest = QuestManager.Instance.GetCharacterPool(Alice).GetVisibleQuests();
-        Assert.Empty(quest);
+        Assert.Empty(QuestManager.Instance.GetQuestsByCharacter(Alice));
 
         var location = new Transaction();
         location.Credits.Add(new TransactionElement(Location1, 1));
