@@ -22,6 +22,7 @@ using Zenlevel.HOG.Network;
 using Zenlevel.HOG.Ads;
 using Zenlevel.HOG.EnergySystem;
 using Zenlevel.HOG.Timer;
+using Source.Zenlevel.HOG.Tracking;
 
 
 namespace Net.Zenlevel
@@ -214,6 +215,7 @@ namespace Net.Zenlevel
             initialized = true;
             sessionStartTime = Time.unscaledTime;
             BeginTracking();
+            TrackingRelay.Initialize();
         }
 
         private void OnDestroy()

@@ -124,9 +124,10 @@ namespace Zenlevel.HOG
             // Deactivate timeout
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
+            // The intro video, played or skipped, reveals the splash loading when it ends.
+            Signals.Get<PlayIntroVideoSignal>().Dispatch(HOGSettings.GetBool(HOGSettings.PLAY_INTRO_VIDEO, true));
             // Registering RestartGame here means a profile restore reloads the starting scene and
             // resets tutorial and restriction state.
-            Signals.Get<RevealSplashLoadingSignal>().Dispatch();
             Signals.Get<RestorePlayerProfileSignal>().AddListener(RestartGame);
 
             InitAssetBundleSystem();

@@ -107,7 +107,13 @@ namespace UnityEngine
         [Obsolete("Debug.logger is obsolete. Please use Debug.unityLogger instead")]
         public static ILogger logger { get { return unityLogger; } }
 
-        public static bool isDebugBuild { get { return false; } }
+        /// <summary>The stand-in's own, test-only: report a development build (off by default, cleared by EngineLoop.Reset).</summary>
+        public static bool TestDevelopmentBuild;
+
+        static Debug() { EngineLoop.OnReset += () => TestDevelopmentBuild = false; }
+
+        /// <summary>A release build, unless a test says otherwise.</summary>
+        public static bool isDebugBuild { get { return TestDevelopmentBuild; } }
 
         public static void Log(object message) { unityLogger.Log(LogType.Log, message); }
         public static void LogWarning(object message) { unityLogger.Log(LogType.Warning, message); }

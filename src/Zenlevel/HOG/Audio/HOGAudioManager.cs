@@ -649,7 +649,8 @@ namespace Zenlevel.HOG.Audio {
       }
       evtInstances.Clear();
 
-      foreach (string bankName in banksLoaded) {
+      // UnloadBank removes the name from banksLoaded, so a copy is walked.
+      foreach (string bankName in new List<string>(banksLoaded)) {
         UnloadBank(bankName);
       }
       banksLoaded.Clear();

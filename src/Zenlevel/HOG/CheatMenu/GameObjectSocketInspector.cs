@@ -69,7 +69,13 @@ namespace Zenlevel.HOG.CheatMenu
 		void DoAcceptTcpClientCallback (IAsyncResult ar)
 		{
 			lock (listener) {
-				TcpClient client = listener.EndAcceptTcpClient (ar);
+				TcpClient client;
+				try {
+					client = listener.EndAcceptTcpClient (ar);
+				} catch (ObjectDisposedException) {
+					// The listener was stopped (OnDestroy): no client is waiting.
+					return;
+				}
 			
 				new UserConnection (client);
 			
@@ -354,7 +360,7 @@ namespace Zenlevel.HOG.CheatMenu
 				    || fieldsInfo.Length > 0) {
 					json += ",";
 				}
-				Vector3 screenPos = Camera.current.WorldToScreenPoint ((obj as GameObject).transform.position);
+				Vector3 screenPos = Camera.main.WorldToScreenPoint ((obj as GameObject).transform.position);
 				Vector3 screenPosUI = new Vector3 ();
 				Canvas canvas = (obj as GameObject).GetComponentInParent <Canvas> ();
 				if (canvas != null) {
@@ -434,11 +440,13 @@ namespace Zenlevel.HOG.CheatMenu
 						ASingleton<GameObjectSocketInspector>.Instance.Requests.Enqueue (req);
 
 					
+					} else {
+						// The client closed the connection; the thread ends with this method.
+						break;
 					}
 				}
 				System.Threading.Thread.Sleep (10);
 			} 
-			clientThread.Abort ();
 		}
 	}
 }

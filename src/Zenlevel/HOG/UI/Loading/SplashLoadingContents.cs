@@ -31,9 +31,7 @@ namespace Zenlevel.HOG.UI.Loading
         private StoryBeat latestUnlockedStoryBeat;
 
         /// <summary>
-        /// Auto-play needs a resolved story beat; latestUnlockedStoryBeat is only set by
-        /// GetActiveStoryBeat, so it stays null until that runs and play falls through to the other
-        /// branches.
+        /// Auto-play needs a resolved story beat, set by GetActiveStoryBeat when play is pressed.
         /// </summary>
         private bool canAutoPlay
         {
@@ -165,6 +163,7 @@ namespace Zenlevel.HOG.UI.Loading
 
         public void OnPlayPressed()
         {
+            GetActiveStoryBeat ();
             if (canAutoPlay)
             {
                 // A new session with no game mode and -1 as the final argument, built from the

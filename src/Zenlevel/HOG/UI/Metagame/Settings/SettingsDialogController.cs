@@ -94,7 +94,6 @@ namespace Zenlevel.HOG.UI.Metagame.Settings
 			donwload.onValueChanged.AddListener(OnDownloadToggle);
 			cameraSpeed.onValueChanged.AddListener(OnCameraValueChange);
 
-			// Login signals are not removed in RemoveListeners, unlike the UI listeners.
 			Signals.Get<LoginSuccessfulSignal>().AddListener(OnLoginSuccessful);
 			Signals.Get<LoginFailedSignal>().AddListener(OnLoginFailed);
 		}
@@ -119,6 +118,9 @@ namespace Zenlevel.HOG.UI.Metagame.Settings
 			sfx.onValueChanged.RemoveListener(OnSFXToggle);
 			donwload.onValueChanged.RemoveListener(OnDownloadToggle);
 			cameraSpeed.onValueChanged.RemoveListener(OnCameraValueChange);
+
+			Signals.Get<LoginSuccessfulSignal>().RemoveListener(OnLoginSuccessful);
+			Signals.Get<LoginFailedSignal>().RemoveListener(OnLoginFailed);
 		}
 
 		protected override void OnPropertiesSet()

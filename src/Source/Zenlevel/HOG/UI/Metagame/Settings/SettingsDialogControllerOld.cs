@@ -127,9 +127,8 @@ namespace Source.Zenlevel.HOG.UI.Metagame.Settings
             Signals.Get<LoginFailedSignal>().RemoveListener(this.OnLoginFailed);
             Signals.Get<LoginSuccessfulSignal>().RemoveListener(this.OnLoginSuccessful);
 
-            // The audio toggle listener added in AddListeners is not removed here, so each later
-            // AddListeners call adds another OnAudioChanged subscription.
             this.mobileData.onValueChanged.RemoveListener(this.MobileDataChanged);
+            this.audioOn.onValueChanged.RemoveListener(this.OnAudioChanged);
         }
 
         #endregion
@@ -312,7 +311,7 @@ namespace Source.Zenlevel.HOG.UI.Metagame.Settings
             DialogProperties properties = new DialogProperties(false);
             properties.IsPopup = true;
             properties.DialogPriority = DialogPriority.ForceForeground;
-            UIManager.Instance.OpenDialog("SettingsDialog", properties);
+            UIManager.Instance.OpenDialog("SettingsDialogOld", properties);
         }
     }
 }

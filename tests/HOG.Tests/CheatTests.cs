@@ -1,0 +1,102 @@
+// The debug tools in a game started from the host's Init scene: the cheat menu (a development build only) and the
+// socket inspector answering on its port.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Zenlevel.HOG.CheatMenu;
+using Zenlevel.HOG.Model;
+using Zenlevel.HOG.Scenes;
+using Debug = UnityEngine.Debug;
+using Object = UnityEngine.Object;
+
+public class CheatTests : IDisposable
+{
+    public void Dispose() { TestKit.Reset(); }
+
+    static void Boot()
+    {
+        TestKit.Reset();
+        InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-cheat-" + Guid.NewGuid().ToString("N")));
+        Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
+    }
+
+    /// <summary>The cheat menu as a module of the Init scene would be: its view prefab a scroll view.</summary>
+    static CheatMenu Menu()
+    {
+        var view = new GameObject("CheatView", typeof(RectTransform)) { layer = 5 };
+        view.SetActive(false);
+        var content = new GameObject("Content", typeof(RectTransform)) { layer = 5 };
+        content.transform.SetParent(view.transform, false);
+        view.AddComponent<ScrollRect>().content = (RectTransform)content.transform;
+        var menu = new GameObject("CheatMenu").AddComponent<CheatMenu>().Set("viewPrefab", view);
+        menu.Initialize();
+        return menu;
+    }
+
+    [Fact]
+    public void ThreeFingersOpenTheMenuWhoseButtonChangesTheProfile()
+    {
+        Boot();
+        Debug.TestDevelopmentBuild = true;
+        var menu = Menu();
+        long logins = ModelManager.Instance.Player.GetItemValue(7);
+
+        for (int finger = 0; finger < 3; finger++) InputSimulation.TouchDown(finger, new Vector2(100 + 50 * finger, 100));
+        EngineLoop.Frame(1f / 60f);
+        EngineLoop.Frame(1f / 60f);
+        var ui = menu.Get<GameObject>("cheatUI");
+        Assert.True(ui.activeSelf);
+        Assert.Same(DebugCanvas.Instance.GameObject.transform, ui.transform.parent);
+        EventSystem.SendClick(ui.GetComponent<ScrollRect>().content.Find("MakeTransactions").gameObject);
+
+        Assert.Equal(logins + 100, ModelManager.Instance.Player.GetItemValue(7));
+    }
+
+    [Fact]
+    public void ReleaseBuildHasNoCheatMenu()
+    {
+        Boot();
+        var menu = Menu();
+        EngineLoop.Frame(1f / 60f);
+        Assert.True(menu == null);
+        Assert.Null(menu.Get<GameObject>("cheatUI"));
+    }
+
+    [Fact]
+    public void SocketInspectorAnswersAFieldOfAGameObject()
+    {
+        Boot();
+        new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        var inspector = new GameObject("Inspector").AddComponent<GameObjectSocketInspector>();
+        EngineLoop.Frame(1f / 60f);
+        using (var client = new TcpClient("127.0.0.1", 12666))
+        {
+            var reader = new StreamReader(client.GetStream());
+            var writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+            Assert.Equal("Connected!", reader.ReadLine());
+            Func<string, string> ask = query =>
+            {
+                writer.WriteLine(query);
+                var answer = reader.ReadLineAsync();
+                var clock = Stopwatch.StartNew();
+                while (!answer.IsCompleted && clock.Elapsed.TotalSeconds < 10)
+                {
+                    Thread.Sleep(5);
+                    EngineLoop.Frame(1f / 60f);
+                }
+                return answer.Result;
+            };
+
+            Assert.Equal("{\"value\":7}", ask("Managers,GameEventTracker,loginCountItemId"));
+            Assert.Equal("Game Object Nowhere not found on the scene!", ask("Nowhere"));
+        }
+        Object.Destroy(inspector.gameObject);
+        EngineLoop.Frame(1f / 60f);
+    }
+}
