@@ -2,7 +2,6 @@
 // scene: an ad that takes time off an unlock's timer, and the overlay the chapter card shows without one.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -13,7 +12,6 @@ using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.Scenes;
 using Zenlevel.HOG.Timer;
 using Zenlevel.HOG.Transactions;
 
@@ -26,9 +24,7 @@ public class AdTests : IDisposable
     [Fact]
     public void TimerDiscountNeedsAReadyAdAndAToken()
     {
-        TestKit.Reset();
-        InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-ads-" + Guid.NewGuid().ToString("N")));
-        Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
+        LoadingTests.Boot();
         var db = ModelManager.Instance.ItemDatabase;
         var token = ScriptableObject.CreateInstance<AdToken>().Set("itemName", "ad_token").Set("type", ItemType.AdToken).Set("placementId", "rewardedVideo");
         token.Id = Token;

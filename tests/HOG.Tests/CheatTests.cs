@@ -1,8 +1,10 @@
 // The debug tools in a game started from the host's Init scene: the cheat menu (a development build only) and the
 // socket inspector answering on its port.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
@@ -11,20 +13,15 @@ using UnityEngine.UI;
 using Xunit;
 using Zenlevel.HOG.CheatMenu;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.Scenes;
+using Source.Zenlevel.HOG.UI.Metagame.Settings;
+using static HiddenObjectSceneTests;
+using static LoadingTests;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
 public class CheatTests : IDisposable
 {
     public void Dispose() { TestKit.Reset(); }
-
-    static void Boot()
-    {
-        TestKit.Reset();
-        InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-cheat-" + Guid.NewGuid().ToString("N")));
-        Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
-    }
 
     /// <summary>The cheat menu as a module of the Init scene would be: its view prefab a scroll view.</summary>
     static CheatMenu Menu()
@@ -53,9 +50,16 @@ public class CheatTests : IDisposable
         var ui = menu.Get<GameObject>("cheatUI");
         Assert.True(ui.activeSelf);
         Assert.Same(DebugCanvas.Instance.GameObject.transform, ui.transform.parent);
-        EventSystem.SendClick(ui.GetComponent<ScrollRect>().content.Find("MakeTransactions").gameObject);
-
+        var rows = ui.GetComponent<ScrollRect>().content;
+        EventSystem.SendClick(rows.Find("MakeTransactions").gameObject);
         Assert.Equal(logins + 100, ModelManager.Instance.Player.GetItemValue(7));
+
+        // The old settings dialog, a debug screen, opens from its row and the menu steps aside.
+        var old = Scene.Ui<SettingsDialogControllerOld>("SettingsDialogOld");
+        EventSystem.SendClick(rows.Find("Open").gameObject);
+        Assert.True(old.gameObject.activeSelf);
+        Assert.Equal(ModelManager.Instance.Player.GuestId, old.Get<InputField>("guestId").text);
+        Assert.False(ui.activeSelf);
     }
 
     [Fact]
@@ -66,6 +70,39 @@ public class CheatTests : IDisposable
         EngineLoop.Frame(1f / 60f);
         Assert.True(menu == null);
         Assert.Null(menu.Get<GameObject>("cheatUI"));
+    }
+
+    [Fact]
+    public void ConsoleOpensOnErrorsAndArchivesTheOldestEntries()
+    {
+        TestKit.Reset();
+        Debug.TestDevelopmentBuild = true;
+        new GameObject("DebugCanvas").AddComponent<DebugCanvas>();
+        var view = Child<ConsoleLoggerBinder>(null, "ConsoleView");
+        view.gameObject.SetActive(false);
+        view.Container = Child<RectTransform>(view, "Container");
+        view.CloseBtn = Child<Button>(view, "Close");
+        view.ClearBtn = Child<Button>(view, "Clear");
+        view.MailBtn = Child<Button>(view, "Mail");
+        var entry = Child<DebugConsoleLogEntry>(view, "EntryPrefab");
+        entry.Set("log", Child<Text>(entry, "Log")).Set("trace", Child<Text>(entry, "Trace")).Set("layoutElement", entry.gameObject.AddComponent<LayoutElement>())
+            .Set("button", entry.gameObject.AddComponent<Button>()).gameObject.AddComponent<Image>();
+        var host = new GameObject("ConsoleLogger");
+        host.SetActive(false);
+        var console = host.AddComponent<ConsoleLogger>().Set("viewPrefab", view.gameObject).Set("entryPrefab", entry).Set("maxEntries", 2);
+        host.SetActive(true);
+        EngineLoop.Frame(1f / 60f);
+        var content = console.Get<GameObject>("content");
+        Assert.Same(DebugCanvas.Instance.GameObject.transform, content.transform.parent);
+
+        Debug.Log("first");
+        Debug.LogWarning("second");
+        Assert.False(content.activeSelf);
+        Debug.LogError("third");
+        Assert.True(content.activeSelf);
+        Assert.Equal(new[] { "first" }, console.Get<List<string>>("legacyLogs").Select(l => l.Split('\n')[0].Trim()));
+        EngineLoop.Frame(1f / 60f);
+        Assert.Equal(2, content.GetComponent<ConsoleLoggerBinder>().Container.childCount);
     }
 
     [Fact]

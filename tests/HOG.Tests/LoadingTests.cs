@@ -20,7 +20,17 @@ public class LoadingTests : IDisposable
 {
     public void Dispose() { TestKit.Reset(); }
 
-    static T Child<T>(Component parent, string name) where T : Component
+    /// <summary>Starts the game from the host's Init scene for the player kept in the folder (a new one by default) and,
+    /// unless told not to, waits for the Metagame scene.</summary>
+    internal static void Boot(string player = null, bool wait = true)
+    {
+        TestKit.Reset();
+        InitScene.Build(player ?? Path.Combine(Path.GetTempPath(), "hog-" + Guid.NewGuid().ToString("N")));
+        if (wait) Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
+    }
+
+    /// <summary>A UI element as a prefab holds it, under the parent (none: a root).</summary>
+    internal static T Child<T>(Component parent, string name) where T : Component
     {
         var go = new GameObject(name, typeof(RectTransform)) { layer = 5 };
         go.transform.SetParent(parent == null ? null : parent.transform, false);
@@ -64,8 +74,7 @@ public class LoadingTests : IDisposable
     [Fact]
     public void IntroRevealsTheSplashWhosePlayStartsTheLatestBeat()
     {
-        TestKit.Reset();
-        InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-loading-" + Guid.NewGuid().ToString("N")));
+        Boot(wait: false);
         var loading = LoadingScreen();
         var fader = loading.Get<Image>("faderImage");
         var splash = loading.Get<SplashLoadingContents>("splashScreen");
@@ -89,9 +98,7 @@ public class LoadingTests : IDisposable
     [Fact]
     public void OutroStingerStopsTheMusicAndTheCutsceneEndsOnTheLogo()
     {
-        TestKit.Reset();
-        InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-loading-" + Guid.NewGuid().ToString("N")));
-        Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
+        Boot();
         var audio = HOGAudioManager.Instance;
         var outro = new GameObject("Outro").AddComponent<OutroAudioController>();
         outro.StingerEvent1 = HOGAudioManager.EVENT_IG_HEAD_DISCOVERY;

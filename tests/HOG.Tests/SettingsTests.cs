@@ -11,7 +11,6 @@ using Zenlevel.AssetBundle;
 using Zenlevel.HOG.Audio;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Network;
-using Zenlevel.HOG.Scenes;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame.Settings;
 using static HiddenObjectSceneTests;
@@ -23,9 +22,7 @@ public class SettingsTests : IDisposable
     /// <summary>Starts (or restarts, given the same folder) the game and opens the settings dialog as its prefab holds it.</summary>
     static SettingsDialogController Open(string player)
     {
-        TestKit.Reset();
-        InitScene.Build(player);
-        Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
+        LoadingTests.Boot(player);
         var dialog = Scene.Ui<SettingsDialogController>("SettingsDialog");
         dialog.Get<Slider>("cameraSpeed").maxValue = 2;
         UIManager.Instance.OpenDialog("SettingsDialog");
@@ -66,7 +63,7 @@ public class SettingsTests : IDisposable
     [Fact]
     public void FacebookConnectEndsNotConnected()
     {
-        var dialog = Open(Path.Combine(Path.GetTempPath(), "hog-settings-" + Guid.NewGuid().ToString("N")));
+        var dialog = Open(null);
         var lockPanel = Scene.Ui<LockPanelController>("LockPanel");
         UIManager.Instance.ShowPanel("LockPanel");
         var disconnected = dialog.Get<RectTransform>("disconnectedPanel");
