@@ -271,9 +271,7 @@ namespace Zenlevel.HOG.TutorialSystem
         /// <param name="id">The Id of the tutorial to finish.</param>
         public void FinishTutorial(int id, bool force = false)
         {
-            // This condition can never be true, so the guard never returns and force has no
-            // effect.
-            if (!IsTutorialRunning && !force && IsTutorialRunning)
+            if (!IsTutorialRunning && !force)
             {
                 HogLog.LogWarning("There are no tutorials running! Aborting. Do you maybe want to force finish?", LogChannel.Tutorial);
                 return;

@@ -30,6 +30,8 @@ namespace Zenlevel.HOG.DialogueSystem.Actions
             dialogueBox.LocalizationValue = Zenlevel.Loca.Localization.GetLocaText(LocalizationKey, null);
             dialogueBox.Speed = Speed;
             dialogueBox.RevertToDefault = RevertToDefault;
+            dialogueBox.InTransition = InTransition;
+            dialogueBox.OutTransition = OutTransition;
             
             DialogueCharacterVO character = new DialogueCharacterVO();
             character.CharacterName = CharacterName;

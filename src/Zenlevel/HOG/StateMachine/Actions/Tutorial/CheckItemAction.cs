@@ -41,9 +41,7 @@ namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
 
         private void Check()
         {
-            // This always reads PlayerInventoryType.Inventory; the Inventory field is not used for
-            // the lookup.
-            long itemValue = ModelManager.Instance.Player.GetItemValue(Item, PlayerInventoryType.Inventory);
+            long itemValue = ModelManager.Instance.Player.GetItemValue(Item, Inventory);
 
             // With Quantity 3, a value of 3 fires IsEqual, 5 fires IsMore and 0 fires IsLess.
             if (itemValue == Quantity)

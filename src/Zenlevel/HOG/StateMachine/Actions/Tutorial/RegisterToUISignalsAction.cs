@@ -33,7 +33,7 @@ namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
             }
             if (!FsmEvent.IsNullOrEmpty(OnDialogClose))
             {
-                Signals.Get<DialogOpenedSignal>().AddListener(OnDialogClosed);
+                Signals.Get<DialogClosedSignal>().AddListener(OnDialogClosed);
             }
         }
 
@@ -68,7 +68,7 @@ namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
             }
             if (!FsmEvent.IsNullOrEmpty(OnDialogClose))
             {
-                Signals.Get<DialogOpenedSignal>().RemoveListener(OnDialogClosed);
+                Signals.Get<DialogClosedSignal>().RemoveListener(OnDialogClosed);
             }
         }
     }

@@ -22,6 +22,7 @@ namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
 		    if (!registered)
 		    {
 		        Signals.Get<GameSessionEndedSignal>().AddListener(OnGameSessionEnded);
+		        registered = true;
 		    }
 		}
 
