@@ -12,6 +12,7 @@ public class AssetBundleTests
     public void ManagerLoadsBundledAssetFromCdn()
     {
         EngineLoop.Reset();
+        AssetBundleManager.Dispose();
         var data = Path.Combine(AppContext.BaseDirectory, "Data", "Bundles");
         Application.streamingAssetsPath = Path.Combine(data, "streaming");
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "hog-assets-" + Guid.NewGuid().ToString("N"));

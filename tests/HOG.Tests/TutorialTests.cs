@@ -1,0 +1,139 @@
+// Tutorial steps run from the game's start: the tutorial manager loads a state machine per unfinished step and runs
+// the latest; its actions highlight an element, block all input but a tap on it, and restrict a feature until done.
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenlevel.HOG;
+using Zenlevel.HOG.Inventory.Items;
+using Zenlevel.HOG.Messaging;
+using Zenlevel.HOG.Model;
+using Zenlevel.HOG.RestrictionSystem;
+using Zenlevel.HOG.TutorialSystem;
+using Zenlevel.HOG.UI;
+using Zenlevel.HOG.UI.Tutorial;
+
+public class TutorialTests
+{
+    const int CloseStep = 200, NextStep = 201, Coins = 4;
+    const string A = "Zenlevel.HOG.StateMachine.Actions.", T = A + "Tutorial.";
+
+    /// <summary>The two steps' state machines as the editor would save them (prefab name = the tutorial's FSM name).</summary>
+    static readonly string Fsms = $$"""
+    { "assets": {
+      "tutorial_close": { "type": "UnityEngine.GameObject", "components": [
+        { "type": "PlayMakerFSM", "fields": { "fsm": { "StartState": "WaitDialog", "States": [
+          { "Name": "WaitDialog", "Actions": [
+            { "$type": "{{T}}CheckCurrentDialogAction", "ScreenId": "QuestDialog", "IsEqual": { "Name": "OPEN" }, "EveryFrame": { "Value": true } } ],
+            "Transitions": [ { "FsmEvent": { "Name": "OPEN" }, "ToState": "Show" } ] },
+          { "Name": "Show", "Actions": [
+            { "$type": "{{A}}FeatureRestrictionAction", "Feature": "Shop", "IsRestricted": { "Value": true } },
+            { "$type": "{{T}}RegisterToUISignalsAction", "OnDialogClose": { "Name": "CLOSED" } },
+            { "$type": "{{T}}HighlightTutorialAction", "ElementId": { "Value": "CloseButton" }, "Fudge": { "Value": 1 } },
+            { "$type": "{{T}}BlockerTutorialAction", "ElementId": { "Value": "CloseButton" }, "IsOn": { "Value": true } } ],
+            "Transitions": [ { "FsmEvent": { "Name": "CLOSED" }, "ToState": "Done" } ] },
+          { "Name": "Done", "Actions": [
+            { "$type": "{{T}}BlockerTutorialAction", "IsOn": { "Value": false } },
+            { "$type": "{{T}}DisableHighlightTutorialAction" },
+            { "$type": "{{A}}FeatureRestrictionAction", "Feature": "Shop", "IsRestricted": { "Value": false } },
+            { "$type": "{{T}}FinishTutorialAction" } ] } ] } } },
+        { "type": "Zenlevel.HOG.StateMachine.TutorialStateMachineComponent", "fields": { "tutorialId": {{CloseStep}} } } ] },
+      "tutorial_next": { "type": "UnityEngine.GameObject", "components": [
+        { "type": "PlayMakerFSM", "fields": { "fsm": { "StartState": "Reward", "States": [
+          { "Name": "Reward", "Actions": [
+            { "$type": "{{T}}MakeTransactionAction", "Item": {{Coins}}, "Quantity": 5, "TransactionType": "Add" } ] } ] } } },
+        { "type": "Zenlevel.HOG.StateMachine.TutorialStateMachineComponent", "fields": { "tutorialId": {{NextStep}} } } ] } } }
+    """;
+
+    [Fact]
+    public void StepHighlightsWaitsForTheTapFinishesAndStartsTheNext()
+    {
+        TestKit.Boot(Fsms, Steps);
+        Assert.Equal(CloseStep, TutorialManager.Instance.CurrentTutorialId);
+        var changes = new List<(RestrictableFeature, bool)>();
+        Signals.Get<RestrictionChangedSignal>().AddListener((feature, restricted) => changes.Add((feature, restricted)));
+        Overlay();
+        int shopTaps = 0;
+        var close = Dialog(() => shopTaps++);
+
+        UIManager.Instance.OpenDialog("QuestDialog");
+        EngineLoop.Run(() => false, maxFrames: 3);
+        Assert.True(RestrictionManager.Instance.IsFeatureRestricted(RestrictableFeature.Shop));
+        var spotlight = (Vector4)UIManager.Instance.UIPostProcessor.Get<Material>("material").GetColor("_SpotlightProps0");
+        Assert.Equal(new Vector2(0.5f, 0.5f), new Vector2(spotlight.x, spotlight.y));
+        Assert.True(spotlight.z > 0 && spotlight.w > 0);
+
+        Tap(new Vector2(940, 360));
+        Assert.Equal(0, shopTaps);
+        Assert.Equal(CloseStep, TutorialManager.Instance.CurrentTutorialId);
+
+        Tap(new Vector2(640, 360));
+        Assert.False(close.IsVisible);
+        Assert.False(RestrictionManager.Instance.IsFeatureRestricted(RestrictableFeature.Shop));
+        Assert.Equal(new[] { (RestrictableFeature.Shop, true), (RestrictableFeature.Shop, false) }, changes);
+        Assert.True(TutorialManager.Instance.IsTutorialFinished(CloseStep));
+        Assert.Equal(NextStep, TutorialManager.Instance.CurrentTutorialId);
+        long coins = ModelManager.Instance.Player.GetItemValue(Coins);
+        EngineLoop.Run(() => false, maxFrames: 3);
+        Assert.Equal(coins + 5, ModelManager.Instance.Player.GetItemValue(Coins));
+        Assert.True(TutorialManager.Instance.IsTutorialAtState(NextStep, TutorialState.Started));
+        Assert.Null(GameObject.Find("tutorial_close"));
+    }
+
+    /// <summary>The two tutorial items and their steps in the game's data.</summary>
+    static void Steps(JsonNode configs)
+    {
+        var assets = configs["assets"];
+        var steps = new JsonArray();
+        foreach (var (id, fsm) in new[] { (CloseStep, "tutorial_close"), (NextStep, "tutorial_next") })
+        {
+            assets["tutorial" + id] = JsonNode.Parse($$"""{ "type": "Zenlevel.HOG.Inventory.Items.Tutorial", "fields": { "id": {{id}}, "itemName": "{{fsm}}", "type": "Tutorial", "tutorialFSM": "{{fsm}}" } }""");
+            assets["Node" + id % ItemDatabase.NODES_COUNT]["fields"]["items"].AsArray().Add(new JsonObject { ["$ref"] = "tutorial" + id });
+            steps.Add(new JsonObject { ["tutorialItemId"] = id });
+        }
+        assets["TutorialConfig"]["fields"]["tutorialSteps"] = new JsonObject { ["items"] = steps };
+    }
+
+    /// <summary>The tutorial overlay screen, registered and shown as the common UI is.</summary>
+    static void Overlay()
+    {
+        var go = new GameObject("TutorialOverlayPanel", typeof(RectTransform)) { layer = 5 };
+        var overlay = go.AddComponent<TutorialOverlayPanelController>();
+        UIManager.Instance.RegisterScreen(go.name, overlay, go.transform);
+        UIManager.Instance.ShowPanel(go.name);
+    }
+
+    /// <summary>A dialog with a close button (registered for tutorials) in the middle and a shop button to its right.</summary>
+    static ADialogScreenController Dialog(UnityEngine.Events.UnityAction onShop)
+    {
+        var go = new GameObject("QuestDialog", typeof(RectTransform)) { layer = 5 };
+        go.AddComponent<Canvas>();
+        go.AddComponent<GraphicRaycaster>();
+        var dialog = go.AddComponent<ADialogScreenController>().Set("properties", new DialogProperties());
+        Button(go, "CloseButton", 0).onClick.AddListener(dialog.Close);
+        GameObject.Find("CloseButton").AddComponent<UIRegistryComponent>().Set("registerOnStart", true);
+        Button(go, "ShopButton", 300).onClick.AddListener(onShop);
+        UIManager.Instance.RegisterScreen(go.name, dialog, go.transform);
+        return dialog;
+    }
+
+    static Button Button(GameObject parent, string name, float x)
+    {
+        var go = new GameObject(name, typeof(RectTransform)) { layer = 5 };
+        go.transform.SetParent(parent.transform, false);
+        var rt = (RectTransform)go.transform;
+        rt.sizeDelta = new Vector2(100, 100);
+        rt.anchoredPosition = new Vector2(x, 0);
+        go.AddComponent<Image>();
+        return go.AddComponent<Button>();
+    }
+
+    static void Tap(Vector2 screen)
+    {
+        InputSimulation.PointerDown(screen);
+        EngineLoop.Frame(1f / 60f);
+        InputSimulation.PointerUp(screen);
+        EngineLoop.Frame(1f / 60f);
+    }
+}
