@@ -1,18 +1,31 @@
 // Shared by the tests: reaching the serialized private fields that the editor would set on scene objects, and starting the game as the host does.
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zenlevel.AssetBundle;
+using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Scenes;
 
 public static class TestKit
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
     static readonly string Root = FindRoot(AppContext.BaseDirectory);
+
+    /// <summary>EngineLoop.Reset destroys every object without OnDestroy: the signal listeners they added go with them.</summary>
+    [ModuleInitializer]
+    internal static void ClearSignalsOnReset()
+    {
+        EngineLoop.OnReset += () =>
+        {
+            foreach (var hub in new[] { "signals", "hashListeners" }) ((IDictionary)typeof(Signals).GetField(hub, Any).GetValue(null)).Clear();
+        };
+    }
 
     /// <summary>Sets a field declared on the object's class or one of its bases, as the inspector would.</summary>
     public static T Set<T>(this T target, string field, object value)
