@@ -8,8 +8,10 @@ using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Zenlevel.AssetBundle;
 using Zenlevel.HOG.Messaging;
+using Zenlevel.HOG.UI;
 using Zenlevel.HOG.Scenes;
 
 public static class TestKit
@@ -98,5 +100,47 @@ public static class TestKit
         var json = JsonNode.Parse(File.ReadAllText(path));
         edit(json);
         File.WriteAllText(path, json.ToJsonString());
+    }
+
+    /// <summary>A screen as its prefab holds it: each serialized reference to one of the game's components or to a UI
+    /// element filled with a child of its own, registered with the UI as the UI loader does.</summary>
+    public static T Ui<T>(string name) where T : Component
+    {
+        var screen = (T)Build(typeof(T), name, null);
+        UIManager.Instance.RegisterScreen(name, (IUIScreenController)screen, screen.transform);
+        return screen;
+    }
+
+    static Component Build(Type type, string name, Transform parent)
+    {
+        var go = new GameObject(name, typeof(RectTransform)) { layer = 5 };
+        go.SetActive(false);
+        if (name.Contains("emplate") || name.EndsWith("Prefab"))
+        {
+            // A template, or a prefab asset, is copied by the screen and never runs itself.
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            prefabs.transform.SetParent(parent, false);
+            parent = prefabs.transform;
+        }
+        go.transform.SetParent(parent, false);
+        var component = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
+        if (component is Selectable selectable) selectable.targetGraphic = go.AddComponent<Image>();
+        var game = typeof(UIManager).Assembly;
+        for (var t = type; type.Assembly == game && t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(component) != null) continue;
+                // An engine base class (a layout group) as the editor's concrete one; the game's own abstract parts (transitions) stay out.
+                var fieldType = f.FieldType.IsAbstract ? f.FieldType.Assembly.GetTypes().FirstOrDefault(c => !c.IsAbstract && f.FieldType.IsAssignableFrom(c) && c.Assembly != game) : f.FieldType;
+                if (fieldType == null) continue;
+                if (typeof(Component).IsAssignableFrom(fieldType)) f.SetValue(component, Build(fieldType, f.Name, go.transform));
+                else if (f.FieldType == typeof(GameObject)) f.SetValue(component, Build(typeof(Transform), f.Name, go.transform).gameObject);
+                else if (f.FieldType.IsClass && f.FieldType.IsDefined(typeof(SerializableAttribute)) && f.FieldType.GetConstructor(Type.EmptyTypes) != null) f.SetValue(component, Activator.CreateInstance(f.FieldType));
+            }
+        }
+        go.SetActive(parent != null);
+        return component;
     }
 }
