@@ -52,7 +52,9 @@ public class StoryTests
             "Transitions": [ { "FsmEvent": { "Name": "FINISHED" }, "ToState": "EndTalk" } ] },
           { "Name": "EndTalk", "Actions": [ { "$type": "{{N}}EndDialogueAction" } ],
             "Transitions": [ { "FsmEvent": { "Name": "FINISHED" }, "ToState": "Call" } ] },
-          { "Name": "Call", "Actions": [ { "$type": "{{N}}StartPhoneChatAction", "SMSCharacter": { "$ref": "PaigePhone" } } ],
+          { "Name": "Call", "Actions": [
+            { "$type": "{{N}}StartPhoneChatAction", "SMSCharacter": { "$ref": "PaigePhone" } },
+            { "$type": "{{N}}SetPhoneOnlineStatusAction", "status": { "Value": { "r": 0, "g": 1, "b": 0, "a": 1 } } } ],
             "Transitions": [ { "FsmEvent": { "Name": "FINISHED" }, "ToState": "Message" } ] },
           { "Name": "Message", "Actions": [ { "$type": "{{N}}PhoneChatLineAction", "LocalizationKey": { "Value": "Find the key!" }, "MessageType": "Received" } ],
             "Transitions": [ { "FsmEvent": { "Name": "FINISHED" }, "ToState": "HangUp" } ] },
@@ -101,6 +103,7 @@ public class StoryTests
         Assert.False(dialogue.IsVisible);
 
         Assert.True(phone.IsVisible);
+        Assert.Equal(Color.green, phone.Get<Image>("onlineStatus").color);
         EventSystem.SendClick(phone.gameObject);
         Assert.True(EngineLoop.Run(() => fsm.Fsm.ActiveStateName == "Message", maxFrames: 120));
         Assert.Equal("Find the key!", chat.content.GetComponentsInChildren<SMSChatBubbleComponent>().Single().Message.text);

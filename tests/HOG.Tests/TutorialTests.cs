@@ -9,7 +9,9 @@ using Zenlevel.HOG;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
+using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.RestrictionSystem;
+using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Tutorial;
@@ -42,18 +44,24 @@ public class TutorialTests
       "tutorial_next": { "type": "UnityEngine.GameObject", "components": [
         { "type": "PlayMakerFSM", "fields": { "fsm": { "StartState": "Reward", "States": [
           { "Name": "Reward", "Actions": [
-            { "$type": "{{T}}MakeTransactionAction", "Item": {{Coins}}, "Quantity": 5, "TransactionType": "Add" } ] } ] } } },
+            { "$type": "{{T}}MakeTransactionAction", "Item": {{Coins}}, "Quantity": 5, "TransactionType": "Add", "Inventory": "Notifications" } ],
+            "Transitions": [ { "FsmEvent": { "Name": "FINISHED" }, "ToState": "Check" } ] },
+          { "Name": "Check", "Actions": [
+            { "$type": "{{T}}CheckItemAction", "Item": {{Coins}}, "Quantity": 5, "Inventory": "Notifications", "IsEqual": { "Name": "PAID" } } ],
+            "Transitions": [ { "FsmEvent": { "Name": "PAID" }, "ToState": "Paid" } ] },
+          { "Name": "Paid" } ] } } },
         { "type": "Zenlevel.HOG.StateMachine.TutorialStateMachineComponent", "fields": { "tutorialId": {{NextStep}} } } ] } } }
     """;
 
     [Fact]
     public void StepHighlightsWaitsForTheTapFinishesAndStartsTheNext()
     {
-        TestKit.Boot(Fsms, Steps);
+        TestKit.Boot(Fsms, configs => Steps(configs, false));
         Assert.Equal(CloseStep, TutorialManager.Instance.CurrentTutorialId);
         var changes = new List<(RestrictableFeature, bool)>();
         Signals.Get<RestrictionChangedSignal>().AddListener((feature, restricted) => changes.Add((feature, restricted)));
-        Overlay();
+        TestKit.Ui<TutorialOverlayPanelController>("TutorialOverlayPanel");
+        UIManager.Instance.ShowPanel("TutorialOverlayPanel");
         int shopTaps = 0;
         var close = Dialog(() => shopTaps++);
 
@@ -74,34 +82,46 @@ public class TutorialTests
         Assert.Equal(new[] { (RestrictableFeature.Shop, true), (RestrictableFeature.Shop, false) }, changes);
         Assert.True(TutorialManager.Instance.IsTutorialFinished(CloseStep));
         Assert.Equal(NextStep, TutorialManager.Instance.CurrentTutorialId);
-        long coins = ModelManager.Instance.Player.GetItemValue(Coins);
-        EngineLoop.Run(() => false, maxFrames: 3);
-        Assert.Equal(coins + 5, ModelManager.Instance.Player.GetItemValue(Coins));
+        var next = GameObject.Find("tutorial_next").GetComponent<PlayMakerFSM>();
+        Assert.True(EngineLoop.Run(() => next.Fsm.ActiveStateName == "Paid", maxFrames: 10));
+        Assert.Equal(5, ModelManager.Instance.Player.GetItemValue(Coins, PlayerInventoryType.Notifications));
         Assert.True(TutorialManager.Instance.IsTutorialAtState(NextStep, TutorialState.Started));
         Assert.Null(GameObject.Find("tutorial_close"));
     }
 
-    /// <summary>The two tutorial items and their steps in the game's data.</summary>
-    static void Steps(JsonNode configs)
+    [Fact]
+    public void OutdatedStepIsSkippedAndAStepFinishesOnlyWhileRunningOrForced()
+    {
+        TestKit.Boot(Fsms, configs => Steps(configs, outdated: true));
+        var manager = TutorialManager.Instance;
+        Assert.True(manager.IsTutorialFinished(CloseStep));
+        Assert.Null(GameObject.Find("tutorial_close"));
+        Assert.Equal(NextStep, manager.CurrentTutorialId);
+
+        manager.FinishTutorial(NextStep);
+        Assert.False(manager.IsTutorialRunning);
+        ModelManager.Instance.Player.TryGetItem(NextStep, out Tutorial next);
+        TransactionManager.Instance.AttemptTransaction(next.GetTransaction(TutorialState.Started));
+        manager.FinishTutorial(NextStep);
+        Assert.True(manager.IsTutorialAtState(NextStep, TutorialState.Started));
+        manager.FinishTutorial(NextStep, true);
+        Assert.True(manager.IsTutorialFinished(NextStep));
+    }
+
+    /// <summary>The two tutorial items and their steps in the game's data; an outdated first step belongs to the first
+    /// chapter's start, which the player has reached.</summary>
+    static void Steps(JsonNode configs, bool outdated)
     {
         var assets = configs["assets"];
         var steps = new JsonArray();
         foreach (var (id, fsm) in new[] { (CloseStep, "tutorial_close"), (NextStep, "tutorial_next") })
         {
             assets["tutorial" + id] = JsonNode.Parse($$"""{ "type": "Zenlevel.HOG.Inventory.Items.Tutorial", "fields": { "id": {{id}}, "itemName": "{{fsm}}", "type": "Tutorial", "tutorialFSM": "{{fsm}}" } }""");
+            if (outdated && id == CloseStep) (assets["tutorial" + id]["fields"]["outdateChapter"], assets["tutorial" + id]["fields"]["outdateBeat"]) = (2, 0);
             assets["Node" + id % ItemDatabase.NODES_COUNT]["fields"]["items"].AsArray().Add(new JsonObject { ["$ref"] = "tutorial" + id });
             steps.Add(new JsonObject { ["tutorialItemId"] = id });
         }
         assets["TutorialConfig"]["fields"]["tutorialSteps"] = new JsonObject { ["items"] = steps };
-    }
-
-    /// <summary>The tutorial overlay screen, registered and shown as the common UI is.</summary>
-    static void Overlay()
-    {
-        var go = new GameObject("TutorialOverlayPanel", typeof(RectTransform)) { layer = 5 };
-        var overlay = go.AddComponent<TutorialOverlayPanelController>();
-        UIManager.Instance.RegisterScreen(go.name, overlay, go.transform);
-        UIManager.Instance.ShowPanel(go.name);
     }
 
     /// <summary>A dialog with a close button (registered for tutorials) in the middle and a shop button to its right.</summary>

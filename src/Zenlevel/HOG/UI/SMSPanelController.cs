@@ -53,6 +53,9 @@ namespace Zenlevel.HOG.UI
         [SerializeField]
         private Image background;
 
+        [SerializeField]
+        private Image onlineStatus;
+
         /// <summary>
         /// The call notice that moved to the top after the call was accepted. Clear scales it away.
         /// </summary>
@@ -94,6 +97,7 @@ namespace Zenlevel.HOG.UI
             Signals.Get<EndGameSessionSignal>().AddListener(OnEndGameSessionSignal);
             Signals.Get<SetSMSBackgroundActionSignal>().AddListener(OnSetSMSBackgroundAction);
             Signals.Get<SetSMSExpressionActionSignal>().AddListener(OnSetSMSExpressionAction);
+            Signals.Get<SetPhoneOnlineStatusSignal>().AddListener(OnSetPhoneOnlineStatus);
         }
 
         /// <summary>
@@ -108,11 +112,20 @@ namespace Zenlevel.HOG.UI
             Signals.Get<EndGameSessionSignal>().RemoveListener(OnEndGameSessionSignal);
             Signals.Get<SetSMSBackgroundActionSignal>().RemoveListener(OnSetSMSBackgroundAction);
             Signals.Get<SetSMSExpressionActionSignal>().RemoveListener(OnSetSMSExpressionAction);
+            Signals.Get<SetPhoneOnlineStatusSignal>().RemoveListener(OnSetPhoneOnlineStatus);
         }
 
         private void OnSetSMSExpressionAction(string expression)
         {
             dialogueCharacterComponent.SetExpression(expression, true);
+        }
+
+        /// <summary>
+        /// Tints the contact's online indicator with the colour the narrative sets.
+        /// </summary>
+        private void OnSetPhoneOnlineStatus(Color status)
+        {
+            onlineStatus.color = status;
         }
 
         private void OnSetSMSBackgroundAction(Sprite arg)

@@ -15,6 +15,7 @@ namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
         public override void OnEnter()
         {
             Transaction T = new Transaction();
+            T.Inventory = Inventory;
 
             // Only one transaction step is added, and it is chosen by type; any other type sends
             // an empty transaction.
