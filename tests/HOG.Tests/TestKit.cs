@@ -7,9 +7,10 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Zenlevel.AssetBundle;
+using Zenlevel.HOG;
+using Zenlevel.HOG.Config;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.Scenes;
@@ -17,7 +18,6 @@ using Zenlevel.HOG.Scenes;
 public static class TestKit
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-    static readonly string Root = FindRoot(AppContext.BaseDirectory);
 
     /// <summary>EngineLoop.Reset destroys every object without OnDestroy: the signal listeners they added go with them.</summary>
     [ModuleInitializer]
@@ -51,23 +51,17 @@ public static class TestKit
         throw new MissingFieldException(type.Name, name);
     }
 
-    static string FindRoot(string dir)
-    {
-        return File.Exists(Path.Combine(dir, "HOG.slnx")) ? dir : FindRoot(Path.GetDirectoryName(dir.TrimEnd('/')));
-    }
-
     /// <summary>
-    /// Starts the game from the host's Init scene, with no game server, on a copy of the stand-in CDN that also holds the
-    /// test's own bundle (its assets added to the manifest) and its changes to the configs bundle; waits for the Metagame scene.
+    /// Starts the game from the host's Init scene on a copy of the stand-in CDN that also holds the test's own bundle (its
+    /// assets added to the manifest) and its changes to the configs bundle; waits for the Metagame scene.
     /// </summary>
     public static void Boot(string bundle = null, Action<JsonNode> configs = null)
     {
         EngineLoop.Reset();
         AssetBundleManager.Dispose();
-        Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hog-" + Guid.NewGuid().ToString("N"))).FullName;
-        Application.streamingAssetsPath = Path.Combine(Root, "host", "StreamingAssets");
-        string cdn = Path.Combine(Application.persistentDataPath, "cdn"), android = Directory.CreateDirectory(Path.Combine(cdn, "Android")).FullName;
-        foreach (var file in Directory.GetFiles(Path.Combine(Root, "stubs", "cdn", "Android"))) File.Copy(file, Path.Combine(android, Path.GetFileName(file)));
+        string root = Path.Combine(Path.GetTempPath(), "hog-" + Guid.NewGuid().ToString("N")), cdn = Path.Combine(root, "cdn");
+        string android = Directory.CreateDirectory(Path.Combine(cdn, "Android")).FullName;
+        foreach (var file in Directory.GetFiles(Path.Combine(InitScene.Root, "stubs", "cdn", "Android"))) File.Copy(file, Path.Combine(android, Path.GetFileName(file)));
         if (configs != null) Edit(Path.Combine(android, "configs"), configs);
         if (bundle != null)
         {
@@ -83,15 +77,11 @@ public static class TestKit
                 fields["manifests"].AsArray().Add(new JsonObject { ["fullName"] = "test", ["name"] = "test", ["hash"] = "00000000000000000000000000000001" });
             });
         }
-        Screen.SetResolution(1280, 720, true);
-        SceneManager.LoadScene("Init");
-        string init = Path.Combine(Application.persistentDataPath, "Init");
-        File.WriteAllText(init, File.ReadAllText(Path.Combine(Root, "host", "Init.json")).Replace("$CDN", cdn.TrimStart('/')).Replace("1808", "909"));
-        var load = AssetBundle.LoadFromFileAsync(init);
-        EngineLoop.Run(() => load.isDone);
-        var scene = load.assetBundle.LoadAssetAsync<GameObject>("Init");
-        EngineLoop.Run(() => scene.isDone);
-        UnityEngine.Object.Instantiate((GameObject)scene.asset);
+        InitScene.Build(root);
+        var config = HOGBootstrap.Instance.GameConfig;
+        var where = config.Get<CDN>("cdn");
+        where.aws.root = cdn.TrimStart('/');
+        config.Set("cdn", where);
         if (!EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000)) throw new TimeoutException("The game did not reach the Metagame scene.");
     }
 
