@@ -20,8 +20,11 @@ using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Loading;
 using Object = UnityEngine.Object;
 
-public class StoryTests
+public class StoryTests : System.IDisposable
 {
+    /// <summary>The next test starts its own loader.</summary>
+    public void Dispose() { Zenlevel.AssetBundle.AssetBundleManager.Dispose(); }
+
     const int Chapter = 2, Location = 3;
     const string A = "Zenlevel.HOG.StateMachine.Actions.", N = "Zenlevel.HOG.DialogueSystem.Actions.";
 

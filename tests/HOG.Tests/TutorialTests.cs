@@ -16,8 +16,11 @@ using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Tutorial;
 
-public class TutorialTests
+public class TutorialTests : System.IDisposable
 {
+    /// <summary>The next test starts its own loader.</summary>
+    public void Dispose() { Zenlevel.AssetBundle.AssetBundleManager.Dispose(); }
+
     const int CloseStep = 200, NextStep = 201, Coins = 4;
     const string A = "Zenlevel.HOG.StateMachine.Actions.", T = A + "Tutorial.";
 
