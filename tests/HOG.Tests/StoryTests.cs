@@ -62,6 +62,10 @@ public class StoryTests : System.IDisposable
           { "Name": "Message", "Actions": [ { "$type": "{{N}}PhoneChatLineAction", "LocalizationKey": { "Value": "Find the key!" }, "MessageType": "Received" } ],
             "Transitions": [ { "FsmEvent": { "Name": "FINISHED" }, "ToState": "HangUp" } ] },
           { "Name": "HangUp", "Actions": [ { "$type": "{{N}}EndPhoneChatAction" } ],
+            "Transitions": [ { "FsmEvent": { "Name": "FINISHED" }, "ToState": "Notify" } ] },
+          { "Name": "Notify", "Actions": [
+            { "$type": "{{N}}ScreenFlashAction", "WaitForFinish": true },
+            { "$type": "{{A}}DisplayGameNotificationAction", "LocalizationKey": "Find the key", "YieldDuration": 0.5 } ],
             "Transitions": [ { "FsmEvent": { "Name": "FINISHED" }, "ToState": "Find" } ] },
           { "Name": "Find", "Actions": [
             { "$type": "{{A}}StartGameModeAction", "GameMode": "HiddenObject", "Objects": { "$ref": "FindList" }, "RequestedObjectSize": 2 },
@@ -90,6 +94,8 @@ public class StoryTests : System.IDisposable
         phone.Get<Component>("notification").Get<Text>("callerLabel").gameObject.AddComponent<LayoutElement>();
         var chat = phone.Get<ScrollRect>("scrollRect");
         chat.content = (RectTransform)chat.transform;
+        var banner = TestKit.Ui<GameNotificationController>("GameNotificationPanel");
+        UIManager.Instance.ShowPanel("GameNotificationPanel");
         new GameObject("Location1Scene").AddComponent<LocationScene>();
 
         var fsm = Play("story_chapter1_1");
@@ -111,8 +117,10 @@ public class StoryTests : System.IDisposable
         Assert.True(EngineLoop.Run(() => fsm.Fsm.ActiveStateName == "Message", maxFrames: 120));
         Assert.Equal("Find the key!", chat.content.GetComponentsInChildren<SMSChatBubbleComponent>().Single().Message.text);
         EventSystem.SendClick(phone.gameObject);
-        Assert.True(EngineLoop.Run(() => fsm.Fsm.ActiveStateName == "Find", maxFrames: 120));
+        Assert.True(EngineLoop.Run(() => fsm.Fsm.ActiveStateName == "Notify", maxFrames: 120));
         Assert.False(phone.IsVisible);
+        Assert.Equal("Find the key", banner.Get<Text>("gameModeLabel").text);
+        Assert.True(EngineLoop.Run(() => fsm.Fsm.ActiveStateName == "Find", maxFrames: 300));
 
         Assert.Equal(new[] { "key", "lamp" }, LocationScene.Mode.CurrentGameModeData.CurrentObjects.Select(o => o.Id).OrderBy(id => id));
         foreach (var found in LocationScene.Mode.CurrentGameModeData.CurrentObjects.ToArray()) Tap(found.transform.position);
