@@ -419,9 +419,8 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
             flying.PingWhenFinished = true;
             flying.Currency = CurrencyType.HardCurrency;
 
-            // Input is blocked during the currency fly-in. The matching UnblockSignal is sent only
-            // at the end of LerpRemainingDuration, so if SkipTimer returns false, input stays
-            // blocked.
+            // Input is blocked during the currency fly-in and unblocked at the end of
+            // LerpRemainingDuration, or at once if SkipTimer fails.
             Signals.Get<BlockSignal>().Dispatch(false);
             flying.ElementFinishedAnimating = (vo) =>
             {
@@ -429,6 +428,10 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
                 if (unlock.SkipTimer())
                 {
                     StartCoroutine(LerpRemainingDuration());
+                }
+                else
+                {
+                    Signals.Get<UnblockSignal>().Dispatch();
                 }
             };
 
@@ -528,6 +531,7 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
             unlock.Purchase();
 
             Signals.Get<ChapterUnlockedSignal>().Dispatch();
+            Signals.Get<OnChapterUnlocked>().Dispatch(unlock);
             OpenChapter();
         }
         else if (unlock.Timer == null)
@@ -541,15 +545,14 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
     }
 
     /// <summary>
-    /// Counts down seconds, then minutes, then hours on the label as a visual effect. Each phase
-    /// starts from the Hours value, so with zero hours remaining every phase ends at once.
+    /// Counts down seconds, then minutes, then hours on the label as a visual effect.
     /// </summary>
     private IEnumerator LerpRemainingDuration(float duration = .5f)
     {
        Zenlevel.HOG.Timer.Timer timer = unlock.Timer;
        timerLabel.text = string.Format("{0:00}:{1:00}:{2:00}", timer.TimeRemaining.Hours, timer.TimeRemaining.Minutes, timer.TimeRemaining.Seconds);
 
-       float remainingTime = unlock.Timer.TimeRemaining.Hours;
+       float remainingTime = unlock.Timer.TimeRemaining.Seconds;
        float step = remainingTime / duration * 3;
        while (remainingTime > 0)
        {
@@ -558,7 +561,7 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
            yield return null;
        }
       
-       remainingTime = timer.TimeRemaining.Hours;
+       remainingTime = timer.TimeRemaining.Minutes;
        step = remainingTime / duration * 2;
        while (remainingTime > 0)
        {

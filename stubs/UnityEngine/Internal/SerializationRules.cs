@@ -32,7 +32,7 @@ namespace UnityEngine.Internal
             if (element != null) return !element.IsArray && !typeof(IList).IsAssignableFrom(element) && IsSerializable(element);
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsValueType && t.Namespace == "UnityEngine") return true;
-            return t.IsSerializable && !t.IsGenericType && !(t.Namespace ?? "").StartsWith("System");
+            return t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System");
         }
 
         /// <summary>As Unity's serializer leaves no serialized field null: strings become "", arrays and lists empty, [Serializable] classes new instances.</summary>

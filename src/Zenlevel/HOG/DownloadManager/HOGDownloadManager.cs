@@ -81,6 +81,7 @@ namespace Zenlevel.HOG.DownloadManager
             for (var i = 0; i < config.Chapters.Count; i++) {
                 RegisterChapterBlock(config.Chapters.Items[i].ChapterId);
             }
+            Messaging.Signals.Get<OnChapterUnlocked>().AddListener(NextChapterCallback);
             initialized = true;
         }
 

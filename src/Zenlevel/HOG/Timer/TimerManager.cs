@@ -270,6 +270,7 @@ namespace Zenlevel.HOG.Timer
                 cummulatedUpdateTime += Time.unscaledDeltaTime;
                 return;
             }
+            cummulatedUpdateTime = 0;
 
             UpdateTime();
             UpdateElapsedTime();

@@ -79,12 +79,12 @@ namespace Zenlevel.HOG.UI.Energy
 		}
 
         /// <summary>
-        /// After any successful transaction only the counts and button states are refreshed, always
-        /// for the Energy category, and no new rows are added.
+        /// After any successful transaction only the counts and button states are refreshed, and no
+        /// new rows are added.
         /// </summary>
         private void HandleTransactionSuccesful(Transaction transaction)
         {
-            HashSet<CurrencyPack> inventoryItems = GetCurrentCategoryInventory(ShopCategory.Energy);
+            HashSet<CurrencyPack> inventoryItems = GetCurrentCategoryInventory(properties.ShopCategory);
             UpdateShopCategoryInventoryItems(inventoryItems);
         }
 

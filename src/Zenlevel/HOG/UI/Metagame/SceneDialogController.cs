@@ -55,6 +55,7 @@ namespace Zenlevel.HOG.UI.Metagame
 										chapterBead = Instantiate(chapterBeadPrefab);
 										chapterBead.gameObject.SetActive(true);
 										chapterBead.transform.SetParent(beadsContainer, false);
+										chapterBeads.Add(chapterBead);
 										// Separators go between beads only, so the last chapter
 										// gets none.
 										if (i < chapters.Count - 1)
@@ -65,9 +66,6 @@ namespace Zenlevel.HOG.UI.Metagame
 										}
 								}
 								chapterBead.Setup(chapters[i].Chapter, i + 1, OnChapterBeadClick);
-								// The bead is added even when it came from Find, so on a second
-								// pass the list holds it twice.
-								chapterBeads.Add(chapterBead);
 								// With nothing selected, the last unlocked chapter in list order
 								// wins because later matches overwrite the index. With a saved
 								// selection, that chapter wins. If neither matches, chapter 0 is

@@ -1,0 +1,143 @@
+// Shared by the metagame tests: screens and their parts as the editor makes them, built in code. Every serialized
+// Object field left unset gets its own child holding a component of the field's type (or a fresh asset), a few levels deep.
+using System;
+using System.Reflection;
+using UnityEngine;
+using Zenlevel.HOG.UI;
+using Object = UnityEngine.Object;
+
+public static class ScreenKit
+{
+    /// <summary>The object as a prefab holds it; setup sets what the editor would, then Awake runs.</summary>
+    public static T Build<T>(Action<T> setup = null, Transform parent = null, int depth = 4) where T : Component
+    {
+        return (T)Build(typeof(T), typeof(T).Name, parent, depth, c => setup?.Invoke((T)c));
+    }
+
+    /// <summary>A screen built and registered under the game's UI, as the screen loader registers its prefabs.</summary>
+    public static T Screen<T>(string id, Action<T> setup = null) where T : Component, IUIScreenController
+    {
+        var screen = Build(setup);
+        screen.name = id;
+        UIManager.Instance.RegisterScreen(id, screen, screen.transform);
+        return screen;
+    }
+
+    static Component Build(Type type, string name, Transform parent, int depth, Action<Component> setup = null)
+    {
+        var go = new GameObject(name) { layer = 5 };
+        go.SetActive(false);
+        go.AddComponent<RectTransform>();
+        go.transform.SetParent(parent, false);
+        var made = go.AddComponent(type);
+        var selectable = made as UnityEngine.UI.Selectable;
+        if (selectable != null) selectable.image = go.AddComponent<UnityEngine.UI.Image>();
+        foreach (var c in go.GetComponentsInChildren<Component>(true)) Fill(c, depth);
+        setup?.Invoke(made);
+        go.SetActive(true);
+        return made;
+    }
+
+    static Transform Holder(Transform parent)
+    {
+        var holder = parent.Find("prefabs");
+        if (holder != null) return holder;
+        var go = new GameObject("prefabs");
+        go.SetActive(false);
+        go.transform.SetParent(parent, false);
+        return go.transform;
+    }
+
+    /// <summary>One entry per state, each with no elements of its own.</summary>
+    static void States(System.Collections.IList entries, Type entryType)
+    {
+        var key = entryType.BaseType.GetField("key", BindingFlags.Instance | BindingFlags.NonPublic);
+        foreach (var state in Enum.GetValues(key.FieldType))
+        {
+            var entry = Activator.CreateInstance(entryType);
+            key.SetValue(entry, state);
+            entryType.BaseType.GetField("elements", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(entry, new System.Collections.Generic.List<GameObject>());
+            entries.Add(entry);
+        }
+    }
+
+    static void Fill(Component c, int depth)
+    {
+        for (var t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != null; t = t.BaseType)
+        {
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                var ft = f.FieldType;
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                if (f.Name == "stateConfiguration") States((System.Collections.IList)f.GetValue(c), ft.GetGenericArguments()[0]);
+                if (!typeof(Object).IsAssignableFrom(ft) || ft.IsAbstract || (Object)f.GetValue(c) != null) continue;
+                if (typeof(Component).IsAssignableFrom(ft))
+                {
+                    if (depth == 0) continue;
+                    // Templates and prefabs are copied by the screen: they sit under an inactive holder, so only the copies run.
+                    bool copied = f.Name.Contains("template") || f.Name.Contains("Prefab");
+                    f.SetValue(c, Build(ft, f.Name, copied ? Holder(c.transform) : c.transform, depth - 1));
+                }
+                else if (ft == typeof(GameObject)) f.SetValue(c, Build(typeof(RectTransform), f.Name, c.transform, 0).gameObject);
+                else if (typeof(ScriptableObject).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, typeof(ScriptableObject).GetMethod("CreateInstance", Type.EmptyTypes).MakeGenericMethod(ft).Invoke(null, null));
+                else if (ft == typeof(Material)) f.SetValue(c, new Material(Shader.Find("UI/Default")));
+            }
+        }
+    }
+}
+
+/// <summary>The game started as the host starts it (the Init scene up to the Metagame scene), and the player's items.</summary>
+public static class Game
+{
+    public const int Coins = 4, Gems = 5, Energy = 6, Chapter1 = 2, Location1 = 3;
+
+    public static void Boot()
+    {
+        // The statics an earlier test's game left: the bundle loader, the listeners of its objects, the download manager's database.
+        Zenlevel.AssetBundle.AssetBundleManager.Dispose();
+        foreach (var name in new[] { "signals", "hashListeners" })
+            ((System.Collections.IDictionary)typeof(Zenlevel.HOG.Messaging.Signals).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        typeof(Zenlevel.HOG.DownloadManager.HOGDownloadManager).GetField("itemDB", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        EngineLoop.Reset();
+        InitScene.Build(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "hog-map-" + Guid.NewGuid().ToString("N")));
+        if (!EngineLoop.Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Metagame", maxFrames: 3000))
+            throw new TimeoutException("the game did not reach the Metagame scene");
+        Item<Zenlevel.HOG.Inventory.Items.Item>(413, "current_chapter");
+    }
+
+    /// <summary>An item as the editor makes it, added to the item database: its id, name and type, then fields as pairs.</summary>
+    public static T Item<T>(int id, string name, params object[] fields) where T : Zenlevel.HOG.Inventory.Items.Item
+    {
+        return Add(ScriptableObject.CreateInstance<T>(), id, name, fields);
+    }
+
+    public static T Add<T>(T item, int id, string name, params object[] fields) where T : Zenlevel.HOG.Inventory.Items.Item
+    {
+        item.Id = id;
+        item.name = item.ItemName = name;
+        item.Type = (Zenlevel.HOG.Inventory.ItemType)Enum.Parse(typeof(Zenlevel.HOG.Inventory.ItemType), typeof(T).Name);
+        for (int i = 0; i < fields.Length; i += 2) item.Set((string)fields[i], fields[i + 1]);
+        Zenlevel.HOG.Model.ModelManager.Instance.ItemDatabase.AddItem(item);
+        return item;
+    }
+
+    public static Zenlevel.HOG.Inventory.Items.ReorderableListValue Values(params int[] pairs)
+    {
+        var list = new Zenlevel.HOG.Inventory.Items.ReorderableListValue();
+        for (int i = 0; i < pairs.Length; i += 2) list.Items.Add(new Zenlevel.HOG.Inventory.Items.ItemValue(pairs[i], pairs[i + 1]));
+        return list;
+    }
+
+    public static long Value(int itemId)
+    {
+        return Zenlevel.HOG.Model.ModelManager.Instance.Player.GetItemValue(itemId, Zenlevel.HOG.Profile.PlayerInventoryType.Inventory);
+    }
+
+    /// <summary>The player's amount of an item, written as the game writes it: an overwrite transaction.</summary>
+    public static void SetValue(int itemId, long value)
+    {
+        var tx = new Zenlevel.HOG.Transactions.Transaction();
+        tx.Overwrites.Add(new Zenlevel.HOG.Transactions.TransactionElement(itemId, value));
+        if (!Zenlevel.HOG.Transactions.TransactionManager.Instance.AttemptTransaction(tx)) throw new InvalidOperationException("overwrite refused");
+    }
+}

@@ -1,0 +1,119 @@
+// The story map: its beat tiles, their blockers and the next chapter's card, on the game as the host starts it.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenlevel.HOG;
+using Zenlevel.HOG.Config;
+using Zenlevel.HOG.DownloadManager;
+using Zenlevel.HOG.GameSession;
+using Zenlevel.HOG.Inventory.Items;
+using Zenlevel.HOG.TutorialSystem;
+using Zenlevel.HOG.UI;
+using Zenlevel.HOG.UI.Metagame;
+
+public class StoryMapTests
+{
+    public const int Chapter2 = 110;
+
+    /// <summary>The story map dialog as its prefab holds it, with the flying icons' panel, opened on the selected chapter.</summary>
+    public static StoryMapDialogController Map()
+    {
+        ConfigManager.Instance.UIConfig.Set("flyingElementConfig", ScriptableObject.CreateInstance<FlyingElementUIConfig>());
+        ScreenKit.Screen<FlyingElementsPanelController>("FlyingElementsPanel");
+        UIManager.Instance.ShowPanel("FlyingElementsPanel");
+        var map = ScreenKit.Screen<StoryMapDialogController>("StoryMapDialog", m =>
+        {
+            m.Get<StoryMapComponent>("templateStorybeat").Get<UIRegistryComponent>("uiRegistryComponent").gameObject.AddComponent<Button>();
+            m.Get<StoryMapChapterComponent>("templateChapter").Set("downloadButtonIconPrefabs", new Sprite[4]);
+        });
+        UIManager.Instance.OpenDialog("StoryMapDialog");
+        EngineLoop.Frame(0.1f);
+        return map;
+    }
+
+    /// <summary>The navigation bar, one button per destination, each opening its screen.</summary>
+    public static NavigationPanelController Navbar()
+    {
+        var screens = new[] { "StoryMapDialog", "ShopDialog", "QuestListDialog", "SceneSelectionDialog", "SettingsDialog", "ChapterSelectionDialog", "CharacterDialog" };
+        var navbar = ScreenKit.Screen<NavigationPanelController>("PanelMainNavi", n =>
+        {
+            n.Get<NavigationBarItemComponent>("navigationBarItemComponentPrefab").gameObject.AddComponent<UIRegistryComponent>();
+            for (int i = 0; i < screens.Length; i++)
+                n.Get<NavbarConfigList>("navbarConfig").Items.Add(new NavbarConfigListEntry().Set("destination", (NavbarDestination)i).Set("screen", screens[i]));
+        });
+        UIManager.Instance.ShowPanel("PanelMainNavi");
+        EngineLoop.Frame(0.1f);
+        return navbar;
+    }
+
+    public static StoryMapComponent Tile(StoryMapDialogController map, int index)
+    {
+        return map.Get<List<StoryMapComponent>>("storymapComponents")[index];
+    }
+
+    /// <summary>A second chapter after chapter 1, locked by the given unlock, its download block registered as at start.</summary>
+    public static Chapter NextChapter(Unlock unlock)
+    {
+        var beats = new ReorderableListStoryBeat();
+        beats.Items.Add(new StoryBeat().Set("location", Game.Location1).Set("storyFSM", "story_chapter2_1"));
+        var chapter = Game.Add(new Chapter(Chapter2, "chapter2"), Chapter2, "chapter2", "storyBeats", beats, "unlockItem", unlock.Id);
+        ConfigManager.Instance.NarrativeConfig.ChaptersConfig.Chapters.Items.Add(new ChapterListEntry().Set("chapter", Chapter2));
+        HOGDownloadManager.SetupChapterDownloadAutomation();
+        Game.SetValue(Game.Chapter1, 1);
+        ChaptersConfig.SetSelectedChapter(Chapter1());
+        return chapter;
+    }
+
+    [Fact]
+    public void BeatUnlockedWithCoinsIsPlayable()
+    {
+        Game.Boot();
+        var unlock = Game.Item<Unlock>(100, "unlock_beat2", "costs", Game.Values(Game.Coins, 30));
+        var chapter = Chapter1();
+        chapter.StoryBeats.Items.Add(new StoryBeat().Set("location", Game.Location1).Set("storyFSM", "story_chapter1_2").Set("isUnlockedBy", unlock.Id));
+        Game.SetValue(Game.Chapter1, 1);
+        long coins = Game.Value(Game.Coins);
+        var tile = Tile(Map(), 1);
+        Assert.Equal(StorybeatState.PurchaseBlocker, tile.Get<StorybeatState>("currentStoryBeatState"));
+
+        tile.ClickStorybeat();
+        EngineLoop.Run(() => tile.Get<StorybeatState>("currentStoryBeatState") == StorybeatState.Play, 0.05f, 400);
+
+        Assert.Equal(coins - 30, Game.Value(Game.Coins));
+        Assert.Equal(StorybeatState.Play, tile.Get<StorybeatState>("currentStoryBeatState"));
+        tile.ClickStorybeat();
+        Assert.Equal(Game.Location1, GameSessionController.Instance.GameSessionInfo.SessionVO.LocationItemId);
+    }
+
+    [Fact]
+    public void NextChapterDownloadsFromTheCdnAndOpens()
+    {
+        Game.Boot();
+        var unlock = Game.Item<Unlock>(111, "unlock_chapter2");
+        NextChapter(unlock);
+        Game.SetValue(unlock.Id, 1);
+        var map = Map();
+        var card = map.Get<StoryMapChapterComponent>("storyMapChapter");
+        var block = HOGDownloadManager.GetChapterBlock(Chapter2);
+        Assert.False(block.IsDownloadedOrCached);
+
+        card.Get<Button>("downloadButton").onClick.Invoke();
+        EngineLoop.Run(() => block.IsDownloaded, 0.05f, 400);
+
+        Assert.True(block.IsDownloaded);
+        Assert.Equal(StorybeatChapterState.Play, card.Get<StorybeatChapterState>("currentState"));
+        Navbar();
+        card.ClickChapterbeat();
+        EngineLoop.Frame(0.1f);
+        Assert.Equal(Chapter2, ChaptersConfig.GetSelectedChapter().Id);
+        Assert.Equal("story_chapter2_1", Tile(map, 0).Get<StoryBeat>("storyBeat").StoryFSMAssetName);
+    }
+
+    static Chapter Chapter1()
+    {
+        Chapter chapter;
+        Zenlevel.HOG.Model.ModelManager.Instance.ItemDatabase.TryGetItemById(Game.Chapter1, out chapter);
+        return chapter;
+    }
+}

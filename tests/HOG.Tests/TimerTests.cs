@@ -1,0 +1,53 @@
+// Timers: the next chapter's timer blocker on the story map, counted by TimerManager, shortened by an ad and skipped
+// with hard currency priced by the skip cost curve.
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.UI;
+using Xunit;
+using Zenlevel.HOG;
+using Zenlevel.HOG.Ads;
+using Zenlevel.HOG.Inventory.Items;
+
+public class TimerTests
+{
+    [Fact]
+    public void TimerBlockerCountsDownAndASkipUnlocksOnlyWhenPaid()
+    {
+        Game.Boot();
+        var unlock = Game.Item<Unlock>(111, "unlock_chapter2", "unlockTimerType", UnlockTimerType.Chapter, "timerDurationInSec", 3600);
+        StoryMapTests.NextChapter(unlock);
+        var curve = new ReorderableListKeyValueInt();
+        curve.Items.Add(new KeyValueIntEntry().Set("key", 0).Set("value", 0));
+        curve.Items.Add(new KeyValueIntEntry().Set("key", 60).Set("value", 60));
+        ConfigManager.Instance.ChapterTimerSkipCostCurve.Set("minutesVsCost", curve);
+        Game.Item<AdToken>(120, "ad_token_timer", "placementId", "rewardedVideo");
+        Game.SetValue(120, 1);
+        ConfigManager.Instance.AdConfig.Set("timerDiscountInSec", 600).Get<System.Collections.Generic.List<AdRestrictionConfigEntry>>("restrictions")
+            .Add(new AdRestrictionConfigEntry().Set("feature", AdFeature.TimerDiscount).Set("nonPayingUserItem", 120).Set("payingUserItem", 120));
+        var card = StoryMapTests.Map().Get<StoryMapChapterComponent>("storyMapChapter");
+        Assert.Equal(StorybeatChapterState.TimerBlocker, card.Get<StorybeatChapterState>("currentState"));
+
+        card.ClickChapterbeat();
+        int ticks = 0;
+        unlock.Timer.OnTick += t => ticks++;
+        EngineLoop.Run(() => false, 0.05f, 61);
+        Assert.Equal(3, ticks);
+        Assert.Equal("00:59:57", card.Get<Text>("timerLabel").text);
+
+        card.PurchaseBlocker();
+        EngineLoop.Run(() => false, 0.05f, 40);
+        Assert.False(unlock.Timer.IsDone);
+
+        Advertisement.TestAdReady = true;
+        card.ReduceTimerWithAd();
+        EngineLoop.Frame(0.05f);
+        Assert.Equal(0, Game.Value(120));
+        Assert.InRange(unlock.Timer.TimeRemaining.TotalMinutes, 49, 50);
+
+        Game.SetValue(Game.Gems, 100);
+        card.PurchaseBlocker();
+        EngineLoop.Run(() => unlock.Timer.IsDone, 0.05f, 200);
+        Assert.Equal(51, Game.Value(Game.Gems));
+        Assert.Equal(1, Game.Value(unlock.Id));
+    }
+}
