@@ -108,7 +108,10 @@ public static class Game
     /// <summary>An item as the editor makes it, added to the item database: its id, name and type, then fields as pairs.</summary>
     public static T Item<T>(int id, string name, params object[] fields) where T : Zenlevel.HOG.Inventory.Items.Item
     {
-        return Add(ScriptableObject.CreateInstance<T>(), id, name, fields);
+        // As the bundle loader makes an asset whose class has no parameterless constructor.
+        var item = typeof(T).GetConstructor(Type.EmptyTypes) != null ? ScriptableObject.CreateInstance<T>()
+            : (T)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(T));
+        return Add(item, id, name, fields);
     }
 
     public static T Add<T>(T item, int id, string name, params object[] fields) where T : Zenlevel.HOG.Inventory.Items.Item

@@ -79,12 +79,13 @@ namespace Zenlevel.HOG.UI.Energy
 		}
 
         /// <summary>
-        /// After any successful transaction only the counts and button states are refreshed, and no
-        /// new rows are added.
+        /// The popup listens while hidden too, so rows not made yet are made before the counts and
+        /// button states are refreshed.
         /// </summary>
         private void HandleTransactionSuccesful(Transaction transaction)
         {
             HashSet<CurrencyPack> inventoryItems = GetCurrentCategoryInventory(properties.ShopCategory);
+            SetupShopCategoryInventoryItems(inventoryItems);
             UpdateShopCategoryInventoryItems(inventoryItems);
         }
 
