@@ -12,7 +12,7 @@ using Zenlevel.HOG.Quests;
 using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.UI.Metagame;
 
-public class NotificationTests
+public class NotificationTests : GameTest
 {
     [Fact]
     public void QuestBadgeAppearsAndClears()

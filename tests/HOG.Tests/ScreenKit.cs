@@ -86,6 +86,15 @@ public static class ScreenKit
     }
 }
 
+/// <summary>Base of the tests that start the game: the bundle loader it initialized is let go after each.</summary>
+public abstract class GameTest : IDisposable
+{
+    public void Dispose()
+    {
+        Zenlevel.AssetBundle.AssetBundleManager.Dispose();
+    }
+}
+
 /// <summary>The game started as the host starts it (the Init scene up to the Metagame scene), and the player's items.</summary>
 public static class Game
 {

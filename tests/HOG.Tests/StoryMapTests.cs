@@ -12,7 +12,7 @@ using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
 
-public class StoryMapTests
+public class StoryMapTests : GameTest
 {
     public const int Chapter2 = 110;
 

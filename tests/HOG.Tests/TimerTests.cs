@@ -8,7 +8,7 @@ using Zenlevel.HOG;
 using Zenlevel.HOG.Ads;
 using Zenlevel.HOG.Inventory.Items;
 
-public class TimerTests
+public class TimerTests : GameTest
 {
     [Fact]
     public void TimerBlockerCountsDownAndASkipUnlocksOnlyWhenPaid()
