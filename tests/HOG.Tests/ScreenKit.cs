@@ -23,6 +23,18 @@ public static class ScreenKit
         return screen;
     }
 
+    /// <summary>A dialog the navigation bar opens: it comes to the front and hides the one it replaces.</summary>
+    public static T Tab<T>(string id, Action<T> setup = null) where T : Component, IDialogScreenController
+    {
+        return Screen<T>(id, tab =>
+        {
+            var properties = tab.Get<IDialogProperties>("properties");
+            properties.DialogPriority = DialogPriority.ForceForeground;
+            properties.HideOnForegroundLost = true;
+            setup?.Invoke(tab);
+        });
+    }
+
     static Component Build(Type type, string name, Transform parent, int depth, Action<Component> setup = null)
     {
         var go = new GameObject(name) { layer = 5 };
@@ -75,7 +87,7 @@ public static class ScreenKit
                 {
                     if (depth == 0) continue;
                     // Templates and prefabs are copied by the screen: they sit under an inactive holder, so only the copies run.
-                    bool copied = f.Name.Contains("template") || f.Name.Contains("Prefab");
+                    bool copied = f.Name.ToLower().Contains("template") || f.Name.ToLower().Contains("prefab");
                     f.SetValue(c, Build(ft, f.Name, copied ? Holder(c.transform) : c.transform, depth - 1));
                 }
                 else if (ft == typeof(GameObject)) f.SetValue(c, Build(typeof(RectTransform), f.Name, c.transform, 0).gameObject);
@@ -125,6 +137,8 @@ public static class Game
 
     public static T Add<T>(T item, int id, string name, params object[] fields) where T : Zenlevel.HOG.Inventory.Items.Item
     {
+        // As the bundle loader leaves no serialized field null.
+        typeof(Object).Assembly.GetType("UnityEngine.Internal.SerializationRules").GetMethod("FillNulls", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { item, 0 });
         item.Id = id;
         item.name = item.ItemName = name;
         item.Type = (Zenlevel.HOG.Inventory.ItemType)Enum.Parse(typeof(Zenlevel.HOG.Inventory.ItemType), typeof(T).Name);

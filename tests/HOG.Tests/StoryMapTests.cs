@@ -8,6 +8,7 @@ using Zenlevel.HOG.Config;
 using Zenlevel.HOG.DownloadManager;
 using Zenlevel.HOG.GameSession;
 using Zenlevel.HOG.Inventory.Items;
+using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
@@ -22,7 +23,7 @@ public class StoryMapTests : GameTest
         ConfigManager.Instance.UIConfig.Set("flyingElementConfig", ScriptableObject.CreateInstance<FlyingElementUIConfig>());
         ScreenKit.Screen<FlyingElementsPanelController>("FlyingElementsPanel");
         UIManager.Instance.ShowPanel("FlyingElementsPanel");
-        var map = ScreenKit.Screen<StoryMapDialogController>("StoryMapDialog", m =>
+        var map = ScreenKit.Tab<StoryMapDialogController>("StoryMapDialog", m =>
         {
             m.Get<StoryMapComponent>("templateStorybeat").Get<UIRegistryComponent>("uiRegistryComponent").gameObject.AddComponent<Button>();
             m.Get<StoryMapChapterComponent>("templateChapter").Set("downloadButtonIconPrefabs", new Sprite[4]);
@@ -87,6 +88,26 @@ public class StoryMapTests : GameTest
     }
 
     [Fact]
+    public void TrustBlockerSendsThePlayerToTheQuests()
+    {
+        Game.Boot();
+        var detective = Game.Item<Character>(141, "detective");
+        Game.Item<TrustLevel>(150, "trust_detective_2", "characterId", detective.Id);
+        var unlock = Game.Item<Unlock>(100, "unlock_beat2", "preRequisites", Game.Values(150, 1));
+        Chapter1().StoryBeats.Items.Add(new StoryBeat().Set("location", Game.Location1).Set("isUnlockedBy", unlock.Id));
+        Game.SetValue(Game.Chapter1, 1);
+        var sent = NavbarDestination.None;
+        Signals.Get<NavigateToScreenSignal>().AddListener(d => sent = d);
+        var tile = Tile(Map(), 1);
+        Assert.Equal(StorybeatState.TrustBlocker, tile.Get<StorybeatState>("currentStoryBeatState"));
+
+        tile.ClickStorybeat();
+
+        Assert.Equal(NavbarDestination.Quests, sent);
+        Assert.Equal(0, Game.Value(unlock.Id));
+    }
+
+    [Fact]
     public void NextChapterDownloadsFromTheCdnAndOpens()
     {
         Game.Boot();
@@ -108,6 +129,28 @@ public class StoryMapTests : GameTest
         EngineLoop.Frame(0.1f);
         Assert.Equal(Chapter2, ChaptersConfig.GetSelectedChapter().Id);
         Assert.Equal("story_chapter2_1", Tile(map, 0).Get<StoryBeat>("storyBeat").StoryFSMAssetName);
+    }
+
+    [Fact]
+    public void ChapterListDownloadsAChapterAndOpensItsMap()
+    {
+        Game.Boot();
+        var map = Map();
+        var list = ScreenKit.Tab<ChapterSelectionDialogController>("ChapterSelectionDialog", d =>
+            d.Get<ChapterButtonComponent>("buttonTemplate").Set("downloadButtonIconPrefabs", new Sprite[4]));
+        Navbar();
+        map.OpenChapterDialog();
+        var button = list.Get<List<ChapterButtonComponent>>("chapters")[0];
+        Assert.Equal(StorybeatChapterState.NotDownloaded, button.Get<StorybeatChapterState>("currentState"));
+
+        button.Get<Button>("downloadButton").onClick.Invoke();
+        EngineLoop.Run(() => button.Get<StorybeatChapterState>("currentState") == StorybeatChapterState.Play, 0.05f, 400);
+
+        Assert.True(button.Get<Button>("chapterButton").interactable);
+        button.OpenChapter();
+        Assert.True(map.IsVisible);
+        Assert.False(list.IsVisible);
+        Assert.Equal(Game.Chapter1, ChaptersConfig.GetSelectedChapter().Id);
     }
 
     static Chapter Chapter1()
