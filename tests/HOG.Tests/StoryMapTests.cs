@@ -12,6 +12,7 @@ using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
+using Zenlevel.HOG.UI.Storymap;
 
 public class StoryMapTests : GameTest
 {
@@ -53,17 +54,20 @@ public class StoryMapTests : GameTest
         return map.Get<List<StoryMapComponent>>("storymapComponents")[index];
     }
 
-    /// <summary>A second chapter after chapter 1, locked by the given unlock, its download block registered as at start.</summary>
-    public static Chapter NextChapter(Unlock unlock)
+    /// <summary>Chapters after chapter 1 (110, 112, ...), each locked by its unlock, their download blocks registered as at
+    /// start; the player done with chapter 1 and on its map.</summary>
+    public static void NextChapters(params Unlock[] unlocks)
     {
-        var beats = new ReorderableListStoryBeat();
-        beats.Items.Add(new StoryBeat().Set("location", Game.Location1).Set("storyFSM", "story_chapter2_1"));
-        var chapter = Game.Add(new Chapter(Chapter2, "chapter2"), Chapter2, "chapter2", "storyBeats", beats, "unlockItem", unlock.Id);
-        ConfigManager.Instance.NarrativeConfig.ChaptersConfig.Chapters.Items.Add(new ChapterListEntry().Set("chapter", Chapter2));
+        for (int i = 0; i < unlocks.Length; i++)
+        {
+            var beats = new ReorderableListStoryBeat();
+            beats.Items.Add(new StoryBeat().Set("location", i == 0 ? Game.Location1 : 0).Set("storyFSM", "story_chapter" + (i + 2) + "_1"));
+            Game.Add(new Chapter(Chapter2 + 2 * i, "chapter" + (i + 2)), Chapter2 + 2 * i, "chapter" + (i + 2), "storyBeats", beats, "unlockItem", unlocks[i].Id);
+            ConfigManager.Instance.NarrativeConfig.ChaptersConfig.Chapters.Items.Add(new ChapterListEntry().Set("chapter", Chapter2 + 2 * i));
+        }
         HOGDownloadManager.SetupChapterDownloadAutomation();
         Game.SetValue(Game.Chapter1, 1);
         ChaptersConfig.SetSelectedChapter(Chapter1());
-        return chapter;
     }
 
     [Fact]
@@ -85,6 +89,25 @@ public class StoryMapTests : GameTest
         Assert.Equal(StorybeatState.Play, tile.Get<StorybeatState>("currentStoryBeatState"));
         tile.ClickStorybeat();
         Assert.Equal(Game.Location1, GameSessionController.Instance.GameSessionInfo.SessionVO.LocationItemId);
+    }
+
+    [Fact]
+    public void UnlockingAChapterDownloadsTheOneAfterInTheBackground()
+    {
+        Game.Boot();
+        var unlock = Game.Item<Unlock>(111, "unlock_chapter2", "unlockTimerType", UnlockTimerType.Chapter, "timerDurationInSec", 1);
+        NextChapters(unlock, Game.Item<Unlock>(113, "unlock_chapter3"));
+        var card = Map().Get<StoryMapChapterComponent>("storyMapChapter");
+        card.ClickChapterbeat();
+        EngineLoop.Run(() => unlock.Timer.IsDone, 0.1f, 30);
+        var next = HOGDownloadManager.GetChapterBlock(Chapter2 + 2);
+        Assert.False(next.IsDownloading);
+
+        card.ClickChapterbeat();
+        EngineLoop.Run(() => next.IsDownloaded, 0.05f, 200);
+
+        Assert.Equal(1, Game.Value(unlock.Id));
+        Assert.True(next.IsDownloaded);
     }
 
     [Fact]
@@ -112,7 +135,7 @@ public class StoryMapTests : GameTest
     {
         Game.Boot();
         var unlock = Game.Item<Unlock>(111, "unlock_chapter2");
-        NextChapter(unlock);
+        NextChapters(unlock);
         Game.SetValue(unlock.Id, 1);
         var map = Map();
         var card = map.Get<StoryMapChapterComponent>("storyMapChapter");
@@ -151,6 +174,30 @@ public class StoryMapTests : GameTest
         Assert.True(map.IsVisible);
         Assert.False(list.IsVisible);
         Assert.Equal(Game.Chapter1, ChaptersConfig.GetSelectedChapter().Id);
+    }
+
+    [Fact]
+    public void LocationsDialogListsTheChapterLocationsForReplay()
+    {
+        Game.Boot();
+        Map();
+        var locations = ScreenKit.Tab<SceneDialogController>("SceneSelectionDialog", d =>
+            d.Get<SceneComponent>("scenePrefab").Get<Image>("thumbnail").gameObject.AddComponent<Button>());
+        GameSessionVO session = null;
+        Signals.Get<StartGameSessionSignal>().AddListener(vo => session = vo);
+        Navbar();
+
+        Signals.Get<NavigateToScreenSignal>().Dispatch(NavbarDestination.Locations);
+        Signals.Get<NavigateToScreenSignal>().Dispatch(NavbarDestination.Storymap);
+        Signals.Get<NavigateToScreenSignal>().Dispatch(NavbarDestination.Locations);
+        Assert.Single(locations.Get<List<ChapterBeadComponent>>("chapterBeads"));
+        var scenes = locations.Get<List<SceneComponent>>("scenesComponents");
+        Assert.Single(scenes);
+        Assert.True(scenes[0].gameObject.activeSelf);
+        scenes[0].OpenScene();
+
+        Assert.Equal(Game.Location1, session.LocationItemId);
+        Assert.True(session.IsReplay);
     }
 
     static Chapter Chapter1()

@@ -15,7 +15,7 @@ public class TimerTests : GameTest
     {
         Game.Boot();
         var unlock = Game.Item<Unlock>(111, "unlock_chapter2", "unlockTimerType", UnlockTimerType.Chapter, "timerDurationInSec", 3600);
-        StoryMapTests.NextChapter(unlock);
+        StoryMapTests.NextChapters(unlock);
         var curve = new ReorderableListKeyValueInt();
         curve.Items.Add(new KeyValueIntEntry().Set("key", 0).Set("value", 0));
         curve.Items.Add(new KeyValueIntEntry().Set("key", 60).Set("value", 60));
