@@ -7,11 +7,12 @@ using Xunit;
 using Zenlevel.HOG;
 using Zenlevel.HOG.Ads;
 using Zenlevel.HOG.Inventory.Items;
+using Zenlevel.HOG.UI;
 
 public class TimerTests : GameTest
 {
-    [Fact]
-    public void TimerBlockerCountsDownAndASkipUnlocksOnlyWhenPaid()
+    /// <summary>The next chapter locked by an hour's timer, its skip costing a gem a minute left.</summary>
+    static Unlock TimedChapter()
     {
         Game.Boot();
         var unlock = Game.Item<Unlock>(111, "unlock_chapter2", "unlockTimerType", UnlockTimerType.Chapter, "timerDurationInSec", 3600);
@@ -20,6 +21,13 @@ public class TimerTests : GameTest
         curve.Items.Add(new KeyValueIntEntry().Set("key", 0).Set("value", 0));
         curve.Items.Add(new KeyValueIntEntry().Set("key", 60).Set("value", 60));
         ConfigManager.Instance.ChapterTimerSkipCostCurve.Set("minutesVsCost", curve);
+        return unlock;
+    }
+
+    [Fact]
+    public void TimerBlockerCountsDownAndASkipUnlocksOnlyWhenPaid()
+    {
+        var unlock = TimedChapter();
         Game.Item<AdToken>(120, "ad_token_timer", "placementId", "rewardedVideo");
         Game.SetValue(120, 1);
         ConfigManager.Instance.AdConfig.Set("timerDiscountInSec", 600).Get<System.Collections.Generic.List<AdRestrictionConfigEntry>>("restrictions")
@@ -49,5 +57,23 @@ public class TimerTests : GameTest
         EngineLoop.Run(() => unlock.Timer.IsDone, 0.05f, 200);
         Assert.Equal(51, Game.Value(Game.Gems));
         Assert.Equal(1, Game.Value(unlock.Id));
+    }
+
+    [Fact]
+    public void SkipFailingMidFlightGivesInputBack()
+    {
+        var unlock = TimedChapter();
+        var blocker = ScreenKit.Build<ScreenBlocker>(b => b.gameObject.AddComponent<CanvasGroup>(), UIManager.Instance.transform);
+        var card = StoryMapTests.Map().Get<StoryMapChapterComponent>("storyMapChapter");
+        card.ClickChapterbeat();
+        Game.SetValue(Game.Gems, 100);
+
+        card.PurchaseBlocker();
+        Assert.True(blocker.gameObject.activeSelf);
+        Game.SetValue(Game.Gems, 0);
+        EngineLoop.Run(() => false, 0.05f, 100);
+
+        Assert.False(blocker.gameObject.activeSelf);
+        Assert.False(unlock.Timer.IsDone);
     }
 }
