@@ -112,7 +112,8 @@ public static class Game
 {
     public const int Coins = 4, Gems = 5, Energy = 6, Chapter1 = 2, Location1 = 3;
 
-    public static void Boot()
+    /// <summary>Started in a fresh save folder, or again in the one given.</summary>
+    public static void Boot(string save = null)
     {
         // The statics an earlier test's game left: the bundle loader, the listeners of its objects, the download manager's database.
         Zenlevel.AssetBundle.AssetBundleManager.Dispose();
@@ -120,7 +121,7 @@ public static class Game
             ((System.Collections.IDictionary)typeof(Zenlevel.HOG.Messaging.Signals).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(Zenlevel.HOG.DownloadManager.HOGDownloadManager).GetField("itemDB", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         EngineLoop.Reset();
-        InitScene.Build(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "hog-map-" + Guid.NewGuid().ToString("N")));
+        InitScene.Build(save ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "hog-map-" + Guid.NewGuid().ToString("N")));
         if (!EngineLoop.Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Metagame", maxFrames: 3000))
             throw new TimeoutException("the game did not reach the Metagame scene");
         Item<Zenlevel.HOG.Inventory.Items.Item>(413, "current_chapter");

@@ -7,6 +7,7 @@ using Xunit;
 using Zenlevel.HOG;
 using Zenlevel.HOG.Ads;
 using Zenlevel.HOG.Inventory.Items;
+using Zenlevel.HOG.Timer;
 using Zenlevel.HOG.UI;
 
 public class TimerTests : GameTest
@@ -75,5 +76,22 @@ public class TimerTests : GameTest
 
         Assert.False(blocker.gameObject.activeSelf);
         Assert.False(unlock.Timer.IsDone);
+    }
+
+    [Fact]
+    public void StartedTimerOutlivesARestart()
+    {
+        Game.Boot();
+        var save = Application.persistentDataPath;
+        var unlock = Game.Item<Unlock>(111, "unlock_chapter2", "unlockTimerType", UnlockTimerType.Chapter, "timerDurationInSec", 3600);
+        long start = TimerManager.Instance.StartTimer(unlock).StartTimeInMs;
+
+        Game.Boot(save);
+        Game.Item<Unlock>(111, "unlock_chapter2", "unlockTimerType", UnlockTimerType.Chapter, "timerDurationInSec", 3600);
+        TimerManager.Instance.Initialize();
+
+        var timer = TimerManager.Instance.GetTimer(111);
+        Assert.Equal(start, timer.StartTimeInMs);
+        Assert.Equal(TimerState.Running, timer.State);
     }
 }
