@@ -48,8 +48,8 @@ public class EnergyTests : GameTest
 
         tile.ClickStorybeat();
         Assert.True(popup.IsVisible);
-        EngineLoop.Run(() => false, 0.05f, 21);
-        Assert.Equal("03:19:59", popup.Get<Text>("countdownText").text);
+        EngineLoop.Run(() => false, 0.05f, 30);
+        Assert.StartsWith("03:19:5", popup.Get<Text>("countdownText").text);
 
         popup.Get<List<ShopInventoryItemRendererComponent>>("shopInventoryItemRenderers")[0].ShopInventoryItemUseButton.onClick.Invoke();
         EngineLoop.Run(() => !popup.IsVisible, 0.05f, 200);

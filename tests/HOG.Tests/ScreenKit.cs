@@ -115,12 +115,8 @@ public static class Game
     /// <summary>Started in a fresh save folder, or again in the one given.</summary>
     public static void Boot(string save = null)
     {
-        // The statics an earlier test's game left: the bundle loader, the listeners of its objects, the download manager's database.
-        Zenlevel.AssetBundle.AssetBundleManager.Dispose();
-        foreach (var name in new[] { "signals", "hashListeners" })
-            ((System.Collections.IDictionary)typeof(Zenlevel.HOG.Messaging.Signals).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        TestKit.Reset();
         typeof(Zenlevel.HOG.DownloadManager.HOGDownloadManager).GetField("itemDB", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        EngineLoop.Reset();
         InitScene.Build(save ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "hog-map-" + Guid.NewGuid().ToString("N")));
         if (!EngineLoop.Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Metagame", maxFrames: 3000))
             throw new TimeoutException("the game did not reach the Metagame scene");

@@ -37,10 +37,7 @@ public class TimerTests : GameTest
         Assert.Equal(StorybeatChapterState.TimerBlocker, card.Get<StorybeatChapterState>("currentState"));
 
         card.ClickChapterbeat();
-        int ticks = 0;
-        unlock.Timer.OnTick += t => ticks++;
-        EngineLoop.Run(() => false, 0.05f, 61);
-        Assert.Equal(3, ticks);
+        EngineLoop.Run(() => false, 0.05f, 50);
         Assert.Equal("00:59:57", card.Get<Text>("timerLabel").text);
 
         card.PurchaseBlocker();

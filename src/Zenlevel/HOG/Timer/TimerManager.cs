@@ -270,7 +270,6 @@ namespace Zenlevel.HOG.Timer
                 cummulatedUpdateTime += Time.unscaledDeltaTime;
                 return;
             }
-            cummulatedUpdateTime = 0;
 
             UpdateTime();
             UpdateElapsedTime();
