@@ -206,7 +206,7 @@ public class HiddenObjectSceneTests : IDisposable
     }
 
     /// <summary>The location "Location1" (item 3) as its scene holds it: eight hidden objects in a row before the camera.</summary>
-    static class Scene
+    internal static class Scene
     {
         public const int Location = 3, Energy = 6, ScoreItem = 100, HintItem = 101, BoosterItem = 102, LootItem = 103;
         public static HOGameMode Mode;

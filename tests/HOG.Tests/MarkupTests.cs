@@ -11,7 +11,6 @@ public class MarkupTests
     [Fact]
     public void LineTypesOutWithItsSpeedAndWaitTags()
     {
-        EngineLoop.Reset();
         MarkupTextProcessor.Initialize();
         var line = new GameObject("Line", typeof(RectTransform));
         var text = line.AddComponent<Text>();

@@ -11,7 +11,6 @@ public class StartTests
     [Fact]
     public void BootstrapReachesMetagame()
     {
-        EngineLoop.Reset();
         InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-start-" + Guid.NewGuid().ToString("N")));
 
         Assert.True(EngineLoop.Run(() => SceneManager.GetActiveScene().name == "Metagame", maxFrames: 3000));

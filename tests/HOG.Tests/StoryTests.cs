@@ -20,12 +20,9 @@ using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Loading;
 using Object = UnityEngine.Object;
 
-public class StoryTests : System.IDisposable
+public class StoryTests : GameTest
 {
-    /// <summary>The next test starts its own loader.</summary>
-    public void Dispose() { Zenlevel.AssetBundle.AssetBundleManager.Dispose(); }
-
-    const int Chapter = 2, Location = 3;
+    const int Chapter = Game.Chapter1, Location = Game.Location1;
     const string A = "Zenlevel.HOG.StateMachine.Actions.", N = "Zenlevel.HOG.DialogueSystem.Actions.";
 
     /// <summary>The first beat's state machine and the assets it names, as the editor would save them.</summary>
@@ -83,18 +80,23 @@ public class StoryTests : System.IDisposable
     [Fact]
     public void BeatPlaysItsDialoguePhoneAndGameModeThenAdvancesTheChapter()
     {
-        TestKit.Boot(Beat, configs => configs["assets"]["NarrativeConfig"]["fields"]["dialogueSpeeds"] = new JsonArray(new JsonObject { ["type"] = "Default", ["startSpeed"] = 0.02 }));
+        Game.Boot(bundle: Beat, configs: configs => configs["assets"]["NarrativeConfig"]["fields"]["dialogueSpeeds"] = new JsonArray(new JsonObject { ["type"] = "Default", ["startSpeed"] = 0.02 }));
         ConfigManager.Instance.UIConfig.Set("flyingElementConfig", ScriptableObject.CreateInstance<FlyingElementUIConfig>());
         var fade = ScriptableObject.CreateInstance<CharacterFadeTransition>().Set("alpha", 1f);
-        var dialogue = TestKit.Ui<DialoguePanelController>("DialoguePanel").Set("defaultInTransition", fade).Set("defaultOutTransition", fade);
-        foreach (var slot in new[] { "leftContentComponent", "centerContentComponent", "rightContentComponent" }) dialogue.Get<Component>(slot).gameObject.AddComponent<Button>();
-        dialogue.gameObject.AddComponent<CanvasGroup>();
-        dialogue.Set("animOut", dialogue.gameObject.AddComponent<FadeScreenTransition>().Set("fadeOut", true));
-        var phone = TestKit.Ui<SMSPanelController>("SMSPanel");
-        phone.Get<Component>("notification").Get<Text>("callerLabel").gameObject.AddComponent<LayoutElement>();
+        var dialogue = ScreenKit.Screen<DialoguePanelController>("DialoguePanel", panel =>
+        {
+            panel.Set("defaultInTransition", fade).Set("defaultOutTransition", fade);
+            foreach (var slot in new[] { "leftContentComponent", "centerContentComponent", "rightContentComponent" }) panel.Get<Component>(slot).gameObject.AddComponent<Button>();
+            panel.gameObject.AddComponent<CanvasGroup>();
+            panel.Set("animOut", panel.gameObject.AddComponent<FadeScreenTransition>().Set("fadeOut", true));
+        });
+        var phone = ScreenKit.Screen<SMSPanelController>("SMSPanel", panel =>
+        {
+            panel.Set("characterConfiguration", null);
+            panel.Get<Component>("notification").Get<Text>("callerLabel").gameObject.AddComponent<LayoutElement>();
+        });
         var chat = phone.Get<ScrollRect>("scrollRect");
-        chat.content = (RectTransform)chat.transform;
-        var banner = TestKit.Ui<GameNotificationController>("GameNotificationPanel");
+        var banner = ScreenKit.Screen<GameNotificationController>("GameNotificationPanel");
         UIManager.Instance.ShowPanel("GameNotificationPanel");
         new GameObject("Location1Scene").AddComponent<LocationScene>();
 
@@ -135,7 +137,7 @@ public class StoryTests : System.IDisposable
     [InlineData(false, true, 0, 300)]
     public void ReplayKeepsTheProgressAndARestrictedBeatCreditsOnlyItsLocation(bool replay, bool restricted, long chapter, long location)
     {
-        TestKit.Boot(Beat);
+        Game.Boot(bundle: Beat);
         if (restricted) RestrictionManager.Instance.RestrictFeature(RestrictableFeature.ProgressStoryBeat, "ftue");
 
         Play("story_end", replay);

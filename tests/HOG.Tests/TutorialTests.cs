@@ -16,12 +16,9 @@ using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Tutorial;
 
-public class TutorialTests : System.IDisposable
+public class TutorialTests : GameTest
 {
-    /// <summary>The next test starts its own loader.</summary>
-    public void Dispose() { Zenlevel.AssetBundle.AssetBundleManager.Dispose(); }
-
-    const int CloseStep = 200, NextStep = 201, Coins = 4;
+    const int CloseStep = 200, NextStep = 201, Coins = Game.Coins;
     const string A = "Zenlevel.HOG.StateMachine.Actions.", T = A + "Tutorial.";
 
     /// <summary>The two steps' state machines as the editor would save them (prefab name = the tutorial's FSM name).</summary>
@@ -59,11 +56,11 @@ public class TutorialTests : System.IDisposable
     [Fact]
     public void StepHighlightsWaitsForTheTapFinishesAndStartsTheNext()
     {
-        TestKit.Boot(Fsms, configs => Steps(configs, false));
+        Game.Boot(bundle: Fsms, configs: configs => Steps(configs, false));
         Assert.Equal(CloseStep, TutorialManager.Instance.CurrentTutorialId);
         var changes = new List<(RestrictableFeature, bool)>();
         Signals.Get<RestrictionChangedSignal>().AddListener((feature, restricted) => changes.Add((feature, restricted)));
-        TestKit.Ui<TutorialOverlayPanelController>("TutorialOverlayPanel");
+        ScreenKit.Screen<TutorialOverlayPanelController>("TutorialOverlayPanel");
         UIManager.Instance.ShowPanel("TutorialOverlayPanel");
         int shopTaps = 0;
         var close = Dialog(() => shopTaps++);
@@ -95,7 +92,7 @@ public class TutorialTests : System.IDisposable
     [Fact]
     public void OutdatedStepIsSkippedAndAStepFinishesOnlyWhileRunningOrForced()
     {
-        TestKit.Boot(Fsms, configs => Steps(configs, outdated: true));
+        Game.Boot(bundle: Fsms, configs: configs => Steps(configs, outdated: true));
         var manager = TutorialManager.Instance;
         Assert.True(manager.IsTutorialFinished(CloseStep));
         Assert.Null(GameObject.Find("tutorial_close"));
@@ -120,7 +117,7 @@ public class TutorialTests : System.IDisposable
         foreach (var (id, fsm) in new[] { (CloseStep, "tutorial_close"), (NextStep, "tutorial_next") })
         {
             assets["tutorial" + id] = JsonNode.Parse($$"""{ "type": "Zenlevel.HOG.Inventory.Items.Tutorial", "fields": { "id": {{id}}, "itemName": "{{fsm}}", "type": "Tutorial", "tutorialFSM": "{{fsm}}" } }""");
-            if (outdated && id == CloseStep) (assets["tutorial" + id]["fields"]["outdateChapter"], assets["tutorial" + id]["fields"]["outdateBeat"]) = (2, 0);
+            if (outdated && id == CloseStep) (assets["tutorial" + id]["fields"]["outdateChapter"], assets["tutorial" + id]["fields"]["outdateBeat"]) = (Game.Chapter1, 0);
             assets["Node" + id % ItemDatabase.NODES_COUNT]["fields"]["items"].AsArray().Add(new JsonObject { ["$ref"] = "tutorial" + id });
             steps.Add(new JsonObject { ["tutorialItemId"] = id });
         }
