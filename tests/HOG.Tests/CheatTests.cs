@@ -14,8 +14,6 @@ using Xunit;
 using Zenlevel.HOG.CheatMenu;
 using Zenlevel.HOG.Model;
 using Source.Zenlevel.HOG.UI.Metagame.Settings;
-using static HiddenObjectSceneTests;
-using static LoadingTests;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
@@ -39,10 +37,10 @@ public class CheatTests : IDisposable
     [Fact]
     public void ThreeFingersOpenTheMenuWhoseButtonChangesTheProfile()
     {
-        Boot();
+        Game.Boot();
         Debug.TestDevelopmentBuild = true;
         var menu = Menu();
-        long logins = ModelManager.Instance.Player.GetItemValue(7);
+        long logins = Game.Value(7);
 
         for (int finger = 0; finger < 3; finger++) InputSimulation.TouchDown(finger, new Vector2(100 + 50 * finger, 100));
         EngineLoop.Frame(1f / 60f);
@@ -52,10 +50,10 @@ public class CheatTests : IDisposable
         Assert.Same(DebugCanvas.Instance.GameObject.transform, ui.transform.parent);
         var rows = ui.GetComponent<ScrollRect>().content;
         EventSystem.SendClick(rows.Find("MakeTransactions").gameObject);
-        Assert.Equal(logins + 100, ModelManager.Instance.Player.GetItemValue(7));
+        Assert.Equal(logins + 100, Game.Value(7));
 
         // The old settings dialog, a debug screen, opens from its row and the menu steps aside.
-        var old = Scene.Ui<SettingsDialogControllerOld>("SettingsDialogOld");
+        var old = ScreenKit.Screen<SettingsDialogControllerOld>("SettingsDialogOld");
         EventSystem.SendClick(rows.Find("Open").gameObject);
         Assert.True(old.gameObject.activeSelf);
         Assert.Equal(ModelManager.Instance.Player.GuestId, old.Get<InputField>("guestId").text);
@@ -65,7 +63,7 @@ public class CheatTests : IDisposable
     [Fact]
     public void ReleaseBuildHasNoCheatMenu()
     {
-        Boot();
+        Game.Boot();
         var menu = Menu();
         EngineLoop.Frame(1f / 60f);
         Assert.True(menu == null);
@@ -78,19 +76,8 @@ public class CheatTests : IDisposable
         TestKit.Reset();
         Debug.TestDevelopmentBuild = true;
         new GameObject("DebugCanvas").AddComponent<DebugCanvas>();
-        var view = Child<ConsoleLoggerBinder>(null, "ConsoleView");
-        view.gameObject.SetActive(false);
-        view.Container = Child<RectTransform>(view, "Container");
-        view.CloseBtn = Child<Button>(view, "Close");
-        view.ClearBtn = Child<Button>(view, "Clear");
-        view.MailBtn = Child<Button>(view, "Mail");
-        var entry = Child<DebugConsoleLogEntry>(view, "EntryPrefab");
-        entry.Set("log", Child<Text>(entry, "Log")).Set("trace", Child<Text>(entry, "Trace")).Set("layoutElement", entry.gameObject.AddComponent<LayoutElement>())
-            .Set("button", entry.gameObject.AddComponent<Button>()).gameObject.AddComponent<Image>();
-        var host = new GameObject("ConsoleLogger");
-        host.SetActive(false);
-        var console = host.AddComponent<ConsoleLogger>().Set("viewPrefab", view.gameObject).Set("entryPrefab", entry).Set("maxEntries", 2);
-        host.SetActive(true);
+        var view = ScreenKit.Build<ConsoleLoggerBinder>();
+        var console = ScreenKit.Build<ConsoleLogger>(c => c.Set("viewPrefab", view.gameObject).Set("maxEntries", 2));
         EngineLoop.Frame(1f / 60f);
         var content = console.Get<GameObject>("content");
         Assert.Same(DebugCanvas.Instance.GameObject.transform, content.transform.parent);
@@ -108,7 +95,7 @@ public class CheatTests : IDisposable
     [Fact]
     public void SocketInspectorAnswersAFieldOfAGameObject()
     {
-        Boot();
+        Game.Boot();
         new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         var inspector = new GameObject("Inspector").AddComponent<GameObjectSocketInspector>();
         EngineLoop.Frame(1f / 60f);

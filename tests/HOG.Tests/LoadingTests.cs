@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -20,61 +19,28 @@ public class LoadingTests : IDisposable
 {
     public void Dispose() { TestKit.Reset(); }
 
-    /// <summary>Starts the game from the host's Init scene for the player kept in the folder (a new one by default) and,
-    /// unless told not to, waits for the Metagame scene.</summary>
-    internal static void Boot(string player = null, bool wait = true)
-    {
-        TestKit.Reset();
-        InitScene.Build(player ?? Path.Combine(Path.GetTempPath(), "hog-" + Guid.NewGuid().ToString("N")));
-        if (wait) Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
-    }
-
-    /// <summary>A UI element as a prefab holds it, under the parent (none: a root).</summary>
-    internal static T Child<T>(Component parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform)) { layer = 5 };
-        go.transform.SetParent(parent == null ? null : parent.transform, false);
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
-    }
-
-    static LoadingScreenStateConfigEntry State(LoadingScreenState key, params Component[] elements)
-    {
-        return new LoadingScreenStateConfigEntry().Set("key", key).Set("elements", elements.Select(e => e.gameObject).ToList());
-    }
-
-    /// <summary>The loading screen the Init scene holds: the fader, the splash and scene screen prefabs, the intro video.</summary>
+    /// <summary>The loading screen the Init scene holds (the fader, the splash and scene screen prefabs, the intro video),
+    /// the splash showing its bar while loading and its play button after.</summary>
     static LoadingScreenController LoadingScreen()
     {
-        var root = Child<RectTransform>(null, "LoadingScreen");
-        root.gameObject.SetActive(false);
-        Object.DontDestroyOnLoad(root.gameObject);
-        var prefabs = Child<RectTransform>(root, "Prefabs");
-        prefabs.gameObject.SetActive(false);
-
-        var splash = Child<SplashLoadingContents>(prefabs, "Splash");
-        var play = Child<CommonPriceButton>(splash, "Play");
-        play.Set("button", play.gameObject.AddComponent<Button>());
-        var bar = Child<Slider>(splash, "Bar");
-        splash.Set("playButton", play).Set("facebookButton", Child<Button>(splash, "Facebook")).Set("loadingBar", bar)
-            .Set("group", splash.gameObject.AddComponent<CanvasGroup>())
-            .Set("stateConfiguration", new List<LoadingScreenStateConfigEntry> { State(LoadingScreenState.FirstLoading, bar),
-                State(LoadingScreenState.FirstTime, play), State(LoadingScreenState.WelcomeBack, play) });
-        var scene = Child<SceneLoadingContents>(prefabs, "SceneScreen");
-        scene.Set("loadingBar", Child<Slider>(scene, "Bar")).Set("group", scene.gameObject.AddComponent<CanvasGroup>())
-            .Set("loadingBG", Child<Image>(scene, "Background")).Set("sceneName", Child<Text>(scene, "Name"))
-            .Set("stateConfiguration", new List<LoadingScreenStateConfigEntry>());
-
-        Child<IntroVideoComponent>(root, "IntroVideo");
-        var controller = root.gameObject.AddComponent<LoadingScreenController>().Set("faderImage", Child<Image>(root, "Fader"))
-            .Set("splashScreenPrefab", splash).Set("sceneScreenPrefab", scene);
-        root.gameObject.SetActive(true);
-        return controller;
+        var loading = ScreenKit.Build<LoadingScreenController>(c =>
+        {
+            Object.DontDestroyOnLoad(c.gameObject);
+            var splash = c.Get<SplashLoadingContents>("splashScreenPrefab");
+            foreach (var state in splash.Get<List<LoadingScreenStateConfigEntry>>("stateConfiguration"))
+            {
+                state.Elements.Add(state.Key == LoadingScreenState.FirstLoading ? splash.Get<Slider>("loadingBar").gameObject : splash.Get<CommonPriceButton>("playButton").gameObject);
+            }
+        });
+        ScreenKit.Build<IntroVideoComponent>(parent: loading.transform);
+        return loading;
     }
 
     [Fact]
     public void IntroRevealsTheSplashWhosePlayStartsTheLatestBeat()
     {
-        Boot(wait: false);
+        TestKit.Reset();
+        InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-loading-" + Guid.NewGuid().ToString("N")));
         var loading = LoadingScreen();
         var fader = loading.Get<Image>("faderImage");
         var splash = loading.Get<SplashLoadingContents>("splashScreen");
@@ -98,7 +64,7 @@ public class LoadingTests : IDisposable
     [Fact]
     public void OutroStingerStopsTheMusicAndTheCutsceneEndsOnTheLogo()
     {
-        Boot();
+        Game.Boot();
         var audio = HOGAudioManager.Instance;
         var outro = new GameObject("Outro").AddComponent<OutroAudioController>();
         outro.StingerEvent1 = HOGAudioManager.EVENT_IG_HEAD_DISCOVERY;
@@ -106,7 +72,7 @@ public class LoadingTests : IDisposable
         cutscene.Duration = 2;
         cutscene.Offset = new Vector3(0, 5, 0);
         cutscene.CameraTransform = new GameObject("Camera").transform;
-        cutscene.Logo = Child<Image>(null, "Logo");
+        cutscene.Logo = ScreenKit.Build<Image>();
 
         cutscene.Enable();
         Assert.True(audio.IsEventPlaying("event:/music/metagame_1"));

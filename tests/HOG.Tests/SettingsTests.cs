@@ -13,7 +13,6 @@ using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Network;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame.Settings;
-using static HiddenObjectSceneTests;
 
 public class SettingsTests : IDisposable
 {
@@ -22,9 +21,8 @@ public class SettingsTests : IDisposable
     /// <summary>Starts (or restarts, given the same folder) the game and opens the settings dialog as its prefab holds it.</summary>
     static SettingsDialogController Open(string player)
     {
-        LoadingTests.Boot(player);
-        var dialog = Scene.Ui<SettingsDialogController>("SettingsDialog");
-        dialog.Get<Slider>("cameraSpeed").maxValue = 2;
+        Game.Boot(player);
+        var dialog = ScreenKit.Screen<SettingsDialogController>("SettingsDialog", d => d.Get<Slider>("cameraSpeed").maxValue = 2);
         UIManager.Instance.OpenDialog("SettingsDialog");
         return dialog;
     }
@@ -64,7 +62,7 @@ public class SettingsTests : IDisposable
     public void FacebookConnectEndsNotConnected()
     {
         var dialog = Open(null);
-        var lockPanel = Scene.Ui<LockPanelController>("LockPanel");
+        var lockPanel = ScreenKit.Screen<LockPanelController>("LockPanel");
         UIManager.Instance.ShowPanel("LockPanel");
         var disconnected = dialog.Get<RectTransform>("disconnectedPanel");
         var connect = new GameObject("Connect", typeof(RectTransform), typeof(Image), typeof(Button)) { layer = 5 };
