@@ -1,22 +1,22 @@
-// A localized text comes back in the set language with its parameter filled. Loca files come from asset
-// bundles (HOGLocaExtensionFile), which do not build yet: the text is put in the table as a file puts it.
+// A localized text comes back in the set language with its parameter filled, its file loaded from a bundle as the game loads its own.
 using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 using Zenlevel.Loca;
 
-public class LocalizationTests
+public class LocalizationTests : GameTest
 {
+    const string Key = "storymap.chapter.title";
+
     [Fact]
     public void TextComesBackWithItsParameterFilled()
     {
-        Localization.Initialize(".pl", string.Empty);
-        Localization.SetLanguage(Locale.Language.English_American, false, true);
-        LocaIdItem title = Localization.GetReference("storymap.chapter.title");
-        Assert.Equal("storymap.chapter.title", Localization.GetLocaText("storymap.chapter.title"));
+        Game.Boot(bundle: $$"""{ "assets": { "lang_test_en": { "type": "Zenlevel.Loca.HOGLocaAsset", "fields": { "ids": ["{{Key}}"], "texts": ["Chapter %name%"] } } } }""");
+        Assert.Equal(Key, Localization.GetLocaText(Key));
 
-        title.Value = "Chapter %name%";
+        Localization.LoadFile<HOGLocaExtensionFile>("lang_test_" + Localization.LanguageCode);
+        Assert.True(EngineLoop.Run(() => Localization.HasKey(Key), maxFrames: 600));
 
-        Assert.Equal("en", Localization.LanguageCode);
-        Assert.Equal("Chapter 3", Localization.GetLocaText("storymap.chapter.title", new KeyValuePair<string, string>("%name%", "3")));
+        Assert.Equal("Chapter 3", Localization.GetLocaText(Key, new KeyValuePair<string, string>("%name%", "3")));
     }
 }

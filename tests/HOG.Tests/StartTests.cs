@@ -1,12 +1,14 @@
-// The start as Unity makes it: the host's Init scene, whose HOGBootstrap reads the stand-in CDN and ends in the Metagame scene.
+// The start as Unity makes it: the host's Init scene, whose HOGBootstrap reads the stand-in CDN and ends in the Metagame scene
+// (or, for a new player under the story-beat restriction, in the first beat's session).
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Zenlevel.AssetBundle;
+using Zenlevel.HOG.GameSession;
 
-public class StartTests
+public class StartTests : GameTest
 {
     [Fact]
     public void BootstrapReachesMetagame()
@@ -14,6 +16,16 @@ public class StartTests
         InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-start-" + Guid.NewGuid().ToString("N")));
 
         Assert.True(EngineLoop.Run(() => SceneManager.GetActiveScene().name == "Metagame", maxFrames: 3000));
-        AssetBundleManager.Dispose();
+    }
+
+    [Fact]
+    public void NewPlayerWithTheStoryBeatRestrictionStartsTheFirstBeat()
+    {
+        // The starting pack also grants the ftue item, whose holding restricts ProgressStoryBeat.
+        Assert.Throws<TimeoutException>(() => Game.Boot(configs: configs =>
+            configs["assets"]["BootstrapModule"]["fields"]["packageContents"]["items"].AsArray().Add(new JsonObject { ["item"] = 8, ["value"] = 1 })));
+
+        var session = GameSessionController.Instance.GameSessionInfo.SessionVO;
+        Assert.Equal((Game.Location1, "Location1", "story_chapter1_1", true), (session.LocationItemId, session.SceneName, session.StoryFSMAssetName, session.IsStoryMode));
     }
 }

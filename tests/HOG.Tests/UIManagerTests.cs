@@ -12,7 +12,7 @@ public class UIManagerTests
     {
         var go = new GameObject(id, typeof(RectTransform), typeof(CanvasGroup));
         var popup = go.AddComponent<NotificationPopupDialogController>();
-        popup.Set("animOut", go.AddComponent<FadeScreenTransition>());
+        popup.Set("animOut", go.AddComponent<FadeScreenTransition>().Set("fadeOut", true));
         accept = new GameObject("Accept", typeof(RectTransform)).AddComponent<Button>();
         accept.transform.SetParent(go.transform, false);
         accept.onClick.AddListener(popup.Accept);
@@ -43,6 +43,7 @@ public class UIManagerTests
         Assert.Same(second, UIManager.Instance.CurrentDialog);
         Assert.True(first.gameObject.activeSelf);
         Assert.True(EngineLoop.Run(() => !first.gameObject.activeSelf && !dialogs.ScreenTransitionInProgress));
+        Assert.Equal(0f, first.GetComponent<CanvasGroup>().alpha);
 
         UIManager.Instance.OpenDialog("Third");
         Assert.False(second.IsVisible);
