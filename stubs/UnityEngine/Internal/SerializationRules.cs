@@ -24,7 +24,7 @@ namespace UnityEngine.Internal
             return cache[type] = fields;
         }
 
-        /// <summary>Primitives, strings, enums, Unity structs, Object references, [Serializable] own types but delegates (an abstract one holds its subclasses, as PlayMaker's actions), and one-level arrays and List&lt;T&gt; of those.</summary>
+        /// <summary>Primitives, strings, enums, Unity structs, Object references, [Serializable] own types (an abstract one holds its subclasses, as PlayMaker's actions), and one-level arrays and List&lt;T&gt; of those.</summary>
         internal static bool IsSerializable(Type t)
         {
             var element = t.IsArray && t.GetArrayRank() == 1 ? t.GetElementType()
