@@ -150,22 +150,10 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getParameterValue(string name, out float value)
-        {
-            return parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
-        }
-
         public RESULT setTimelinePosition(int position)
         {
             Advance();
             this.position = position;
-            return RESULT.OK;
-        }
-
-        public RESULT getTimelinePosition(out int position)
-        {
-            Advance();
-            position = (int)this.position;
             return RESULT.OK;
         }
     }

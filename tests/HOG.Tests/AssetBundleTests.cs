@@ -11,10 +11,8 @@ public class AssetBundleTests
     [Fact]
     public void ManagerLoadsBundledAssetFromCdn()
     {
-        TestKit.Reset();
         var data = Path.Combine(AppContext.BaseDirectory, "Data", "Bundles");
         Application.streamingAssetsPath = Path.Combine(data, "streaming");
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "hog-assets-" + Guid.NewGuid().ToString("N"));
         AssetBundleLoader.GetNetworkReachability = force => NetworkReachability.ReachableViaLocalAreaNetwork;
         var config = ScriptableObject.CreateInstance<AssetBundleConfig>();
         config.Url = new Uri(Path.Combine(data, "cdn")).AbsoluteUri;
@@ -31,6 +29,5 @@ public class AssetBundleTests
         Assert.Equal(new[] { 20f, 40f }, modeConfig.TimeLimits);
         Assert.Equal(new[] { "TimerPanel" }, modeConfig.CompetitiveModeScreens.PanelIds);
         Assert.True(AssetBundleLoader.IsBundleCached("gamemode"));
-        AssetBundleManager.Dispose();
     }
 }

@@ -2,11 +2,9 @@
 // socket inspector answering on its port.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -14,22 +12,17 @@ using Xunit;
 using Zenlevel.HOG.CheatMenu;
 using Zenlevel.HOG.Model;
 using Source.Zenlevel.HOG.UI.Metagame.Settings;
-using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
-public class CheatTests : IDisposable
+public class CheatTests
 {
-    public void Dispose() { TestKit.Reset(); }
-
     /// <summary>The cheat menu as a module of the Init scene would be: its view prefab a scroll view.</summary>
     static CheatMenu Menu()
     {
-        var view = new GameObject("CheatView", typeof(RectTransform)) { layer = 5 };
-        view.SetActive(false);
-        var content = new GameObject("Content", typeof(RectTransform)) { layer = 5 };
-        content.transform.SetParent(view.transform, false);
-        view.AddComponent<ScrollRect>().content = (RectTransform)content.transform;
-        var menu = new GameObject("CheatMenu").AddComponent<CheatMenu>().Set("viewPrefab", view);
+        var view = ScreenKit.UI<ScrollRect>("CheatView");
+        view.gameObject.SetActive(false);
+        view.content = ScreenKit.UI<RectTransform>("Content", view);
+        var menu = new GameObject("CheatMenu").AddComponent<CheatMenu>().Set("viewPrefab", view.gameObject);
         menu.Initialize();
         return menu;
     }
@@ -73,7 +66,6 @@ public class CheatTests : IDisposable
     [Fact]
     public void ConsoleOpensOnErrorsAndArchivesTheOldestEntries()
     {
-        TestKit.Reset();
         Debug.TestDevelopmentBuild = true;
         new GameObject("DebugCanvas").AddComponent<DebugCanvas>();
         var view = ScreenKit.Build<ConsoleLoggerBinder>();
@@ -108,12 +100,7 @@ public class CheatTests : IDisposable
             {
                 writer.WriteLine(query);
                 var answer = reader.ReadLineAsync();
-                var clock = Stopwatch.StartNew();
-                while (!answer.IsCompleted && clock.Elapsed.TotalSeconds < 10)
-                {
-                    Thread.Sleep(5);
-                    EngineLoop.Frame(1f / 60f);
-                }
+                Game.Wait(() => answer.IsCompleted);
                 return answer.Result;
             };
 

@@ -14,7 +14,7 @@ using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Energy;
 using Zenlevel.HOG.UI.Metagame;
 
-public class EnergyTests : GameTest
+public class EnergyTests
 {
     const int Pack = 130, Refill = 131;
 

@@ -1,16 +1,13 @@
 // The location camera's graphics on the renderer stand-in (nothing is drawn): the filters switch the graphics config,
 // whose UV light hands the post processor its colour correction and blend animation; glow and gleam set their materials.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Zenlevel.HOG;
 using Zenlevel.HOG.Messaging;
 
-public class GraphicsTests : IDisposable
+public class GraphicsTests
 {
-    public void Dispose() { TestKit.Reset(); }
-
     static ColorCorrectionCurvesRGB Curves(GameObject on, float red)
     {
         var flat = new AnimationCurve(new Keyframe(0, red), new Keyframe(1, red));
@@ -21,7 +18,6 @@ public class GraphicsTests : IDisposable
     [Fact]
     public void UVFilterColourCorrectsAndBlendsThePostProcessor()
     {
-        TestKit.Reset();
         Screen.SetResolution(1280, 720, true);
         var camera = new GameObject("Camera") { tag = "MainCamera" };
         camera.SetActive(false);
@@ -59,7 +55,6 @@ public class GraphicsTests : IDisposable
     [Fact]
     public void GlowAndGleamSetTheirOwnMaterials()
     {
-        TestKit.Reset();
         var lamp = new GameObject("Lamp");
         lamp.SetActive(false);
         lamp.AddComponent<MeshRenderer>();

@@ -2,48 +2,36 @@
 // game booted from the host's Init scene, the location scene and the screens an editor would make built in code.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using HOG.UI.HiddenObject;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Zenlevel.AssetBundle;
 using Zenlevel.HOG;
 using Zenlevel.HOG.Config;
 using Zenlevel.HOG.GameMode;
 using Zenlevel.HOG.GameSession;
-using Zenlevel.HOG.Inventory;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Quests;
 using Zenlevel.HOG.Scenes;
 using Zenlevel.HOG.Timer;
-using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Loading;
 using Zenlevel.HOG.UI.Metagame;
 using Zenlevel.HOG.UI.Metagame.Boosters;
 using Object = UnityEngine.Object;
 
-public class HiddenObjectSceneTests : IDisposable
+public class HiddenObjectSceneTests
 {
-    public void Dispose() { Scene.Clean(); }
-
     [Fact]
     public void CastPicksTheObjectUnderThePointNotTheOneBeside()
     {
-        EngineLoop.Reset();
-        var camera = new GameObject("Camera").AddComponent<Camera>();
-        camera.tag = "MainCamera";
-        camera.transform.position = new Vector3(0, 0, -10);
-        var near = Scene.HiddenObject("near", new Vector3(0, 0, 0));
-        var beside = Scene.HiddenObject("beside", new Vector3(1.2f, 0, 0));
+        var camera = Game.MainCamera();
+        var near = Game.HiddenObject("near", new Vector3(0, 0, 0));
+        var beside = Game.HiddenObject("beside", new Vector3(1.2f, 0, 0));
         var objects = new HashSet<HiddenObject> { near, beside };
         Vector3 point = camera.WorldToScreenPoint(Vector3.zero);
 
@@ -55,7 +43,6 @@ public class HiddenObjectSceneTests : IDisposable
     [Fact]
     public void ModeWithoutScoreItemHasNone()
     {
-        EngineLoop.Reset();
         Assert.Equal(-1, new GameModeScoreItemConfiguration(ScriptableObject.CreateInstance<ItemDatabase>())[GameModeType.HiddenObject]);
     }
 
@@ -63,27 +50,27 @@ public class HiddenObjectSceneTests : IDisposable
     public void ClassicFromTheMapScoresCombosBoosterHintAndLoot()
     {
         Scene.Boot();
-        Scene.Credit(Scene.HintItem, 1);
-        Scene.Credit(Scene.BoosterItem, 1);
+        Game.Credit(Scene.HintItem, 1);
+        Game.Credit(Scene.BoosterItem, 1);
         IList<HiddenObject> hinted = null;
         Signals.Get<DisplayHintSignal>().AddListener((objects, hint) => hinted = objects);
 
         Scene.Start(HOGGameModeType.Classic);
-        Scene.Tap(Scene.Current()[0]);
+        Game.Tap(Scene.Current()[0]);
         var decoy = Scene.Mode.GetComponentsInChildren<HiddenObject>().First(o => !Scene.Mode.CurrentGameModeData.HiddenObjects.Contains(o));
-        Scene.Tap(decoy);
+        Game.Tap(decoy);
         Assert.True(decoy.gameObject.activeSelf);
         Signals.Get<HintConsumedSignal>().Dispatch(Scene.Hint); // the hint button
-        Scene.Tap(hinted[0]);
+        Game.Tap(hinted[0]);
         var results = Scene.Finish();
 
         // 100; the miss drops the combo; 100, 200, then 300 doubled by the booster at the top of the combo, twice.
-        Assert.Equal(1600, Scene.Owned(Scene.ScoreItem));
-        Assert.Equal(1600, Scene.Owned(Scene.Location));
-        Assert.Equal(40, Scene.Owned(Scene.Energy));
-        Assert.Equal(0, Scene.Owned(Scene.HintItem));
-        Assert.Equal(0, Scene.Owned(Scene.BoosterItem));
-        Assert.Equal(1, Scene.Owned(Scene.LootItem));
+        Assert.Equal(1600, Game.Value(Scene.ScoreItem));
+        Assert.Equal(1600, Game.Value(Scene.Location));
+        Assert.Equal(40, Game.Value(Scene.Energy));
+        Assert.Equal(0, Game.Value(Scene.HintItem));
+        Assert.Equal(0, Game.Value(Scene.BoosterItem));
+        Assert.Equal(1, Game.Value(Scene.LootItem));
         Assert.Equal("1", results.Get<Text>("masteryLevelText").text);
         Assert.Equal(1, results.Get<RectTransform>("lootPanel").childCount);
     }
@@ -92,7 +79,7 @@ public class HiddenObjectSceneTests : IDisposable
     public void ReverseLettersListShowsAndReplacesReversedNames()
     {
         Scene.Boot();
-        var list = Scene.Ui<HiddenObjectListPanelController>("HiddenObjectListPanel");
+        var list = ScreenKit.Screen<HiddenObjectListPanelController>("HiddenObjectListPanel");
         list.Get<HiddenObjectListPanelProperties>("properties").ReverseLetters = true;
         ConfigManager.Instance.HOGModeConfig.Set("reverseLettersUIConfig", ScriptableObject.CreateInstance<GameModeUIConfig>().Set("panelIds", new[] { "HiddenObjectListPanel" }));
 
@@ -100,14 +87,14 @@ public class HiddenObjectSceneTests : IDisposable
         var entries = list.Get<List<HiddenObjectListEntry>>("objEntries");
         Assert.All(entries, e => Assert.Equal(Reversed(e.HiddenObject.LocaId), e.NameLabel.text));
         var found = entries[0].HiddenObject;
-        Scene.Tap(found);
+        Game.Tap(found);
         var next = entries[0].HiddenObject;
         Assert.NotSame(found, next);
         Assert.True(EngineLoop.Run(() => entries[0].NameLabel.text == Reversed(next.LocaId), maxFrames: 300));
         Scene.Finish();
 
-        Assert.Equal(Scene.Owned(Scene.ScoreItem), Scene.Owned(Scene.Location));
-        Assert.True(Scene.Owned(Scene.ScoreItem) > 0);
+        Assert.Equal(Game.Value(Scene.ScoreItem), Game.Value(Scene.Location));
+        Assert.True(Game.Value(Scene.ScoreItem) > 0);
     }
 
     static string Reversed(string text) { return new string(text.Reverse().ToArray()); }
@@ -121,15 +108,15 @@ public class HiddenObjectSceneTests : IDisposable
         Signals.Get<GameSessionEndedSignal>().AddListener(success => succeeded = success);
 
         Scene.Start(HOGGameModeType.TimeLimit);
-        Scene.Tap(Scene.Current()[0]);
+        Game.Tap(Scene.Current()[0]);
         Assert.True(EngineLoop.Run(() => !Scene.Mode.IsSetup, 0.25f, 200));
         Scene.Finish();
 
         Assert.True(warned);
         Assert.False(succeeded);
-        Assert.Equal(100, Scene.Owned(Scene.ScoreItem));
-        Assert.Equal(100, Scene.Owned(Scene.Location));
-        Assert.Equal(40, Scene.Owned(Scene.Energy));
+        Assert.Equal(100, Game.Value(Scene.ScoreItem));
+        Assert.Equal(100, Game.Value(Scene.Location));
+        Assert.Equal(40, Game.Value(Scene.Energy));
     }
 
     [Fact]
@@ -141,13 +128,13 @@ public class HiddenObjectSceneTests : IDisposable
 
         Scene.Start(HOGGameModeType.Chain);
         Assert.Single(Scene.Current());
-        Scene.Tap(Scene.Current()[0]);
-        Scene.Tap(Scene.Current()[0]);
+        Game.Tap(Scene.Current()[0]);
+        Game.Tap(Scene.Current()[0]);
         Assert.True(EngineLoop.Run(() => !Scene.Mode.IsSetup, 0.25f, 400));
         Scene.Finish();
 
         Assert.Equal(3, missed);
-        Assert.Equal(300, Scene.Owned(Scene.ScoreItem));
+        Assert.Equal(300, Game.Value(Scene.ScoreItem));
     }
 
     [Fact]
@@ -161,11 +148,11 @@ public class HiddenObjectSceneTests : IDisposable
         var asked = Scene.Current();
         Assert.Equal(2, asked.Length);
         Assert.All(asked, o => Assert.Equal(family, o.ObjectFamilyType));
-        Scene.Tap(Scene.Mode.GetComponentsInChildren<HiddenObject>().First(o => o.ObjectFamilyType != family));
+        Game.Tap(Scene.Mode.GetComponentsInChildren<HiddenObject>().First(o => o.ObjectFamilyType != family));
         Assert.Equal(2, Scene.Current().Length);
         Scene.Finish();
 
-        Assert.Equal(300, Scene.Owned(Scene.ScoreItem));
+        Assert.Equal(300, Game.Value(Scene.ScoreItem));
     }
 
     [Fact]
@@ -178,14 +165,14 @@ public class HiddenObjectSceneTests : IDisposable
 
         Scene.Start(HOGGameModeType.Hangman);
         var found = Scene.Current()[0];
-        Scene.Tap(found);
+        Game.Tap(found);
         EngineLoop.Run(() => false, 1f / 60f, 90);
         Scene.Finish();
 
         Assert.NotEmpty(letters);
         // Every letter of "hobj.objN" was still hidden: 9 × 10.
         Assert.Equal(90, GameSessionController.Instance.GameSessionInfo.ScoreBreakdownVO.BonusScore);
-        Assert.Equal(1200 + 90, Scene.Owned(Scene.ScoreItem));
+        Assert.Equal(1200 + 90, Game.Value(Scene.ScoreItem));
     }
 
     [Fact]
@@ -202,53 +189,54 @@ public class HiddenObjectSceneTests : IDisposable
         TimerManager.Instance.Resume();
         Scene.Finish();
 
-        Assert.Equal(300, Scene.Owned(Scene.ScoreItem));
+        Assert.Equal(300, Game.Value(Scene.ScoreItem));
     }
 
-    /// <summary>The location "Location1" (item 3) as its scene holds it: eight hidden objects in a row before the camera.</summary>
+    /// <summary>The location "Location1" (item 3) and the screens its session shows.</summary>
     internal static class Scene
     {
         public const int Location = 3, Energy = 6, ScoreItem = 100, HintItem = 101, BoosterItem = 102, LootItem = 103;
-        public static HOGameMode Mode;
         public static Hint Hint;
         static HOGResultsDialog results;
 
-        /// <summary>Drops what a started game leaves in the statics: the bundle system, and the listeners of the objects
-        /// that EngineLoop.Reset drops without their OnDestroy.</summary>
-        public static void Clean()
+        public static HOGameMode Mode { get { return LocationScene.Mode; } }
+
+        /// <summary>Starts the game with the location's data and screens; its scene holds the objects the test builds, or
+        /// eight hidden objects in a row before the camera.</summary>
+        public static void Boot(Action objects = null)
         {
-            AssetBundleManager.Dispose();
-            ((System.Collections.IDictionary)typeof(Signals).GetField("signals", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            Game.Boot();
+            Data();
+            results = ScreenKit.Screen<HOGResultsDialog>("HOGResultsDialog");
+            ScreenKit.Screen<BoosterDialogController>("BoosterDialog").Get<GameModeComponent>("gameModeComponentPrefab").gameObject.AddComponent<Button>();
+            ScreenKit.FlyingElements();
+            ScreenKit.Screen<GameNotificationController>("GameNotificationPanel");
+            (objects ?? Objects)();
         }
 
-        /// <summary>Starts the game from the host's Init scene and waits for the Metagame scene.</summary>
-        public static void Boot()
+        static void Objects()
         {
-            Clean();
-            EngineLoop.Reset();
-            Mode = null;
-            InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-" + Guid.NewGuid().ToString("N")));
-            Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
-            Data();
-            results = Ui<HOGResultsDialog>("HOGResultsDialog");
-            Ui<BoosterDialogController>("BoosterDialog").Get<GameModeComponent>("gameModeComponentPrefab").gameObject.AddComponent<Button>();
-            Ui<FlyingElementsPanelController>("FlyingElementsPanel");
-            UIManager.Instance.ShowPanel("FlyingElementsPanel");
-            Ui<GameNotificationController>("GameNotificationPanel");
-            new GameObject("LocationScene").AddComponent<LocationScene>();
+            LocationScene.Build<HOGameMode>(GameModeType.HiddenObject, root =>
+            {
+                Game.MainCamera();
+                new GameObject("HintManager").AddComponent<HintManager>();
+                for (int i = 0; i < 8; i++)
+                {
+                    Game.HiddenObject("obj" + i, new Vector3(-7 + 2 * i, 0, 0), root).Set("objectFamilyType", i < 4 ? ObjectFamilyType.Toys : ObjectFamilyType.Food);
+                }
+            });
         }
 
         /// <summary>The items and balancing this location needs, as the editor would have set them.</summary>
         static void Data()
         {
+            Game.Item<ScoreContainer>(ScoreItem, "score", "gameMode", GameModeType.HiddenObject);
+            Hint = Game.Item<Hint>(HintItem, "hint", "hintType", HintType.Find);
+            Game.Item<Booster>(BoosterItem, "booster", "boosterType", BoosterType.MaxComboBonus, "multiplier", 2f);
+            var quest = Game.Add(new Quest(LootItem + 1, "quest"), LootItem + 1, "quest", "lootItems", Game.Values(LootItem, 1), "unlockRequirements", Game.Values(), "rewards", Game.Values(), "outdateBeat", Game.Values());
+            Game.Add(new Loot(LootItem, "loot"), LootItem, "loot", "locations", new[] { Location });
+            Game.Add(new Character(LootItem + 2, "character"), LootItem + 2, "character", "quests", new[] { quest.Id });
             var db = ModelManager.Instance.ItemDatabase;
-            db.AddItem(Item<ScoreContainer>(ScoreItem, ItemType.ScoreContainer).Set("gameMode", GameModeType.HiddenObject));
-            db.AddItem(Hint = Item<Hint>(HintItem, ItemType.Hint).Set("hintType", HintType.Find));
-            db.AddItem(Item<Booster>(BoosterItem, ItemType.Booster).Set("boosterType", BoosterType.MaxComboBonus).Set("multiplier", 2f));
-            var quest = new Quest(LootItem + 1, "quest").Set("lootItems", Values((LootItem, 1))).Set("unlockRequirements", Values()).Set("rewards", Values()).Set("outdateBeat", Values());
-            db.AddItem(new Loot(LootItem, "loot").Set("type", ItemType.Loot).Set("locations", new[] { Location }));
-            db.AddItem(quest);
-            db.AddItem(new Character(LootItem + 2, "character").Set("quests", new[] { quest.Id }));
             db.TryGetItemById(Location, out Location location);
             location.MasteryMilestones.Items.Add(new MasteryLevel().Set("score", 1000).Set("hogGameModeType", HOGGameModeType.TimeLimit));
             ConfigManager.Instance.Initialize(db);
@@ -265,42 +253,15 @@ public class HiddenObjectSceneTests : IDisposable
                 ScriptableObject.CreateInstance<MasteryHiddenObjectsNode>().Set("difficulty", HiddenObjectDifficulty.Easy).Set("pick", 5),
             });
             config.QuestsConfig.Set("defaultLootProbabilities", new[] { 1f, 1f, 1f });
-            config.UIConfig.Set("flyingElementConfig", ScriptableObject.CreateInstance<FlyingElementUIConfig>());
             config.UIConfig.IngameScreens.Items.Add(new SceneUIConfigEntry().Set("screen", "GameNotificationPanel").Set("openOnSceneLoaded", true));
-        }
-
-        static T Item<T>(int id, ItemType type) where T : Item
-        {
-            var item = ScriptableObject.CreateInstance<T>();
-            item.Id = id;
-            return item.Set("itemName", typeof(T).Name.ToLower() + id).Set("type", type);
-        }
-
-        static ReorderableListValue Values(params (int item, int value)[] values)
-        {
-            var list = new ReorderableListValue();
-            list.Items.AddRange(values.Select(v => new ItemValue(v.item, v.value)));
-            return list;
-        }
-
-        public static void Credit(int itemId, int amount)
-        {
-            var credit = new Transaction();
-            credit.Credits.Add(new TransactionElement(itemId, amount));
-            Assert.True(TransactionManager.Instance.AttemptTransaction(credit));
-        }
-
-        public static long Owned(int itemId)
-        {
-            return ModelManager.Instance.Player.GetItemValue(itemId, PlayerInventoryType.Inventory);
         }
 
         /// <summary>Starts a session on the location: the classic one from the map, through the booster dialog; another
         /// variation as a quest's loot starts it. Then plays until the game clock runs.</summary>
-        public static void Start(HOGGameModeType variation)
+        public static void Start(HOGGameModeType variation, GameModeType mode = GameModeType.HiddenObject)
         {
-            bool fromMap = variation == HOGGameModeType.Classic;
-            var session = new GameSessionVO(Location, "Location1", -1, GameModeType.HiddenObject, false, null, fromMap);
+            bool fromMap = variation == HOGGameModeType.Classic && mode == GameModeType.HiddenObject;
+            var session = new GameSessionVO(Location, "Location1", -1, mode, false, null, fromMap);
             session.HOGGameModeType = variation;
             session.Destination = fromMap ? NavbarDestination.Locations : NavbarDestination.Quests;
             Signals.Get<StartGameSessionSignal>().Dispatch(session);
@@ -321,21 +282,12 @@ public class HiddenObjectSceneTests : IDisposable
             return Mode.CurrentGameModeData.CurrentObjects.ToArray();
         }
 
-        public static void Tap(HiddenObject o)
-        {
-            Vector2 screen = Camera.main.WorldToScreenPoint(o.transform.position);
-            InputSimulation.PointerDown(screen);
-            EngineLoop.Frame(1f / 60f);
-            InputSimulation.PointerUp(screen);
-            EngineLoop.Frame(1f / 60f);
-        }
-
         /// <summary>Finds what is left, goes through the results dialog and returns to the main menu.</summary>
         public static HOGResultsDialog Finish()
         {
             while (Mode.IsSetup)
             {
-                Tap(Current()[0]);
+                Game.Tap(Current()[0]);
             }
             Assert.True(EngineLoop.Run(() => results.gameObject.activeSelf, maxFrames: 600));
             // A tap skips the score; mastery, unlocks and loot follow on their own.
@@ -344,80 +296,6 @@ public class HiddenObjectSceneTests : IDisposable
             results.ReturnToMetagame();
             Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 600));
             return results;
-        }
-
-        public static HiddenObject HiddenObject(string name, Vector3 position, Transform parent = null)
-        {
-            var o = new GameObject(name);
-            o.transform.SetParent(parent);
-            o.transform.position = position;
-            o.AddComponent<BoxCollider>();
-            return o.AddComponent<HiddenObject>();
-        }
-
-        /// <summary>A screen as its prefab holds it: each serialized reference to one of the game's components or to a
-        /// UI element filled with a child of its own, registered with the UI as the UI loader does.</summary>
-        public static T Ui<T>(string name) where T : Component
-        {
-            var screen = (T)Build(typeof(T), name, null);
-            UIManager.Instance.RegisterScreen(name, (IUIScreenController)screen, screen.transform);
-            return screen;
-        }
-
-        static Component Build(Type type, string name, Transform parent)
-        {
-            var go = new GameObject(name, typeof(RectTransform)) { layer = 5 };
-            go.SetActive(false);
-            if (name.Contains("emplate") || name.EndsWith("Prefab"))
-            {
-                // A template, or a prefab asset, is copied by the screen and never runs itself.
-                var prefabs = new GameObject("Prefabs");
-                prefabs.SetActive(false);
-                prefabs.transform.SetParent(parent, false);
-                parent = prefabs.transform;
-            }
-            go.transform.SetParent(parent, false);
-            var component = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
-            if (component is Selectable selectable) selectable.targetGraphic = go.AddComponent<Image>();
-            for (var t = type; type.Assembly == typeof(HOGameMode).Assembly && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(component) != null) continue;
-                    // An engine base class (a layout group) as the editor's concrete one; the game's own abstract parts (transitions) stay out.
-                    var fieldType = f.FieldType.IsAbstract ? f.FieldType.Assembly.GetTypes().FirstOrDefault(c => !c.IsAbstract && f.FieldType.IsAssignableFrom(c) && c.Assembly != typeof(HOGameMode).Assembly) : f.FieldType;
-                    if (fieldType == null) continue;
-                    if (typeof(Component).IsAssignableFrom(fieldType)) f.SetValue(component, Build(fieldType, f.Name, go.transform));
-                    else if (fieldType == typeof(GameObject)) f.SetValue(component, Build(typeof(Transform), f.Name, go.transform).gameObject);
-                    else if (fieldType.IsClass && fieldType.IsDefined(typeof(SerializableAttribute)) && fieldType.GetConstructor(Type.EmptyTypes) != null) f.SetValue(component, Activator.CreateInstance(fieldType));
-                }
-            }
-            go.SetActive(parent != null);
-            return component;
-        }
-
-        /// <summary>Builds the location's objects when the game loads its scene.</summary>
-        class LocationScene : MonoBehaviour
-        {
-            void Awake() { DontDestroyOnLoad(gameObject); }
-
-            void Update()
-            {
-                if (SceneManager.GetActiveScene().name != "Location1" || Mode != null) return;
-                var camera = new GameObject("Camera").AddComponent<Camera>();
-                camera.tag = "MainCamera";
-                camera.transform.position = new Vector3(0, 0, -10);
-                new GameObject("ScoreManager").AddComponent<ScoreManager>();
-                new GameObject("HintManager").AddComponent<HintManager>();
-                var root = new GameObject("Location");
-                for (int i = 0; i < 8; i++)
-                {
-                    HiddenObject("obj" + i, new Vector3(-7 + 2 * i, 0, 0), root.transform).Set("objectFamilyType", i < 4 ? ObjectFamilyType.Toys : ObjectFamilyType.Food);
-                }
-                root.AddComponent<HiddenObjectPoolConfig>().AutoFill();
-                Mode = root.AddComponent<HOGameMode>();
-                Mode.Type = GameModeType.HiddenObject;
-            }
         }
     }
 }

@@ -10,7 +10,6 @@ public class HogLogTests
     [Fact]
     public void ChannelMessagePrintedOnlyWhileChannelIsOn()
     {
-        TestKit.Reset();
         var printed = new List<string>();
         Application.logMessageReceived += (text, stackTrace, type) => printed.Add(text);
         var config = ScriptableObject.CreateInstance<HogLogConfig>();

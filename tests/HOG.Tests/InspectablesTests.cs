@@ -1,80 +1,38 @@
 // Inspectables: the rig under the main camera turns under drags and twists, taps find its hot spots through raycasts, and the overlay follows to the end.
 using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Zenlevel.HOG;
 using Zenlevel.HOG.GameMode;
+using Zenlevel.HOG.GameSession;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.UI;
+using Zenlevel.HOG.UI.Loading;
 
-public class InspectablesTests : SceneTest
+public class InspectablesTests
 {
     const float Dt = 1f / 60f;
 
-    /// <summary>The game's configs as the CDN serves them (the DataSingletons prefab of the configs bundle).</summary>
-    static void Configs()
-    {
-        var dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "stubs", "cdn"))) dir = Path.GetDirectoryName(dir);
-        var bundle = AssetBundle.LoadFromFileAsync(Path.Combine(dir, "stubs", "cdn", "Android", "configs"));
-        EngineLoop.Run(() => bundle.isDone);
-        var prefab = bundle.assetBundle.LoadAssetAsync<GameObject>(ConfigManager.ASSET_NAME);
-        EngineLoop.Run(() => prefab.isDone);
-        UnityEngine.Object.Instantiate((GameObject)prefab.asset);
-    }
+    /// <summary>The state machine of the story beat that holds the inspectable, waiting in its first state.</summary>
+    const string Beat = """
+    { "assets": { "story_inspect": { "type": "UnityEngine.GameObject", "components": [
+      { "type": "PlayMakerFSM", "fields": { "fsm": { "StartState": "Load", "States": [ { "Name": "Load" } ] } } },
+      { "type": "Zenlevel.HOG.StateMachine.StateMachineComponent" } ] } } }
+    """;
 
-    /// <summary>The mode's panels, as the UI config lists them.</summary>
-    public static void Screens(GameModeType mode, string panelId)
-    {
-        var screens = ScriptableObject.CreateInstance<GameModeUIConfig>().Set("panelIds", new[] { panelId });
-        ConfigManager.Instance.UIConfig.Get<GameModeUIConfigList>("uiForGameModes").Items.Add(new GameModeUIConfigEntry().Set("gameModeType", mode).Set("gameModeConfig", screens));
-    }
-
-    /// <summary>The UI root with its panel layer and a UI camera.</summary>
-    static void UiRoot()
-    {
-        var ui = new GameObject("UI", typeof(RectTransform)) { layer = 5 };
-        ui.SetActive(false);
-        var uiCam = new GameObject("UICamera").AddComponent<Camera>();
-        uiCam.transform.position = new Vector3(0f, 500f, 0f);
-        var canvas = ui.AddComponent<Canvas>();
-        canvas.renderMode = RenderMode.ScreenSpaceCamera;
-        canvas.worldCamera = uiCam;
-        ui.AddComponent<GraphicRaycaster>();
-        ui.AddComponent<UIManager>();
-        Ui<PanelUILayer>("Panels", ui.transform);
-        ui.SetActive(true);
-    }
-
-    public static T Ui<T>(string name, Transform parent) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform)) { layer = 5 };
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
-    }
-
+    /// <summary>The overlay panel as its prefab holds it, its buttons calling the panel.</summary>
     static InspectablesOverlayPanelController Overlay()
     {
-        var panel = Ui<InspectablesOverlayPanelController>("InspectablesOverlayPanel", UIManager.Instance.transform);
-        var t = panel.transform;
-        var layout = Ui<GridLayoutGroup>("Snaps", t);
-        var template = Ui<Image>("Snap", layout.transform);
-        template.gameObject.AddComponent<Button>();
-        var popUp = Ui<InspectablesPopUp>("PopUp", t).Set("headerText", Ui<Text>("Header", t)).Set("bodyText", Ui<Text>("Body", t));
-        var continueButton = Ui<Button>("Continue", t);
-        var hintButton = Ui<Button>("Hint", t);
-        // The prefab's buttons call the panel.
-        continueButton.onClick.AddListener(panel.OnContinueButtonPressed);
-        hintButton.onClick.AddListener(panel.OnHintButtonPressed);
-        panel.Set("numHotSpotsFound", Ui<Text>("Found", t)).Set("instruction", Ui<Text>("Instruction", t)).Set("continueButton", continueButton)
-            .Set("hintButton", hintButton).Set("uvToggle", Ui<Toggle>("UV", t).gameObject).Set("hotSpotSnapImageTemplate", template)
-            .Set("hotSpotSnapsLayout", layout).Set("frame", Ui<Image>("Frame", t)).Set("shutter", Ui<Image>("Shutter", t))
-            .Set("aperture", Ui<Image>("Aperture", t)).Set("activePopUp", popUp).Set("missedClick", Ui<Image>("Missed", t));
-        UIManager.Instance.RegisterScreen(ScreenIds.InspectablesOverlayPanelId, panel, panel.transform);
-        return panel;
+        return ScreenKit.Screen<InspectablesOverlayPanelController>(ScreenIds.InspectablesOverlayPanelId, panel =>
+        {
+            panel.Get<Image>("hotSpotSnapImageTemplate").gameObject.AddComponent<Button>();
+            panel.Get<GameObject>("uvToggle").AddComponent<Toggle>();
+            panel.Get<Button>("continueButton").onClick.AddListener(panel.OnContinueButtonPressed);
+            panel.Get<Button>("hintButton").onClick.AddListener(panel.OnHintButtonPressed);
+        });
     }
 
     static InspectableHotSpot HotSpot(Transform parent, string name, float x, int sequence)
@@ -96,13 +54,14 @@ public class InspectablesTests : SceneTest
     /// <summary>Does what StartGameModeAction does with a level's inspectable: a locket with two hot spots, the clasp framed for a snapshot, the engraving opened by an animation.</summary>
     static Scene Start(Action<Scene, InspectablesGameModeData> tune = null)
     {
-        EngineLoop.Reset();
-        Configs();
-        Screens(GameModeType.Inspectable, ScreenIds.InspectablesOverlayPanelId);
+        // The story beat's session the inspectable is played in, its state machine loaded; then the tap to start.
+        Game.Boot(bundle: Beat);
+        Signals.Get<StartGameSessionSignal>().Dispatch(new GameSessionVO(Game.Location1, "Location1", Game.Chapter1, GameModeType.None, true, "story_inspect"));
+        Assert.True(EngineLoop.Run(() => UnityEngine.Object.FindObjectOfType<PlayMakerFSM>() != null && SceneManager.GetActiveScene().name == "Location1", maxFrames: 600));
+        Signals.Get<PlayerStartedGameSignal>().Dispatch();
+        ScreenKit.Screens(GameModeType.Inspectable, ScreenIds.InspectablesOverlayPanelId);
         new GameObject("GraphicsConfig").AddComponent<GraphicsConfig>();
-        CameraInputTests.Input();
-        CameraInputTests.Rig();
-        UiRoot();
+        Game.Rig();
         var s = new Scene { Panel = Overlay() };
         EngineLoop.Frame(Dt);
 
@@ -130,8 +89,7 @@ public class InspectablesTests : SceneTest
 
     static void Tap(Vector3 world, int settle = 90)
     {
-        var p = Camera.main.WorldToScreenPoint(world);
-        CameraInputTests.Drag(p, p, 0);
+        Game.Tap(Camera.main.WorldToScreenPoint(world));
         EngineLoop.Run(() => false, Dt, settle);
     }
 
@@ -164,7 +122,7 @@ public class InspectablesTests : SceneTest
 
         // A drag turns the locket and a two-finger twist rolls it.
         var turn = s.Mode.transform.rotation;
-        CameraInputTests.Drag(new Vector2(200, 600), new Vector2(260, 600));
+        Game.Drag(new Vector2(200, 600), new Vector2(260, 600));
         Assert.NotEqual(turn, s.Mode.transform.rotation);
         turn = s.Mode.transform.rotation;
         Twist(new Vector2(740, 460));

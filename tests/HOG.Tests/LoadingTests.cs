@@ -1,8 +1,6 @@
 // The start's loading screen, its intro video and its splash, and the outro, built as the editor's prefabs in a game
 // started from the host's Init scene.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -15,10 +13,8 @@ using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Loading;
 using Object = UnityEngine.Object;
 
-public class LoadingTests : IDisposable
+public class LoadingTests
 {
-    public void Dispose() { TestKit.Reset(); }
-
     /// <summary>The loading screen the Init scene holds (the fader, the splash and scene screen prefabs, the intro video),
     /// the splash showing its bar while loading and its play button after.</summary>
     static LoadingScreenController LoadingScreen()
@@ -39,8 +35,7 @@ public class LoadingTests : IDisposable
     [Fact]
     public void IntroRevealsTheSplashWhosePlayStartsTheLatestBeat()
     {
-        TestKit.Reset();
-        InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-loading-" + Guid.NewGuid().ToString("N")));
+        InitScene.Build(Application.persistentDataPath);
         var loading = LoadingScreen();
         var fader = loading.Get<Image>("faderImage");
         var splash = loading.Get<SplashLoadingContents>("splashScreen");

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Zenlevel.Loca;
 
-public class LocalizationTests : GameTest
+public class LocalizationTests
 {
     const string Key = "storymap.chapter.title";
 

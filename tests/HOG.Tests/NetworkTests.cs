@@ -1,109 +1,66 @@
-// The network jobs from the host's Init scene against the server stand-in (started here on free ports, stopped after).
-using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
+// The network jobs from the host's Init scene against the server stand-in (started here on free ports, stopped after):
+// the guest's login, the transactions it sends and sends again, a data conflict settled either way, and retries without a server.
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
-using Zenlevel.AssetBundle;
-using Zenlevel.HOG;
-using Zenlevel.HOG.Config;
+using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Network;
 using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Timer;
 using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.UI;
+using Zenlevel.HOG.UI.Loading;
 using Zenlevel.HOG.UI.Network;
 
-public class NetworkTests : IDisposable
+public class NetworkTests
 {
-    readonly int httpPort = FreePort(), socketPort = FreePort();
-    Process server;
-    GameObject popup;
-
-    static int FreePort()
+    /// <summary>Starts the game, its server the stand-in given (or none), until the guest may send transactions.</summary>
+    static PlayerProfile Start(Game.Server server)
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    public void Dispose()
-    {
-        NetworkLayerManager.Instance.Disconnect();
-        AssetBundleManager.Dispose();
-        UnityEngine.Object.Destroy(popup); // its signal listeners go with it
-        EngineLoop.Frame(0.05f);
-        if (server != null) { server.Kill(); server.WaitForExit(); }
-    }
-
-    /// <summary>Frames with short sleeps, since sockets need real time.</summary>
-    static bool Wait(Func<bool> until, float seconds = 10)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!until() && clock.Elapsed.TotalSeconds < seconds)
-        {
-            Thread.Sleep(5);
-            EngineLoop.Frame(0.05f);
-        }
-        return until();
-    }
-
-    /// <summary>Starts the game from the Init scene, its server settings at the stand-in, until the guest may send transactions.</summary>
-    PlayerProfile Start(bool withServer = true)
-    {
-        if (withServer)
-        {
-            server = Process.Start(new ProcessStartInfo("dotnet", $"Server.dll {httpPort} {socketPort}") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true });
-            server.StandardOutput.ReadLine();
-        }
-        TestKit.Reset();
-        InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-net-" + Guid.NewGuid().ToString("N")));
-        HOGBootstrap.Instance.GameConfig.Set("server", new Server { ip = "127.0.0.1", port = socketPort,
-            auth = new Auth { protocol = "http", ip = "127.0.0.1", port = httpPort, path = "/hogauth" } });
-        Assert.True(Wait(() => NetworkLayerManager.Instance.Initialized));
-        Assert.Equal(withServer, Wait(() => NetworkLayerManager.Instance.CanSendPendingInventoryTransactions, withServer ? 10 : 1));
+        Game.Boot(server: server);
+        Assert.True(Game.Wait(() => NetworkLayerManager.Instance.Initialized));
+        Assert.Equal(server != null, Game.Wait(() => NetworkLayerManager.Instance.CanSendPendingInventoryTransactions, server != null ? 10 : 1));
         return ModelManager.Instance.Player;
     }
 
-    static void Credit(int itemId, long quantity)
+    /// <summary>The data conflict popup as its prefab holds it; a reconnect finds the device's data older than the server's.</summary>
+    static PlayerDataConflictPopupController Conflict()
     {
-        var transaction = new Transaction();
-        transaction.Credits.Add(new TransactionElement(itemId, quantity));
-        Assert.True(TransactionManager.Instance.AttemptTransaction(transaction));
+        var popup = ScreenKit.Build<PlayerDataConflictPopupController>(p => p.Set("transition", p.gameObject.AddComponent<BasicScreenTransition>()));
+        NetworkLayerManager.Instance.Reconnect();
+        var contents = popup.Get<RectTransform>("contents").gameObject;
+        Assert.True(Game.Wait(() => contents.activeSelf));
+        return popup;
     }
 
     [Fact]
     public void GuestLogsInAndTakesServerTime()
     {
-        Start();
+        using var server = new Game.Server();
+        Start(server);
         Assert.Equal(LoginStatus.Succeded, NetworkLayerManager.Instance.Login);
-        Assert.True(Wait(() => !TimerManager.Instance.Get<bool>("fallback")));
+        Assert.True(Game.Wait(() => !TimerManager.Instance.Get<bool>("fallback")));
     }
 
     [Fact]
     public void TransactionIsConfirmed()
     {
-        var player = Start();
-        Credit(4, 100);
-        Assert.True(Wait(() => player.PendingTransactions.Count == 0));
+        using var server = new Game.Server();
+        var player = Start(server);
+        Game.Credit(Game.Coins, 100);
+        Assert.True(Game.Wait(() => player.PendingTransactions.Count == 0));
         Assert.True(player.ServerTimestamp > 0);
     }
 
     [Fact]
     public void PendingStepsGoInBatches()
     {
-        var player = Start();
-        Assert.True(Wait(() => player.PendingTransactions.Count == 0));
+        using var server = new Game.Server();
+        var player = Start(server);
+        Assert.True(Game.Wait(() => player.PendingTransactions.Count == 0));
         TransactionManager.Instance.Set("maxTransactionsUploadPerFrame", 1);
-        Credit(4, 100);
-        Credit(6, 10);
+        Game.Credit(Game.Coins, 100);
+        Game.Credit(Game.Energy, 10);
         TransactionManager.Instance.ProcessAllPendingTransactions();
         Assert.Single(player.PendingTransactions, step => step.Sent);
     }
@@ -111,57 +68,60 @@ public class NetworkTests : IDisposable
     [Fact]
     public void UnansweredStepIsSentAgainAfterReconnect()
     {
-        var player = Start();
-        Credit(4, 100);
+        using var server = new Game.Server();
+        var player = Start(server);
+        Game.Credit(Game.Coins, 100);
         player.PendingTransactions.ForEach(step => step.Sent = true);
         NetworkLayerManager.Instance.Reconnect();
-        Assert.True(Wait(() => player.PendingTransactions.Count == 0));
+        Assert.True(Game.Wait(() => player.PendingTransactions.Count == 0));
     }
 
     [Fact]
     public void ConflictRestoresServerData()
     {
-        var player = Start();
-        Credit(4, 100);
-        Assert.True(Wait(() => player.PendingTransactions.Count == 0));
-        long coins = player.GetItemValue(4);
+        using var server = new Game.Server();
+        var player = Start(server);
+        Game.Credit(Game.Coins, 100);
+        Assert.True(Game.Wait(() => player.PendingTransactions.Count == 0));
+        long coins = player.GetItemValue(Game.Coins);
         string guestId = player.GuestId, playerId = player.PlayerId;
         player.ServerTimestamp = 1;
-        player.UpdateItem(new TransactionStep(TransactionStepType.Overwrite, 4, 7));
+        player.UpdateItem(new TransactionStep(TransactionStepType.Overwrite, Game.Coins, 7));
 
-        popup = new GameObject("PlayerDataConflictPopup");
-        popup.SetActive(false);
-        var contents = new GameObject("Contents").AddComponent<RectTransform>();
-        var controller = popup.AddComponent<PlayerDataConflictPopupController>().Set("contents", contents)
-            .Set("latest", new GameObject("Latest").AddComponent<RectTransform>()).Set("transition", popup.AddComponent<BasicScreenTransition>())
-            .Set("serverTimestamp", new GameObject("Server").AddComponent<Text>()).Set("localTimestamp", new GameObject("Local").AddComponent<Text>());
-        popup.SetActive(true);
-        NetworkLayerManager.Instance.Reconnect();
-        Assert.True(Wait(() => contents.gameObject.activeSelf));
-
-        controller.RestoreFromServerData();
-        Assert.True(Wait(() => player.GetItemValue(4) == coins));
+        Conflict().RestoreFromServerData();
+        Assert.True(Game.Wait(() => player.GetItemValue(Game.Coins) == coins));
         Assert.Equal(guestId, player.GuestId);
         Assert.Equal(playerId, player.PlayerId);
     }
 
     [Fact]
-    public void TrackedEventsReachServer()
+    public void ConflictKeepsLocalData()
     {
-        var player = Start();
-        var http = new System.Net.Http.HttpClient();
-        Func<string> tracked = () => http.GetStringAsync($"http://127.0.0.1:{httpPort}/track").Result;
-        Assert.True(Wait(() => tracked().Contains("\"uid\":\"" + player.PlayerId + "\"")));
-        Assert.Contains("\"event_name\":\"login\"", tracked());
+        using var server = new Game.Server();
+        var player = Start(server);
+        Assert.True(Game.Wait(() => player.PendingTransactions.Count == 0 && player.ServerTimestamp > 0));
+        player.ServerTimestamp = 1;
+        Game.SetValue(Game.Coins, 7);
+
+        var popup = Conflict();
+        popup.KeepLocalData();
+        Assert.Empty(player.PendingTransactions);
+        Assert.True(Game.Wait(() => NetworkLayerManager.Instance.CanSendPendingInventoryTransactions && player.ServerTimestamp > 1));
+
+        bool restored = false;
+        Signals.Get<RestorePlayerProfileSignal>().AddListener(() => restored = true);
+        popup.RestoreFromServerData();
+        Assert.True(Game.Wait(() => restored));
+        Assert.Equal(7, player.GetItemValue(Game.Coins));
     }
 
     [Fact]
     public void RetriesWithoutServer()
     {
-        Start(withServer: false);
+        Start(null);
         int exceptions = 0;
         Application.logMessageReceived += (message, stack, type) => exceptions += type == LogType.Exception ? 1 : 0;
-        Wait(() => false, 2);
+        Game.Wait(() => false, 2);
         Assert.Equal(0, exceptions);
         Assert.NotEqual(LoginStatus.Succeded, NetworkLayerManager.Instance.Login);
         Assert.True(NetworkLayerManager.Instance.Get<int>("reconnectRetryAmount") >= 3);

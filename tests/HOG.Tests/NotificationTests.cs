@@ -1,7 +1,6 @@
 // Notifications: flags kept in the Notifications inventory through transactions, shown as the navigation bar's badge,
 // and the story notification that pops up once the next beat's unlock becomes affordable.
 using Source.Zenlevel.HOG.UI.Metagame;
-using UnityEngine.UI;
 using Xunit;
 using Zenlevel.HOG.Chapters;
 using Zenlevel.HOG.Inventory.Items;
@@ -12,7 +11,7 @@ using Zenlevel.HOG.Quests;
 using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.UI.Metagame;
 
-public class NotificationTests : GameTest
+public class NotificationTests
 {
     [Fact]
     public void QuestBadgeAppearsAndClears()

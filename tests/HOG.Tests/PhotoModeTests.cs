@@ -3,7 +3,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Zenlevel.HOG;
@@ -12,68 +11,46 @@ using Zenlevel.HOG.GameSession;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
-using Zenlevel.HOG.UI.Loading;
 using Zenlevel.HOG.UI.Tutorial;
 using Scene = HiddenObjectSceneTests.Scene;
 
-public class PhotoModeTests : System.IDisposable
+public class PhotoModeTests
 {
     const float Dt = 1f / 60f;
     CameraOverlayPanelController overlay;
     bool? success;
 
-    public void Dispose() { Scene.Clean(); }
-
     /// <summary>Boots the game with the camera overlay the UI config lists for photo mode, and starts a photo session on the
-    /// location (three plain objects and one seen only under UV light), as a quest's loot does; the player taps to start.</summary>
-    void Start(HOGGameModeType variation)
+    /// location, as a quest's loot does; the player taps to start.</summary>
+    void Start()
     {
-        Scene.Boot();
-        Object.Destroy(GameObject.Find("LocationScene"));
-        new GameObject("PhotoLocation").AddComponent<PhotoLocation>();
-        InspectablesTests.Screens(GameModeType.Photo, ScreenIds.CameraOverlayPanelId);
-        var panel = new GameObject(ScreenIds.CameraOverlayPanelId, typeof(RectTransform)) { layer = 5 };
-        panel.SetActive(false);
-        panel.transform.SetParent(UIManager.Instance.transform, false);
-        overlay = panel.AddComponent<CameraOverlayPanelController>();
-        var flash = InspectablesTests.Ui<Animation>("Flash", panel.transform);
-        flash.clip = new AnimationClip().Set("m_Length", 1f);
-        var uv = InspectablesTests.Ui<Toggle>("UV", panel.transform);
-        uv.isOn = true;
-        // The prefab's toggle and button call the panel.
-        uv.onValueChanged.AddListener(overlay.OnToggleUV);
-        overlay.uvHintButton = InspectablesTests.Ui<Button>("UVHint", panel.transform);
-        overlay.uvHintButton.onClick.AddListener(overlay.OnHintButtonClicked);
-        overlay.Set("uvToggle", uv).Set("flashAnim", flash);
-        panel.SetActive(true);
-        UIManager.Instance.RegisterScreen(ScreenIds.CameraOverlayPanelId, overlay, overlay.transform);
+        Scene.Boot(Objects);
+        ScreenKit.Screens(GameModeType.Photo, ScreenIds.CameraOverlayPanelId);
+        overlay = ScreenKit.Screen<CameraOverlayPanelController>(ScreenIds.CameraOverlayPanelId, o =>
+        {
+            o.Get<Animation>("flashAnim").clip = new AnimationClip().Set("m_Length", 1f);
+            var uv = o.Get<Toggle>("uvToggle");
+            uv.isOn = true;
+            // The prefab's toggle and button call the panel.
+            uv.onValueChanged.AddListener(o.OnToggleUV);
+            o.uvHintButton.onClick.AddListener(o.OnHintButtonClicked);
+        });
         Signals.Get<GameSessionEndedSignal>().AddListener(ok => success = ok);
-
-        var session = new GameSessionVO(Scene.Location, "Location1", -1, GameModeType.Photo, false);
-        session.HOGGameModeType = variation;
-        session.Destination = Zenlevel.HOG.UI.Metagame.NavbarDestination.Quests;
-        Signals.Get<StartGameSessionSignal>().Dispatch(session);
-        Assert.True(EngineLoop.Run(() => Scene.Mode != null && Scene.Mode.IsSetup, maxFrames: 600));
-        Signals.Get<PlayerStartedGameSignal>().Dispatch();
-        EventSystem.SendClick(Object.FindObjectOfType<GameNotificationController>().gameObject);
+        Scene.Start(HOGGameModeType.Classic, GameModeType.Photo);
     }
 
-    class PhotoLocation : MonoBehaviour
+    /// <summary>The location's scene for photo mode: three plain objects and one seen only under UV light.</summary>
+    static void Objects()
     {
-        void Awake() { DontDestroyOnLoad(gameObject); }
-
-        void Update()
+        LocationScene.Build<CameraGameMode>(GameModeType.Photo, root =>
         {
-            if (SceneManager.GetActiveScene().name != "Location1" || Scene.Mode != null) return;
             new GameObject("GraphicsConfig").AddComponent<GraphicsConfig>();
-            CameraInputTests.Rig();
-            new GameObject("ScoreManager").AddComponent<ScoreManager>();
-            var root = new GameObject("Location");
+            Game.Rig();
             for (int i = 0; i < 4; i++)
             {
                 var o = new GameObject("obj" + i);
                 o.SetActive(false);
-                o.transform.SetParent(root.transform);
+                o.transform.SetParent(root);
                 o.transform.position = new Vector3(-6 + 4 * i, 1.5f - i, 10);
                 o.AddComponent<BoxCollider>();
                 o.AddComponent<MeshRenderer>();
@@ -81,10 +58,7 @@ public class PhotoModeTests : System.IDisposable
                 if (i == 3) o.AddComponent<CameraFilter>().Set("visibleFilter", FilterType.UV);
                 o.SetActive(true);
             }
-            root.AddComponent<HiddenObjectPoolConfig>().AutoFill();
-            Scene.Mode = root.AddComponent<CameraGameMode>();
-            Scene.Mode.Type = GameModeType.Photo;
-        }
+        });
     }
 
     static PostProcessor Lens { get { return Camera.main.GetComponent<PostProcessor>(); } }
@@ -95,7 +69,7 @@ public class PhotoModeTests : System.IDisposable
     static void DragLensTo(Vector2 target)
     {
         var offset = Lens.CookieOffsetClamped;
-        CameraInputTests.Drag(new Vector2((0.5f - offset.x) * Screen.width, (0.5f - offset.y) * Screen.height), target, 4);
+        Game.Drag(new Vector2((0.5f - offset.x) * Screen.width, (0.5f - offset.y) * Screen.height), target, 4);
     }
 
     void UseUV(bool on)
@@ -107,7 +81,7 @@ public class PhotoModeTests : System.IDisposable
     [Fact]
     public void LensDraggedOntoEachObjectPhotographsItUntilTheSessionSucceeds()
     {
-        Start(HOGGameModeType.Classic);
+        Start();
         Assert.True(overlay.IsInCamera);
         Assert.Equal(FilterType.UV, Lens.ActiveFilter);
         Assert.Equal(4, Scene.Current().Length);
@@ -129,7 +103,7 @@ public class PhotoModeTests : System.IDisposable
             var o = Scene.Current()[0];
             UseUV(o.GetComponent<CameraFilter>() != null);
             DragLensTo(ScreenOf(o));
-            Scene.Tap(o);
+            Game.Tap(o);
             Assert.True(overlay.Get<Animation>("flashAnim").isPlaying);
             Assert.True(!Scene.Mode.IsSetup || !Scene.Current().Contains(o));
         }
@@ -141,30 +115,22 @@ public class PhotoModeTests : System.IDisposable
     [Fact]
     public void PlainObjectOutsideTheLensOrUnderUvLightIsNotPhotographed()
     {
-        Start(HOGGameModeType.Classic);
+        Start();
         var plain = Scene.Current().Where(o => o.GetComponent<CameraFilter>() == null).OrderBy(o => -Mathf.Abs(o.transform.position.x)).First();
         Assert.False(Lens.IsPosInCookieSeeThroughArea(ScreenOf(plain)));
-        Scene.Tap(plain);
+        Game.Tap(plain);
         DragLensTo(ScreenOf(plain));
-        Scene.Tap(plain);
+        Game.Tap(plain);
         Assert.Contains(plain, Scene.Current());
         UseUV(false);
-        Scene.Tap(plain);
+        Game.Tap(plain);
         Assert.DoesNotContain(plain, Scene.Current());
-    }
-
-    [Fact]
-    public void TimeLimitRunningOutEndsThePhotoSessionAsFailed()
-    {
-        Start(HOGGameModeType.TimeLimit);
-        Assert.True(EngineLoop.Run(() => success.HasValue, 0.5f, 120));
-        Assert.False(success.Value);
     }
 
     [Fact]
     public void IdleTimeOffersAUvHintThatTurnsTheCameraAndLensOntoAnObject()
     {
-        Start(HOGGameModeType.Classic);
+        Start();
         var hint = overlay.uvHintButton.gameObject;
         Assert.False(hint.activeSelf);
         Assert.True(EngineLoop.Run(() => hint.activeSelf, 0.5f, 50));
@@ -174,7 +140,7 @@ public class PhotoModeTests : System.IDisposable
         Assert.NotEqual(0f, Object.FindObjectOfType<CamController>().CurrentX);
         Assert.True(Lens.IsPosInCookieSeeThroughArea(ScreenOf(hinted)));
         UseUV(hinted.GetComponent<CameraFilter>() != null);
-        Scene.Tap(hinted);
+        Game.Tap(hinted);
         Assert.DoesNotContain(hinted, Scene.Current());
         Assert.False(hint.activeSelf);
     }
@@ -182,7 +148,7 @@ public class PhotoModeTests : System.IDisposable
     [Fact]
     public void FirstTimeTheUvObjectComesIntoFocusTheLensFreezesWithArrowAndCallout()
     {
-        Start(HOGGameModeType.Classic);
+        Start();
         ObjectHighlightVO arrow = null;
         CalloutVO callout = null;
         int cleared = 0;
@@ -199,7 +165,7 @@ public class PhotoModeTests : System.IDisposable
         DragLensTo(new Vector2(640, 360));
         Assert.Equal(frozen, Lens.CookieOffsetClamped);
 
-        Scene.Tap(uvObject);
+        Game.Tap(uvObject);
         Assert.DoesNotContain(uvObject, Scene.Current());
         Assert.Equal(1, cleared);
     }

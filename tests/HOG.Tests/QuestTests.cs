@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
-using Source.Zenlevel.HOG.Quests;
 using Source.Zenlevel.HOG.TrustSystem;
 using Source.Zenlevel.HOG.UI.Component;
 using Zenlevel.HOG.GameMode;
@@ -22,47 +21,31 @@ using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
 
-public class QuestTests : System.IDisposable
+public class QuestTests
 {
-    /// <summary>The game's listeners go with the test, so no later test hears them.</summary>
-    public void Dispose() { TestKit.Reset(); }
+    const int Coins = Game.Coins, Gems = Game.Gems, Location1 = Game.Location1, Alice = 30, AliceQuest = 40, Necklace = 41, AliceLevel1 = 50;
 
-    const int Coins = 4, Gems = 5, Location1 = 3, Alice = 30, AliceQuest = 40, Necklace = 41, AliceLevel1 = 50;
-
-    static Item[] Items()
+    /// <summary>The game started, and Alice, her necklace quest, its loot and her first trust level added to its data.</summary>
+    static void BootWithAlice()
     {
+        Game.Boot();
         var levels = new TrustLevelList();
         levels.Items.Add(new TrustLevelEntry { TrustRequirement = 10, Reward = AliceLevel1 });
         levels.Items.Add(new TrustLevelEntry { TrustRequirement = 30, Reward = AliceLevel1 + 1 });
-        return new Item[]
-        {
-            Boot.Item<Character>(Alice, "alice", "quests", new[] { AliceQuest }, "unlockedBy", -1, "trustLevelList", levels),
-            Boot.Item<Quest>(AliceQuest, "alice_necklace", "unlockRequirements", Boot.Values(Location1, -1),
-                "lootItems", Boot.Values(Necklace, 1), "rewards", Boot.Values(Coins, 25, Alice, 10),
-                "hogGameMode", HOGGameModeType.Classic),
-            Boot.Item<Loot>(Necklace, "necklace", "locations", new[] { Location1 }, "dropRate", new float[3]),
-            Boot.Item<TrustLevel>(AliceLevel1, "alice_trust_1", "characterId", Alice, "packageContents", Boot.Values(Gems, 5)),
-        };
+        Game.Item<Character>(Alice, "alice", "quests", new[] { AliceQuest }, "unlockedBy", -1, "trustLevelList", levels);
+        Game.Item<Quest>(AliceQuest, "alice_necklace", "unlockRequirements", Game.Values(Location1, -1),
+            "lootItems", Game.Values(Necklace, 1), "rewards", Game.Values(Coins, 25, Alice, 10), "hogGameMode", HOGGameModeType.Classic);
+        Game.Item<Loot>(Necklace, "necklace", "locations", new[] { Location1 }, "dropRate", new float[3]);
+        Game.Item<TrustLevel>(AliceLevel1, "alice_trust_1", "characterId", Alice, "packageContents", Game.Values(Gems, 5));
     }
 
-    /// <summary>A dialog prefab as the UI loader registers it.</summary>
-    static T Dialog<T>(string id) where T : Component
+    static QuestDetailsDialogController Details()
     {
-        var rect = Boot.UI<RectTransform>(id);
-        rect.gameObject.SetActive(false);
-        var dialog = rect.gameObject.AddComponent<T>().Wire();
-        UIManager.Instance.RegisterScreen(id, (IUIScreenController)dialog, rect);
-        return dialog;
-    }
-
-    static QuestDetailsDialogController Details(Transform prefabs)
-    {
-        var lootRow = Boot.UI<LootItemComponent>("LootRow", prefabs).Wire();
+        var lootRow = ScreenKit.UI<LootItemComponent>("LootRow", ScreenKit.Prefabs).Wire();
         lootRow.gameObject.AddComponent<UIRegistryComponent>();
-        var details = Dialog<QuestDetailsDialogController>("QuestDetailsDialog").Set("lootItemPrefab", lootRow);
-        details.Set("trustSlider", Boot.UI<Image>("Trust", details).gameObject.AddComponent<ImageFillAnimator>());
-        var claim = details.Get<Button>("claimButton");
-        claim.onClick.AddListener(details.Collect);
+        var details = ScreenKit.Screen<QuestDetailsDialogController>("QuestDetailsDialog", d => d.Set("lootItemPrefab", lootRow)
+            .Set("trustSlider", ScreenKit.UI<Image>("Trust", d).gameObject.AddComponent<ImageFillAnimator>()));
+        details.Get<Button>("claimButton").onClick.AddListener(details.Collect);
         return details;
     }
 
@@ -74,23 +57,18 @@ public class QuestTests : System.IDisposable
     [Fact]
     public void QuestGoesFromAvailableToClaimedWithRewardAndTrust()
     {
-        Boot.Game(Items());
-        var managers = new GameObject("Managers");
-        managers.AddComponent<QuestNotificationRelay>();
-        managers.AddComponent<GameSessionController>();
+        BootWithAlice();
         QuestManager.Instance.Initialize();
         TrustManager.Instance.Initialize();
-        var prefabs = Boot.Canvas();
-        var row = Boot.UI<QuestComponent>("QuestRow", prefabs).Wire();
+        ScreenKit.FlyingElements();
+        var row = ScreenKit.UI<QuestComponent>("QuestRow", ScreenKit.Prefabs).Wire();
         row.gameObject.AddComponent<UIRegistryComponent>();
-        var list = Dialog<QuestListDialogController>("QuestListDialog").Set("listItemPrefab", row);
-        var details = Details(prefabs);
-        var popup = Dialog<TrustPopupController>("TrustPopup").Set("templateReward", Boot.UI<TrustRewardComponent>("Reward", prefabs).Wire());
+        var list = ScreenKit.Screen<QuestListDialogController>("QuestListDialog", l => l.Set("listItemPrefab", row));
+        var details = Details();
+        var popup = ScreenKit.Screen<TrustPopupController>("TrustPopup");
         Assert.Empty(QuestManager.Instance.GetQuestsByCharacter(Alice));
 
-        var location = new Transaction();
-        location.Credits.Add(new TransactionElement(Location1, 1));
-        TransactionManager.Instance.AttemptTransaction(location);
+        Game.Credit(Location1, 1);
         var necklace = QuestManager.Instance.GetQuestsByCharacter(Alice).Single();
         Assert.True(necklace.HasStateActive(QuestState.Unlocked));
         Assert.Equal(NotificationType.New, Badge(AliceQuest));
@@ -112,7 +90,7 @@ public class QuestTests : System.IDisposable
         };
         Signals.Get<StartGameModeSignal>().AddListener(gameMode);
         EventSystem.SendClick(details.GetComponentInChildren<LootItemComponent>().Get<Button>("button").gameObject);
-        Assert.True(Boot.Frames(() => started));
+        Assert.True(EngineLoop.Run(() => started));
         Signals.Get<StartGameModeSignal>().RemoveListener(gameMode);
         Loot found = null;
         Signals.Get<LootFoundSignal>().AddListener((obj, loot) => found = loot);
@@ -125,7 +103,7 @@ public class QuestTests : System.IDisposable
         Assert.True(necklace.HasStateActive(QuestState.Claimable));
         Assert.Equal(NotificationType.Unclaimed, Badge(AliceQuest));
         EventSystem.SendClick(details.Get<Button>("claimButton").gameObject);
-        Assert.True(Boot.Frames(() => popup.gameObject.activeSelf));
+        Assert.True(EngineLoop.Run(() => popup.gameObject.activeSelf));
         Assert.Equal("1", popup.Get<Text>("trustLevelLabel").text);
         popup.CollectRewards();
 
@@ -142,12 +120,11 @@ public class QuestTests : System.IDisposable
     public void ClaimedQuestIsRedrawnWhenNoneIsShown()
     {
         const int Bob = 31, Again = 42, Later = 43;
-        Boot.Game(Boot.Item<Character>(Bob, "bob", "quests", new[] { Again, Later }, "unlockedBy", -1),
-            Boot.Item<Quest>(Again, "bob_again", "randomDraw", true),
-            Boot.Item<Quest>(Later, "bob_later", "unlockRequirements", Boot.Values(Gems, 1)));
-        var claimed = new Transaction();
-        claimed.Overwrites.Add(new TransactionElement(Again, (long)QuestState.Claimed));
-        TransactionManager.Instance.AttemptTransaction(claimed);
+        Game.Boot();
+        Game.Item<Character>(Bob, "bob", "quests", new[] { Again, Later }, "unlockedBy", -1);
+        Game.Item<Quest>(Again, "bob_again", "randomDraw", true);
+        Game.Item<Quest>(Later, "bob_later", "unlockRequirements", Game.Values(Gems, 1));
+        Game.SetValue(Again, (long)QuestState.Claimed);
         QuestManager.Instance.Initialize();
 
         var pool = QuestManager.Instance.GetCharacterPool(Bob);
@@ -161,7 +138,7 @@ public class QuestTests : System.IDisposable
     [Fact]
     public void QuestOfACharacterAtTopTrustIsClaimedWithoutLevelUp()
     {
-        Boot.Game(Items());
+        BootWithAlice();
         var state = new Transaction();
         state.Credits.Add(new TransactionElement(Location1, 1));
         state.Credits.Add(new TransactionElement(Necklace, 1));
@@ -170,13 +147,14 @@ public class QuestTests : System.IDisposable
         TransactionManager.Instance.AttemptTransaction(state);
         QuestManager.Instance.Initialize();
         TrustManager.Instance.Initialize();
-        var details = Details(Boot.Canvas());
-        var popup = Dialog<TrustPopupController>("TrustPopup");
+        ScreenKit.FlyingElements();
+        var details = Details();
+        var popup = ScreenKit.Screen<TrustPopupController>("TrustPopup");
         var necklace = QuestManager.Instance.GetQuestsByCharacter(Alice).Single();
 
         QuestListDialogController.OpenQuestDialog(necklace, necklace.Character);
         EventSystem.SendClick(details.Get<Button>("claimButton").gameObject);
-        Assert.True(Boot.Frames(() => necklace.HasStateActive(QuestState.Claimed)));
+        Assert.True(EngineLoop.Run(() => necklace.HasStateActive(QuestState.Claimed)));
         Assert.False(popup.gameObject.activeSelf);
         Assert.Equal(125, ModelManager.Instance.Player.GetItemValue(Coins));
         Assert.Equal(30, ModelManager.Instance.Player.GetItemValue(Alice));

@@ -9,7 +9,6 @@ public class SceneSingletonTests
     [Fact]
     public void PlacedSingletonSurvivesSceneLoad()
     {
-        TestKit.Reset();
         var managers = new GameObject("Managers");
         managers.SetActive(false);
         new GameObject("Watcher").transform.SetParent(managers.transform);

@@ -1,15 +1,16 @@
-// Shared by the metagame tests: screens and their parts as the editor makes them, built in code. Every serialized
-// Object field left unset gets its own child holding a component of the field's type (or a fresh asset), a few levels deep.
+// Shared by the tests: screens and their parts as the editor makes them, built in code. Every serialized Object field
+// left unset gets its own child holding a component of the field's type (or a fresh asset), a few levels deep.
 using System;
-using System.IO;
+using System.Linq;
 using System.Reflection;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Zenlevel.HOG.UI;
 using Object = UnityEngine.Object;
 
 public static class ScreenKit
 {
+    static Transform prefabs;
+
     /// <summary>The object as a prefab holds it; setup sets what the editor would, then Awake runs.</summary>
     public static T Build<T>(Action<T> setup = null, Transform parent = null, int depth = 4) where T : Component
     {
@@ -35,6 +36,50 @@ public static class ScreenKit
             properties.HideOnForegroundLost = true;
             setup?.Invoke(tab);
         });
+    }
+
+    /// <summary>The panel of the game's UI that flies currencies and items to their places.</summary>
+    public static void FlyingElements()
+    {
+        Build<Zenlevel.HOG.UI.Metagame.FlyingElementsPanelController>(parent: UIManager.Instance.transform);
+    }
+
+    /// <summary>A game mode's panels, as the UI config lists them.</summary>
+    public static void Screens(Zenlevel.HOG.GameMode.GameModeType mode, string panelId)
+    {
+        var screens = ScriptableObject.CreateInstance<Zenlevel.HOG.GameMode.GameModeUIConfig>().Set("panelIds", new[] { panelId });
+        Zenlevel.HOG.ConfigManager.Instance.UIConfig.Get<GameModeUIConfigList>("uiForGameModes").Items.Add(new GameModeUIConfigEntry().Set("gameModeType", mode).Set("gameModeConfig", screens));
+    }
+
+    /// <summary>A bare UI object: on the UI layer, with a RectTransform, under the given parent.</summary>
+    public static T UI<T>(string name, Component parent = null) where T : Component
+    {
+        var go = new GameObject(name) { layer = 5 };
+        go.AddComponent<RectTransform>();
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    /// <summary>The editor's wiring of a component added by the test: its unset fields filled as Build fills them.</summary>
+    public static T Wire<T>(this T component, int depth = 2) where T : Component
+    {
+        Fill(component, depth);
+        return component;
+    }
+
+    /// <summary>Where a test keeps the prefabs a screen copies: inactive, so only the copies run.</summary>
+    public static Transform Prefabs
+    {
+        get
+        {
+            if (prefabs == null)
+            {
+                prefabs = new GameObject("Prefabs").transform;
+                prefabs.gameObject.SetActive(false);
+                Object.DontDestroyOnLoad(prefabs.gameObject);
+            }
+            return prefabs;
+        }
     }
 
     static Component Build(Type type, string name, Transform parent, int depth, Action<Component> setup = null)
@@ -75,131 +120,44 @@ public static class ScreenKit
         }
     }
 
+    /// <summary>Fills the unset fields; an array of parts gets two, an engine base class its first concrete kind.</summary>
     static void Fill(Component c, int depth)
     {
         for (var t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != null; t = t.BaseType)
         {
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                var ft = f.FieldType;
                 if (!(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
-                if (f.Name == "stateConfiguration") States((System.Collections.IList)f.GetValue(c), ft.GetGenericArguments()[0]);
-                if (!typeof(Object).IsAssignableFrom(ft) || ft.IsAbstract || (Object)f.GetValue(c) != null) continue;
-                if (typeof(Component).IsAssignableFrom(ft))
+                if (f.Name == "stateConfiguration") States((System.Collections.IList)f.GetValue(c), f.FieldType.GetGenericArguments()[0]);
+                var value = f.GetValue(c);
+                if (value is Array a ? a.Length > 0 : value is Object o && o != null) continue;
+                var ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (ft.IsAbstract && typeof(Component).IsAssignableFrom(ft) && ft.Assembly != typeof(UIManager).Assembly)
+                    ft = ft.Assembly.GetTypes().FirstOrDefault(k => !k.IsAbstract && ft.IsAssignableFrom(k));
+                if (ft == null || !typeof(Object).IsAssignableFrom(ft) || ft.IsAbstract) continue;
+                if (!f.FieldType.IsArray) f.SetValue(c, Part(ft, f.Name, c, depth));
+                else if (typeof(Component).IsAssignableFrom(ft) && depth > 0 || ft == typeof(GameObject))
                 {
-                    if (depth == 0) continue;
-                    // Templates and prefabs are copied by the screen: they sit under an inactive holder, so only the copies run.
-                    bool copied = f.Name.ToLower().Contains("template") || f.Name.ToLower().Contains("prefab");
-                    f.SetValue(c, Build(ft, f.Name, copied ? Holder(c.transform) : c.transform, depth - 1));
+                    var parts = Array.CreateInstance(ft, 2);
+                    for (int i = 0; i < 2; i++) parts.SetValue(Part(ft, f.Name + i, c, depth), i);
+                    f.SetValue(c, parts);
                 }
-                else if (ft == typeof(GameObject)) f.SetValue(c, Build(typeof(RectTransform), f.Name, c.transform, 0).gameObject);
-                else if (typeof(ScriptableObject).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, typeof(ScriptableObject).GetMethod("CreateInstance", Type.EmptyTypes).MakeGenericMethod(ft).Invoke(null, null));
-                else if (ft == typeof(Material)) f.SetValue(c, new Material(Shader.Find("UI/Default")));
             }
         }
     }
-}
 
-/// <summary>Base of the tests that start the game: the bundle loader it initialized is let go after each.</summary>
-public abstract class GameTest : IDisposable
-{
-    public void Dispose()
+    static object Part(Type ft, string name, Component c, int depth)
     {
-        Zenlevel.AssetBundle.AssetBundleManager.Dispose();
-    }
-}
-
-/// <summary>The game started as the host starts it (the Init scene up to the Metagame scene), and the player's items.</summary>
-public static class Game
-{
-    public const int Coins = 4, Gems = 5, Energy = 6, Chapter1 = 2, Location1 = 3;
-
-    /// <summary>Started in a fresh save folder, or again in the one given. With content, the CDN is a copy of the stand-in's
-    /// that also holds the test's own bundle (its assets added to the manifest) and its changes to the configs bundle.</summary>
-    public static void Boot(string save = null, string bundle = null, Action<JsonNode> configs = null)
-    {
-        TestKit.Reset();
-        typeof(Zenlevel.HOG.DownloadManager.HOGDownloadManager).GetField("itemDB", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        save = save ?? Path.Combine(Path.GetTempPath(), "hog-map-" + Guid.NewGuid().ToString("N"));
-        string cdn = bundle == null && configs == null ? null : Cdn(Path.Combine(save, "cdn"), bundle, configs);
-        InitScene.Build(save);
-        if (cdn != null)
+        if (typeof(Component).IsAssignableFrom(ft))
         {
-            var config = Zenlevel.HOG.HOGBootstrap.Instance.GameConfig;
-            var where = config.Get<Zenlevel.HOG.Config.CDN>("cdn");
-            where.aws.root = cdn.TrimStart('/');
-            config.Set("cdn", where);
+            if (depth == 0) return null;
+            // Templates and prefabs are copied by the screen: they sit under an inactive holder, so only the copies run.
+            bool copied = name.ToLower().Contains("template") || name.ToLower().Contains("prefab");
+            return Build(ft, name, copied ? Holder(c.transform) : c.transform, depth - 1);
         }
-        if (!EngineLoop.Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Metagame", maxFrames: 3000))
-            throw new TimeoutException("the game did not reach the Metagame scene");
-        Item<Zenlevel.HOG.Inventory.Items.Item>(413, "current_chapter");
-    }
-
-    static string Cdn(string cdn, string bundle, Action<JsonNode> configs)
-    {
-        string android = Directory.CreateDirectory(Path.Combine(cdn, "Android")).FullName;
-        foreach (var file in Directory.GetFiles(Path.Combine(InitScene.Root, "stubs", "cdn", "Android"))) File.Copy(file, Path.Combine(android, Path.GetFileName(file)));
-        if (configs != null) Edit(Path.Combine(android, "configs"), configs);
-        if (bundle == null) return cdn;
-        File.WriteAllText(Path.Combine(android, "test"), bundle);
-        Edit(Path.Combine(android, "uber_manifest"), manifest =>
-        {
-            var fields = manifest["assets"]["UberRemoteManifest"]["fields"];
-            foreach (var asset in JsonNode.Parse(bundle)["assets"].AsObject())
-            {
-                fields["assetName"].AsArray().Add(asset.Key);
-                fields["assetBundle"].AsArray().Add("test");
-            }
-            fields["manifests"].AsArray().Add(new JsonObject { ["fullName"] = "test", ["name"] = "test", ["hash"] = "00000000000000000000000000000001" });
-        });
-        return cdn;
-    }
-
-    static void Edit(string path, Action<JsonNode> edit)
-    {
-        var json = JsonNode.Parse(File.ReadAllText(path));
-        edit(json);
-        File.WriteAllText(path, json.ToJsonString());
-    }
-
-    /// <summary>An item as the editor makes it, added to the item database: its id, name and type, then fields as pairs.</summary>
-    public static T Item<T>(int id, string name, params object[] fields) where T : Zenlevel.HOG.Inventory.Items.Item
-    {
-        // As the bundle loader makes an asset whose class has no parameterless constructor.
-        var item = typeof(T).GetConstructor(Type.EmptyTypes) != null ? ScriptableObject.CreateInstance<T>()
-            : (T)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(T));
-        return Add(item, id, name, fields);
-    }
-
-    public static T Add<T>(T item, int id, string name, params object[] fields) where T : Zenlevel.HOG.Inventory.Items.Item
-    {
-        // As the bundle loader leaves no serialized field null.
-        typeof(Object).Assembly.GetType("UnityEngine.Internal.SerializationRules").GetMethod("FillNulls", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { item, 0 });
-        item.Id = id;
-        item.name = item.ItemName = name;
-        item.Type = (Zenlevel.HOG.Inventory.ItemType)Enum.Parse(typeof(Zenlevel.HOG.Inventory.ItemType), typeof(T).Name);
-        for (int i = 0; i < fields.Length; i += 2) item.Set((string)fields[i], fields[i + 1]);
-        Zenlevel.HOG.Model.ModelManager.Instance.ItemDatabase.AddItem(item);
-        return item;
-    }
-
-    public static Zenlevel.HOG.Inventory.Items.ReorderableListValue Values(params int[] pairs)
-    {
-        var list = new Zenlevel.HOG.Inventory.Items.ReorderableListValue();
-        for (int i = 0; i < pairs.Length; i += 2) list.Items.Add(new Zenlevel.HOG.Inventory.Items.ItemValue(pairs[i], pairs[i + 1]));
-        return list;
-    }
-
-    public static long Value(int itemId)
-    {
-        return Zenlevel.HOG.Model.ModelManager.Instance.Player.GetItemValue(itemId, Zenlevel.HOG.Profile.PlayerInventoryType.Inventory);
-    }
-
-    /// <summary>The player's amount of an item, written as the game writes it: an overwrite transaction.</summary>
-    public static void SetValue(int itemId, long value)
-    {
-        var tx = new Zenlevel.HOG.Transactions.Transaction();
-        tx.Overwrites.Add(new Zenlevel.HOG.Transactions.TransactionElement(itemId, value));
-        if (!Zenlevel.HOG.Transactions.TransactionManager.Instance.AttemptTransaction(tx)) throw new InvalidOperationException("overwrite refused");
+        if (ft == typeof(GameObject)) return Build(typeof(RectTransform), name, c.transform, 0).gameObject;
+        if (typeof(ScriptableObject).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) return typeof(ScriptableObject).GetMethod("CreateInstance").MakeGenericMethod(ft).Invoke(null, null);
+        if (ft == typeof(Material)) return new Material(Shader.Find("UI/Default"));
+        return null;
     }
 }

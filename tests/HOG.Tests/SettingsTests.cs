@@ -1,7 +1,5 @@
 // The settings dialog in a game started from the host's Init scene: its toggles reach the audio manager (the FMOD
 // stand-in, banks from the stand-in CDN) and outlive a restart; its Facebook connect ends not connected.
-using System;
-using System.IO;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -14,14 +12,13 @@ using Zenlevel.HOG.Network;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame.Settings;
 
-public class SettingsTests : IDisposable
+public class SettingsTests
 {
-    public void Dispose() { TestKit.Reset(); }
-
-    /// <summary>Starts (or restarts, given the same folder) the game and opens the settings dialog as its prefab holds it.</summary>
-    static SettingsDialogController Open(string player)
+    /// <summary>Starts (or restarts) the game and opens the settings dialog as its prefab holds it.</summary>
+    static SettingsDialogController Open(bool restart = false)
     {
-        Game.Boot(player);
+        if (restart) Game.Restart();
+        else Game.Boot();
         var dialog = ScreenKit.Screen<SettingsDialogController>("SettingsDialog", d => d.Get<Slider>("cameraSpeed").maxValue = 2);
         UIManager.Instance.OpenDialog("SettingsDialog");
         return dialog;
@@ -30,8 +27,7 @@ public class SettingsTests : IDisposable
     [Fact]
     public void SettingsReachTheAudioAndOutliveARestart()
     {
-        string player = Path.Combine(Path.GetTempPath(), "hog-settings-" + Guid.NewGuid().ToString("N"));
-        var dialog = Open(player);
+        var dialog = Open();
         var audio = HOGAudioManager.Instance;
         Assert.True(audio.IsEventPlaying("event:/music/metagame_1"));
         Assert.Equal(1f, audio.GetVcaVolume(HOGAudioManager.VCA_MUSIC));
@@ -49,7 +45,7 @@ public class SettingsTests : IDisposable
         dialog.Close();
 
         AssetBundleLoader.IsAllowedToDownloadUnderMobileData = false;
-        dialog = Open(player);
+        dialog = Open(restart: true);
         Assert.True(FMODUnity.RuntimeManager.Muted);
         Assert.True(AssetBundleLoader.IsAllowedToDownloadUnderMobileData);
         Assert.True(dialog.Get<Toggle>("music").isOn);
@@ -61,7 +57,7 @@ public class SettingsTests : IDisposable
     [Fact]
     public void FacebookConnectEndsNotConnected()
     {
-        var dialog = Open(null);
+        var dialog = Open();
         var lockPanel = ScreenKit.Screen<LockPanelController>("LockPanel");
         UIManager.Instance.ShowPanel("LockPanel");
         var disconnected = dialog.Get<RectTransform>("disconnectedPanel");

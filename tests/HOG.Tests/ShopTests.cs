@@ -18,57 +18,41 @@ using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
 using Zenlevel.HOG.Network;
 using Zenlevel.HOG.Profile;
-using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.Shop;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
 
-public class ShopTests : System.IDisposable
+public class ShopTests
 {
-    /// <summary>The game's listeners go with the test, so no later test hears them.</summary>
-    public void Dispose() { TestKit.Reset(); }
-
-    const int Coins = 4, Gems = 5;
+    const int Coins = Game.Coins, Gems = Game.Gems;
 
     static ShopItemPack Pack(int id, string name, ShopCategory category, params object[] fields)
     {
-        return Boot.Item<ShopItemPack>(id, name, new object[] { "shopCategory", category }.Concat(fields).ToArray());
+        return Game.Item<ShopItemPack>(id, name, new object[] { "shopCategory", category }.Concat(fields).ToArray());
     }
 
-    /// <summary>The shop dialog prefab (a tab per category, a card per pack) registered with the UI and opened on a category.</summary>
+    /// <summary>The shop dialog prefab (a tab per category, a card per pack) registered with the UI and opened on a category,
+    /// the shop manager reading the packs the test added.</summary>
     static ShopDialogController OpenShop(ShopCategory open, params ShopCategory[] tabs)
     {
-        var prefabs = Boot.Canvas();
-        var button = Boot.UI<IconButton>("IconButton", prefabs);
-        button.Icon = Boot.UI<Image>("Icon", button);
-        button.Label = Boot.UI<Text>("Label", button);
-        var card = Boot.UI<ShopItemRendererComponent>("ShopItemRenderer", prefabs).Wire()
-            .Set("shopItemEffectRendererPrefab", Boot.UI<ShopItemEffectRenderer>("ItemEffect", prefabs).Wire())
-            .Set("noVideoAdOverlay", Boot.UI<VideoAdTimerComponent>("NoVideoAd", prefabs).Wire()).Set("iconButton", button);
-        button.transform.SetParent(card.Get<GameObject>("buyButton").transform, false);
-        card.Get<VideoAdTimerComponent>("noVideoAdOverlay").transform.SetParent(card.transform, false);
-
-        var dialog = Boot.UI<RectTransform>("ShopDialog");
-        dialog.gameObject.SetActive(false);
-        dialog.gameObject.AddComponent<DialogTabControlsComponent>().Wire()
-            .Set("tabsPrefabs", tabs.Select(category => Tab(prefabs, category, card)).ToArray())
-            .Set("controls", Boot.UI<HorizontalLayoutGroup>("Tabs", dialog)).Set("ControlButtonPrefab", Boot.UI<DialogTabControlButton>("TabButton", prefabs).Wire());
-        var shop = dialog.gameObject.AddComponent<ShopDialogController>().Set("properties", new ShopDialogProperties(ShopCategory.None, null));
-        UIManager.Instance.RegisterScreen("ShopDialog", shop, dialog);
+        ShopManager.Instance.Initialize();
+        ScreenKit.FlyingElements();
+        var card = ScreenKit.Build<ShopItemRendererComponent>(c => c.Get<IconButton>("iconButton").transform.SetParent(c.Get<GameObject>("buyButton").transform, false), ScreenKit.Prefabs);
+        var shop = ScreenKit.Screen<ShopDialogController>("ShopDialog", s => s.Set("properties", new ShopDialogProperties(ShopCategory.None, null))
+            .gameObject.AddComponent<DialogTabControlsComponent>().Wire().Set("tabsPrefabs", tabs.Select(category => Tab(category, card)).ToArray()));
         UIManager.Instance.OpenDialog("ShopDialog", new ShopDialogProperties(open, "test"));
-        Boot.Frames(() => Card(shop) != null, 10);
+        EngineLoop.Run(() => Card(shop) != null, 1f / 30f, 10);
         return shop;
     }
 
-    static DialogTabComponent Tab(Transform prefabs, ShopCategory category, ShopItemRendererComponent card)
+    static DialogTabComponent Tab(ShopCategory category, ShopItemRendererComponent card)
     {
-        var tab = Boot.UI<DialogTabComponent>(category + "Tab", prefabs);
-        var scroll = Boot.UI<ScrollRect>("Scroll", tab);
-        scroll.viewport = Boot.UI<RectTransform>("Viewport", scroll);
-        scroll.content = Boot.UI<RectTransform>("Items", scroll.viewport);
+        var tab = ScreenKit.UI<DialogTabComponent>(category + "Tab", ScreenKit.Prefabs);
+        var scroll = ScreenKit.UI<ScrollRect>("Scroll", tab);
+        scroll.viewport = ScreenKit.UI<RectTransform>("Viewport", scroll);
+        scroll.content = ScreenKit.UI<RectTransform>("Items", scroll.viewport);
         tab.gameObject.AddComponent<ShopCategoryContent>().Set("shopItemContainer", scroll.content).Wire()
-            .Set("shopCategory", category).Set("shopItemRendererPrefab", card).Set("showInventory", true).Set("inventoryItemsUseable", true)
-            .Set("shopInventoryItemRendererPrefab", Boot.UI<ShopInventoryItemRendererComponent>("InventoryItem", prefabs).Wire());
+            .Set("shopCategory", category).Set("shopItemRendererPrefab", card).Set("showInventory", true).Set("inventoryItemsUseable", true);
         return tab;
     }
 
@@ -81,9 +65,8 @@ public class ShopTests : System.IDisposable
     [Fact]
     public void CurrencyPurchaseGivesContentsAndIsSaved()
     {
-        Boot.Game(Pack(20, "gems_for_coins", ShopCategory.Money, "currency", CurrencyType.SoftCurrency, "price", 40,
-            "packageContents", Boot.Values(Gems, 3)));
-        ShopManager.Instance.Initialize();
+        Game.Boot();
+        Pack(20, "gems_for_coins", ShopCategory.Money, "currency", CurrencyType.SoftCurrency, "price", 40, "packageContents", Game.Values(Gems, 3));
         var shop = OpenShop(ShopCategory.Money, ShopCategory.Coins, ShopCategory.Money);
         var card = Card(shop);
         Assert.Equal("gems_for_coins", card.CurrentShopItemPack.ItemName);
@@ -91,7 +74,7 @@ public class ShopTests : System.IDisposable
         Zenlevel.HOG.Messaging.Signals.Get<ShopPurchaseSignal>().AddListener(pack => bought = true);
 
         EventSystem.SendClick(card.Get<IconButton>("iconButton").gameObject);
-        Assert.True(Boot.Frames(() => bought));
+        Assert.True(EngineLoop.Run(() => bought));
 
         var reloaded = PlayerProfile.Retrieve(ModelManager.Instance.ItemDatabase);
         Assert.Equal(60, reloaded.GetItemValue(Coins));
@@ -100,7 +83,7 @@ public class ShopTests : System.IDisposable
 
     static ShopItemPack GemsForMoney()
     {
-        return Pack(21, "gems_for_money", ShopCategory.Money, "appStoreProductId", "com.hog.gems10", "packageContents", Boot.Values(Gems, 10));
+        return Pack(21, "gems_for_money", ShopCategory.Money, "appStoreProductId", "com.hog.gems10", "packageContents", Game.Values(Gems, 10));
     }
 
     /// <summary>Presses the card's buy button and runs frames until the purchase flow hides the lock panel again.</summary>
@@ -110,26 +93,25 @@ public class ShopTests : System.IDisposable
         Callback hidden = () => done = true;
         Signals.Get<HideLockPanelSignal>().AddListener(hidden);
         EventSystem.SendClick(card.Get<IconButton>("iconButton").gameObject);
-        Assert.True(Boot.Wait(() => done, seconds));
+        Assert.True(Game.Wait(() => done, seconds));
         Signals.Get<HideLockPanelSignal>().RemoveListener(hidden);
     }
 
     [Fact]
     public void GuestIsAskedToSignInBeforeRealMoneyPurchase()
     {
-        Boot.Game(GemsForMoney());
+        Game.Boot();
+        GemsForMoney();
         ModelManager.Instance.Player.AuthenticationProvider = AuthenticationProvider.Guest;
         HogIAPManager.Instance.Initialize();
         var shop = OpenShop(ShopCategory.Money, ShopCategory.Money);
-        var popup = Boot.UI<RectTransform>("ConfirmationPopup");
-        popup.gameObject.SetActive(false);
-        UIManager.Instance.RegisterScreen("ConfirmationPopup", popup.gameObject.AddComponent<ConfirmationPopupController>().Wire(), popup);
+        var popup = ScreenKit.Screen<ConfirmationPopupController>("ConfirmationPopup");
         bool locked = false;
         Signals.Get<ShowLockPanelSignal>().AddListener(text => locked = true);
 
         EventSystem.SendClick(Card(shop).Get<IconButton>("iconButton").gameObject);
         Assert.Equal("ConfirmationPopup", UIManager.Instance.CurrentDialog.ScreenId);
-        Assert.Equal("ui.shop.facebook.notconnected", popup.GetComponent<ConfirmationPopupController>().Get<ConfirmationPopupProperties>("properties").MessageLocaId);
+        Assert.Equal("ui.shop.facebook.notconnected", popup.Get<ConfirmationPopupProperties>("properties").MessageLocaId);
         Assert.False(locked);
         Assert.False(ModelManager.Instance.Player.HasItem(Gems));
     }
@@ -137,16 +119,14 @@ public class ShopTests : System.IDisposable
     [Fact]
     public void SignedInRealMoneyPurchaseStaysUnpaid()
     {
-        using (var server = new Boot.Server())
+        using (var server = new Game.Server())
         {
-            Boot.Game(GemsForMoney());
-            ShopManager.Instance.Initialize();
+            Game.Boot(server: server);
+            GemsForMoney();
             HogIAPManager.Instance.Initialize();
-            FacebookManager.Instance.Initialize();
-            server.Connect();
             FB.TestAccount = new AccessToken("fb-token", "fb-user");
             FacebookManager.Instance.Login(false);
-            Assert.True(Boot.Wait(() => NetworkLayerManager.Instance.Login == LoginStatus.Succeded
+            Assert.True(Game.Wait(() => NetworkLayerManager.Instance.Login == LoginStatus.Succeded
                 && ModelManager.Instance.Player.AuthenticationProvider == AuthenticationProvider.Facebook));
             var card = Card(OpenShop(ShopCategory.Money, ShopCategory.Money));
             Assert.Equal(card.CurrentShopItemPack.AppStoreProductId, card.Get<Text>("optionalTitleText").text);
@@ -164,26 +144,24 @@ public class ShopTests : System.IDisposable
     public void AdPackIsGivenForAWatchedAd()
     {
         const int Token = 60;
-        Boot.Game(Pack(22, "gems_for_ad", ShopCategory.Money, "isVideoAdPack", true, "tokenToDeduce", Token, "packageContents", Boot.Values(Gems, 2)),
-            Boot.Item<AdToken>(Token, "storefront_token", "placementId", "rewardedVideo", "cap", 5f));
+        Game.Boot();
+        Pack(22, "gems_for_ad", ShopCategory.Money, "isVideoAdPack", true, "tokenToDeduce", Token, "packageContents", Game.Values(Gems, 2));
+        Game.Item<AdToken>(Token, "storefront_token", "placementId", "rewardedVideo", "cap", 5f);
         ConfigManager.Instance.AdConfig.Get<System.Collections.Generic.List<AdRestrictionConfigEntry>>("restrictions")
             .Add(new AdRestrictionConfigEntry().Set("feature", AdFeature.Storefront).Set("nonPayingUserItem", Token));
-        var token = new Transaction();
-        token.Credits.Add(new TransactionElement(Token, 1));
-        TransactionManager.Instance.AttemptTransaction(token);
-        ShopManager.Instance.Initialize();
+        Game.Credit(Token, 1);
         var card = Card(OpenShop(ShopCategory.Money, ShopCategory.Money));
         var player = ModelManager.Instance.Player;
 
         card.HandleVideoAdPurchaseAttempt();
-        Boot.Frames(() => false, 100);
+        EngineLoop.Run(() => false, 1f / 30f, 100);
         Assert.False(player.HasItem(Gems));
 
         Advertisement.TestAdReady = true;
         bool bought = false;
         Signals.Get<ShopPurchaseSignal>().AddListener(pack => bought = true);
         card.HandleVideoAdPurchaseAttempt();
-        Assert.True(Boot.Frames(() => bought));
+        Assert.True(EngineLoop.Run(() => bought));
         Assert.Equal(2, player.GetItemValue(Gems));
         Assert.False(player.HasItem(Token));
     }
@@ -191,15 +169,14 @@ public class ShopTests : System.IDisposable
     [Fact]
     public void TooExpensivePackOpensTheCurrencyTab()
     {
-        Boot.Game(Pack(20, "gems_for_many_coins", ShopCategory.Money, "currency", CurrencyType.SoftCurrency, "price", 500,
-            "packageContents", Boot.Values(Gems, 30)));
-        ShopManager.Instance.Initialize();
+        Game.Boot();
+        Pack(20, "gems_for_many_coins", ShopCategory.Money, "currency", CurrencyType.SoftCurrency, "price", 500, "packageContents", Game.Values(Gems, 30));
         var shop = OpenShop(ShopCategory.Money, ShopCategory.Coins, ShopCategory.Money);
         var tabs = shop.GetComponent<DialogTabControlsComponent>();
         Assert.Equal(1, tabs.SelectedId);
 
         EventSystem.SendClick(Card(shop).Get<IconButton>("iconButton").gameObject);
-        Boot.Frames(() => false, 60);
+        EngineLoop.Run(() => false, 1f / 30f, 60);
         Assert.Equal(0, tabs.SelectedId);
         Assert.Equal(100, ModelManager.Instance.Player.GetItemValue(Coins));
         Assert.False(ModelManager.Instance.Player.HasItem(Gems));
@@ -208,22 +185,17 @@ public class ShopTests : System.IDisposable
     [Fact]
     public void OwnedCurrencyPackIsUsedFromTheShop()
     {
-        const int Energy = 6, EnergyPack = 70;
-        var pack = Boot.Item<CurrencyPack>(EnergyPack, "energy_pack");
-        pack.CurrencyType = CurrencyType.Energy;
-        pack.PackQuantity = 20;
-        Boot.Game(pack, Pack(23, "energy_pack_for_coins", ShopCategory.Energy, "currency", CurrencyType.SoftCurrency, "price", 10,
-            "packageContents", Boot.Values(EnergyPack, 1)));
-        var owned = new Transaction();
-        owned.Credits.Add(new TransactionElement(EnergyPack, 1));
-        TransactionManager.Instance.AttemptTransaction(owned);
-        ShopManager.Instance.Initialize();
+        const int Energy = Game.Energy, EnergyPack = 70;
+        Game.Boot();
+        Game.Item<CurrencyPack>(EnergyPack, "energy_pack", "CurrencyType", CurrencyType.Energy, "PackQuantity", 20);
+        Pack(23, "energy_pack_for_coins", ShopCategory.Energy, "currency", CurrencyType.SoftCurrency, "price", 10, "packageContents", Game.Values(EnergyPack, 1));
+        Game.Credit(EnergyPack, 1);
         var shop = OpenShop(ShopCategory.Energy, ShopCategory.Energy);
         var item = shop.GetComponentsInChildren<ShopInventoryItemRendererComponent>().Single();
         Assert.Equal("1", item.ShopInventoryItemAmountText.text);
 
         EventSystem.SendClick(item.ShopInventoryItemUseButton.gameObject);
-        Assert.True(Boot.Frames(() => item.ShopInventoryItemAmountText.text == "0"));
+        Assert.True(EngineLoop.Run(() => item.ShopInventoryItemAmountText.text == "0"));
         Assert.Equal(70, ModelManager.Instance.Player.GetItemValue(Energy));
         Assert.False(ModelManager.Instance.Player.HasItem(EnergyPack));
     }

@@ -1,19 +1,18 @@
 // The start as Unity makes it: the host's Init scene, whose HOGBootstrap reads the stand-in CDN and ends in the Metagame scene
 // (or, for a new player under the story-beat restriction, in the first beat's session).
 using System;
-using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zenlevel.HOG.GameSession;
 
-public class StartTests : GameTest
+public class StartTests
 {
     [Fact]
     public void BootstrapReachesMetagame()
     {
-        InitScene.Build(Path.Combine(Path.GetTempPath(), "hog-start-" + Guid.NewGuid().ToString("N")));
+        InitScene.Build(Application.persistentDataPath);
 
         Assert.True(EngineLoop.Run(() => SceneManager.GetActiveScene().name == "Metagame", maxFrames: 3000));
     }

@@ -14,16 +14,14 @@ using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
 using Zenlevel.HOG.UI.Storymap;
 
-public class StoryMapTests : GameTest
+public class StoryMapTests
 {
     public const int Chapter2 = 110;
 
     /// <summary>The story map dialog as its prefab holds it, with the flying icons' panel, opened on the selected chapter.</summary>
     public static StoryMapDialogController Map()
     {
-        ConfigManager.Instance.UIConfig.Set("flyingElementConfig", ScriptableObject.CreateInstance<FlyingElementUIConfig>());
-        ScreenKit.Screen<FlyingElementsPanelController>("FlyingElementsPanel");
-        UIManager.Instance.ShowPanel("FlyingElementsPanel");
+        ScreenKit.FlyingElements();
         var map = ScreenKit.Tab<StoryMapDialogController>("StoryMapDialog", m =>
         {
             m.Get<StoryMapComponent>("templateStorybeat").Get<UIRegistryComponent>("uiRegistryComponent").gameObject.AddComponent<Button>();

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Zenlevel.HOG;
@@ -20,7 +19,7 @@ using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Loading;
 using Object = UnityEngine.Object;
 
-public class StoryTests : GameTest
+public class StoryTests
 {
     const int Chapter = Game.Chapter1, Location = Game.Location1;
     const string A = "Zenlevel.HOG.StateMachine.Actions.", N = "Zenlevel.HOG.DialogueSystem.Actions.";
@@ -81,7 +80,6 @@ public class StoryTests : GameTest
     public void BeatPlaysItsDialoguePhoneAndGameModeThenAdvancesTheChapter()
     {
         Game.Boot(bundle: Beat, configs: configs => configs["assets"]["NarrativeConfig"]["fields"]["dialogueSpeeds"] = new JsonArray(new JsonObject { ["type"] = "Default", ["startSpeed"] = 0.02 }));
-        ConfigManager.Instance.UIConfig.Set("flyingElementConfig", ScriptableObject.CreateInstance<FlyingElementUIConfig>());
         var fade = ScriptableObject.CreateInstance<CharacterFadeTransition>().Set("alpha", 1f);
         var dialogue = ScreenKit.Screen<DialoguePanelController>("DialoguePanel", panel =>
         {
@@ -98,7 +96,13 @@ public class StoryTests : GameTest
         var chat = phone.Get<ScrollRect>("scrollRect");
         var banner = ScreenKit.Screen<GameNotificationController>("GameNotificationPanel");
         UIManager.Instance.ShowPanel("GameNotificationPanel");
-        new GameObject("Location1Scene").AddComponent<LocationScene>();
+        LocationScene.Build<HOGameMode>(GameModeType.HiddenObject, root =>
+        {
+            var camera = Game.MainCamera().gameObject;
+            camera.AddComponent<PostProcessor>();
+            camera.AddComponent<GraphicsConfig>();
+            foreach (var (id, x) in new[] { ("lamp", -2f), ("key", 2f), ("cup", 0f) }) Game.HiddenObject(id, new Vector3(x, 0, 0), root);
+        });
 
         var fsm = Play("story_chapter1_1");
         var right = dialogue.Get<DialogueBoxComponent>("rightDialogueBox");
@@ -125,7 +129,7 @@ public class StoryTests : GameTest
         Assert.True(EngineLoop.Run(() => fsm.Fsm.ActiveStateName == "Find", maxFrames: 300));
 
         Assert.Equal(new[] { "key", "lamp" }, LocationScene.Mode.CurrentGameModeData.CurrentObjects.Select(o => o.Id).OrderBy(id => id));
-        foreach (var found in LocationScene.Mode.CurrentGameModeData.CurrentObjects.ToArray()) Tap(found.transform.position);
+        foreach (var found in LocationScene.Mode.CurrentGameModeData.CurrentObjects.ToArray()) Game.Tap(found);
         Assert.True(EngineLoop.Run(() => ended.HasValue, maxFrames: 600));
         Assert.True(ended.Value);
         Assert.Equal(1, ModelManager.Instance.Player.GetItemValue(Chapter));
@@ -177,49 +181,5 @@ public class StoryTests : GameTest
     {
         box.Skip();
         Assert.True(EngineLoop.Run(() => fsm.Fsm.ActiveStateName == state, maxFrames: 120));
-    }
-
-    static void Tap(Vector3 world)
-    {
-        Vector2 screen = Camera.main.WorldToScreenPoint(world);
-        InputSimulation.PointerDown(screen);
-        EngineLoop.Frame(1f / 60f);
-        InputSimulation.PointerUp(screen);
-        EngineLoop.Frame(1f / 60f);
-    }
-
-    /// <summary>The location's scene: a camera and two hidden objects, built when the game loads it.</summary>
-    class LocationScene : MonoBehaviour
-    {
-        public static HOGameMode Mode;
-
-        void Awake()
-        {
-            Mode = null;
-            DontDestroyOnLoad(gameObject);
-        }
-
-        void Update()
-        {
-            if (SceneManager.GetActiveScene().name != "Location1" || Mode != null) return;
-            var camera = new GameObject("Camera").AddComponent<Camera>();
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0, 0, -10);
-            camera.gameObject.AddComponent<PostProcessor>();
-            camera.gameObject.AddComponent<GraphicsConfig>();
-            new GameObject("ScoreManager").AddComponent<ScoreManager>();
-            var root = new GameObject("Location");
-            foreach (var (id, x) in new[] { ("lamp", -2f), ("key", 2f), ("cup", 0f) })
-            {
-                var o = new GameObject(id);
-                o.transform.SetParent(root.transform);
-                o.transform.position = new Vector3(x, 0, 0);
-                o.AddComponent<BoxCollider>();
-                o.AddComponent<HiddenObject>();
-            }
-            root.AddComponent<HiddenObjectPoolConfig>().AutoFill();
-            Mode = root.AddComponent<HOGameMode>();
-            Mode.Type = GameModeType.HiddenObject;
-        }
     }
 }

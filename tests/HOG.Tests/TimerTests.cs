@@ -1,5 +1,7 @@
-// Timers: the next chapter's timer blocker on the story map, counted by TimerManager, shortened by an ad and skipped
-// with hard currency priced by the skip cost curve.
+// Timers: the next chapter's timer blocker on the story map, counted by TimerManager, shortened by a rewarded ad once
+// one is ready and a token is held, and skipped with hard currency priced by the skip cost curve.
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -7,10 +9,11 @@ using Xunit;
 using Zenlevel.HOG;
 using Zenlevel.HOG.Ads;
 using Zenlevel.HOG.Inventory.Items;
+using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Timer;
 using Zenlevel.HOG.UI;
 
-public class TimerTests : GameTest
+public class TimerTests
 {
     /// <summary>The next chapter locked by an hour's timer, its skip costing a gem a minute left.</summary>
     static Unlock TimedChapter()
@@ -31,7 +34,7 @@ public class TimerTests : GameTest
         var unlock = TimedChapter();
         Game.Item<AdToken>(120, "ad_token_timer", "placementId", "rewardedVideo");
         Game.SetValue(120, 1);
-        ConfigManager.Instance.AdConfig.Set("timerDiscountInSec", 600).Get<System.Collections.Generic.List<AdRestrictionConfigEntry>>("restrictions")
+        ConfigManager.Instance.AdConfig.Set("timerDiscountInSec", 600).Get<List<AdRestrictionConfigEntry>>("restrictions")
             .Add(new AdRestrictionConfigEntry().Set("feature", AdFeature.TimerDiscount).Set("nonPayingUserItem", 120).Set("payingUserItem", 120));
         var card = StoryMapTests.Map().Get<StoryMapChapterComponent>("storyMapChapter");
         Assert.Equal(StorybeatChapterState.TimerBlocker, card.Get<StorybeatChapterState>("currentState"));
@@ -44,11 +47,27 @@ public class TimerTests : GameTest
         EngineLoop.Run(() => false, 0.05f, 40);
         Assert.False(unlock.Timer.IsDone);
 
+        long started = unlock.Timer.StartTimeInMs;
+        var watched = new List<AdDisplayStatus>();
+        Signals.Get<AdWatchedSignal>().AddListener(watched.Add);
+        card.ReduceTimerWithAd();
+        EngineLoop.Frame(0.05f);
+        Assert.Equal(new[] { AdDisplayStatus.FailedToLoadNoFill }, watched);
+        Assert.Equal(started, unlock.Timer.StartTimeInMs);
+        Assert.Equal(1, Game.Value(120));
+        Assert.Equal("chapter.blocker.no.ads.available", card.Get<VideoAdTimerComponent>("videoAdTimer").Get<Text>("videoAdMoreIn").text);
+
         Advertisement.TestAdReady = true;
         card.ReduceTimerWithAd();
         EngineLoop.Frame(0.05f);
         Assert.Equal(0, Game.Value(120));
         Assert.InRange(unlock.Timer.TimeRemaining.TotalMinutes, 49, 50);
+
+        // Without a token no ad is asked for.
+        started = unlock.Timer.StartTimeInMs;
+        card.ReduceTimerWithAd();
+        Assert.Equal(AdDisplayStatus.NoMoreAds, watched.Last());
+        Assert.Equal(started, unlock.Timer.StartTimeInMs);
 
         Game.SetValue(Game.Gems, 100);
         card.PurchaseBlocker();
@@ -79,11 +98,10 @@ public class TimerTests : GameTest
     public void StartedTimerOutlivesARestart()
     {
         Game.Boot();
-        var save = Application.persistentDataPath;
         var unlock = Game.Item<Unlock>(111, "unlock_chapter2", "unlockTimerType", UnlockTimerType.Chapter, "timerDurationInSec", 3600);
         long start = TimerManager.Instance.StartTimer(unlock).StartTimeInMs;
 
-        Game.Boot(save);
+        Game.Restart();
         Game.Item<Unlock>(111, "unlock_chapter2", "unlockTimerType", UnlockTimerType.Chapter, "timerDurationInSec", 3600);
         TimerManager.Instance.Initialize();
 

@@ -1,30 +1,20 @@
 // Transactions through TransactionManager change the player's profile, which is saved in the save folder and read back
-// as the next start reads it; a debit the balance cannot cover changes nothing; on a data conflict the player may
-// keep the device's data, which then replaces the server's.
+// as the next start reads it; a debit the balance cannot cover changes nothing.
 using System.Linq;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
-using Zenlevel.HOG.Network;
 using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Transactions;
-using Zenlevel.HOG.UI;
-using Zenlevel.HOG.UI.Loading;
-using Zenlevel.HOG.UI.Network;
 
-public class TransactionTests : System.IDisposable
+public class TransactionTests
 {
-    /// <summary>The game's listeners go with the test, so no later test hears them.</summary>
-    public void Dispose() { TestKit.Reset(); }
-
-    const int Coins = 4, Gems = 5, Energy = 6;
+    const int Coins = Game.Coins, Gems = Game.Gems, Energy = Game.Energy;
 
     [Fact]
     public void TransactionIsSavedAndReloaded()
     {
-        Boot.Game();
+        Game.Boot();
         var player = ModelManager.Instance.Player;
         int queued = player.PendingTransactions.Count;
         var t = new Transaction();
@@ -43,7 +33,7 @@ public class TransactionTests : System.IDisposable
     [Fact]
     public void DebitsBeyondBalanceChangeNothing()
     {
-        Boot.Game();
+        Game.Boot();
         var player = ModelManager.Instance.Player;
         int queued = player.PendingTransactions.Count, failed = 0;
         Signals.Get<TransactionFailedSignal>().AddListener(t => failed++);
@@ -60,45 +50,5 @@ public class TransactionTests : System.IDisposable
         Assert.Equal(100, player.GetItemValue(Coins));
         Assert.False(player.HasItem(Gems));
         Assert.Equal(queued, PlayerProfile.Retrieve(ModelManager.Instance.ItemDatabase).PendingTransactions.Count);
-    }
-
-    [Fact]
-    public void ConflictKeepsLocalData()
-    {
-        using (var server = new Boot.Server())
-        {
-            Boot.Game();
-            server.Connect();
-            var player = ModelManager.Instance.Player;
-            Assert.True(Boot.Wait(() => player.PendingTransactions.Count == 0 && player.ServerTimestamp > 0));
-            player.ServerTimestamp = 1;
-            var local = new Transaction();
-            local.Overwrites.Add(new TransactionElement(Coins, 7));
-            TransactionManager.Instance.AttemptTransaction(local);
-
-            var popupObject = new GameObject("PlayerDataConflictPopup");
-            popupObject.SetActive(false);
-            var popup = popupObject.AddComponent<PlayerDataConflictPopupController>()
-                .Set("contents", new GameObject("Contents").AddComponent<RectTransform>())
-                .Set("latest", new GameObject("Latest").AddComponent<RectTransform>())
-                .Set("transition", popupObject.AddComponent<BasicScreenTransition>())
-                .Set("serverTimestamp", new GameObject("Server").AddComponent<Text>())
-                .Set("localTimestamp", new GameObject("Local").AddComponent<Text>());
-            popupObject.SetActive(true);
-            NetworkLayerManager.Instance.Reconnect();
-            var contents = popup.Get<RectTransform>("contents").gameObject;
-            Assert.True(Boot.Wait(() => contents.activeSelf));
-            popup.KeepLocalData();
-            Assert.Empty(player.PendingTransactions);
-            Assert.True(Boot.Wait(() => NetworkLayerManager.Instance.CanSendPendingInventoryTransactions && player.ServerTimestamp > 1));
-
-            bool restored = false;
-            Callback onRestored = () => restored = true;
-            Signals.Get<RestorePlayerProfileSignal>().AddListener(onRestored);
-            popup.RestoreFromServerData();
-            Assert.True(Boot.Wait(() => restored));
-            Signals.Get<RestorePlayerProfileSignal>().RemoveListener(onRestored);
-            Assert.Equal(7, player.GetItemValue(Coins));
-        }
     }
 }

@@ -5,7 +5,6 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Zenlevel.HOG;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
@@ -16,7 +15,7 @@ using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Tutorial;
 
-public class TutorialTests : GameTest
+public class TutorialTests
 {
     const int CloseStep = 200, NextStep = 201, Coins = Game.Coins;
     const string A = "Zenlevel.HOG.StateMachine.Actions.", T = A + "Tutorial.";
@@ -72,11 +71,11 @@ public class TutorialTests : GameTest
         Assert.Equal(new Vector2(0.5f, 0.5f), new Vector2(spotlight.x, spotlight.y));
         Assert.True(spotlight.z > 0 && spotlight.w > 0);
 
-        Tap(new Vector2(940, 360));
+        Game.Tap(new Vector2(940, 360));
         Assert.Equal(0, shopTaps);
         Assert.Equal(CloseStep, TutorialManager.Instance.CurrentTutorialId);
 
-        Tap(new Vector2(640, 360));
+        Game.Tap(new Vector2(640, 360));
         Assert.False(close.IsVisible);
         Assert.False(RestrictionManager.Instance.IsFeatureRestricted(RestrictableFeature.Shop));
         Assert.Equal(new[] { (RestrictableFeature.Shop, true), (RestrictableFeature.Shop, false) }, changes);
@@ -127,8 +126,7 @@ public class TutorialTests : GameTest
     /// <summary>A dialog with a close button (registered for tutorials) in the middle and a shop button to its right.</summary>
     static ADialogScreenController Dialog(UnityEngine.Events.UnityAction onShop)
     {
-        var go = new GameObject("QuestDialog", typeof(RectTransform)) { layer = 5 };
-        go.AddComponent<Canvas>();
+        var go = ScreenKit.UI<Canvas>("QuestDialog").gameObject;
         go.AddComponent<GraphicRaycaster>();
         var dialog = go.AddComponent<ADialogScreenController>().Set("properties", new DialogProperties());
         Button(go, "CloseButton", 0).onClick.AddListener(dialog.Close);
@@ -140,20 +138,10 @@ public class TutorialTests : GameTest
 
     static Button Button(GameObject parent, string name, float x)
     {
-        var go = new GameObject(name, typeof(RectTransform)) { layer = 5 };
-        go.transform.SetParent(parent.transform, false);
-        var rt = (RectTransform)go.transform;
+        var rt = ScreenKit.UI<RectTransform>(name, parent.transform);
         rt.sizeDelta = new Vector2(100, 100);
         rt.anchoredPosition = new Vector2(x, 0);
-        go.AddComponent<Image>();
-        return go.AddComponent<Button>();
-    }
-
-    static void Tap(Vector2 screen)
-    {
-        InputSimulation.PointerDown(screen);
-        EngineLoop.Frame(1f / 60f);
-        InputSimulation.PointerUp(screen);
-        EngineLoop.Frame(1f / 60f);
+        rt.gameObject.AddComponent<Image>();
+        return rt.gameObject.AddComponent<Button>();
     }
 }

@@ -23,7 +23,6 @@ public class UIManagerTests
     [Fact]
     public void DialogsQueueByPriorityAndCloseBack()
     {
-        TestKit.Reset();
         var canvas = new GameObject("MainUI", typeof(RectTransform), typeof(Canvas));
         new GameObject("Panels", typeof(RectTransform), typeof(PanelUILayer)).transform.SetParent(canvas.transform, false);
         var dialogs = new GameObject("Dialogs", typeof(RectTransform), typeof(DialogUILayer)).GetComponent<DialogUILayer>();

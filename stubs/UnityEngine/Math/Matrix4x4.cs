@@ -40,22 +40,6 @@ namespace UnityEngine
             };
         }
 
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f), d = zNear - zFar;
-            return new Matrix4x4 { m00 = f / aspect, m11 = f, m22 = (zFar + zNear) / d, m23 = 2f * zFar * zNear / d, m32 = -1f };
-        }
-
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            return new Matrix4x4
-            {
-                m00 = 2f / (right - left), m03 = -(right + left) / (right - left),
-                m11 = 2f / (top - bottom), m13 = -(top + bottom) / (top - bottom),
-                m22 = -2f / (zFar - zNear), m23 = -(zFar + zNear) / (zFar - zNear), m33 = 1f
-            };
-        }
-
         /// <summary>The inverse by Gauss-Jordan elimination; a singular matrix gives the zero matrix.</summary>
         public Matrix4x4 inverse
         {
@@ -83,13 +67,6 @@ namespace UnityEngine
                 }
                 return FromRows(r);
             }
-        }
-
-        /// <summary>Transforms a point, dividing by w (for projections).</summary>
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float w = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-            return MultiplyPoint3x4(p) * w;
         }
 
         public Vector3 MultiplyPoint3x4(Vector3 p)

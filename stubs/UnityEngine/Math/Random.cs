@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         static System.Random source = new System.Random();
 
-        public static void InitState(int seed) { source = new System.Random(seed); }
-
         /// <summary>A float in [min, max], both ends included.</summary>
         public static float Range(float min, float max) { return min + (max - min) * (source.Next(0x1000001) / (float)0x1000000); }
 
