@@ -1,4 +1,4 @@
-// The stand-in's own hook (not Unity's API): a hidden behaviour giving engine parts that have no script their per-frame work (video playback, camera frames).
+// The stand-in's own hook (not Unity's API): a hidden behaviour giving engine parts that have no script their per-frame work (video playback; canvases and layouts brought up to date, then camera frames, after LateUpdate, as Unity does before drawing).
 namespace UnityEngine.Internal
 {
     internal sealed class FrameHook : MonoBehaviour
@@ -15,6 +15,10 @@ namespace UnityEngine.Internal
 
         private void Update() { Video.VideoPlayer.Advance(); }
 
-        private void LateUpdate() { Camera.RenderAll(); }
+        private void LateUpdate()
+        {
+            Canvas.ForceUpdateCanvases();
+            Camera.RenderAll();
+        }
     }
 }

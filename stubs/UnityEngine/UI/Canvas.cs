@@ -15,7 +15,7 @@ namespace UnityEngine
         public Canvas()
         {
             all.Add(this);
-            UI.UIDriver.Ensure();
+            Internal.FrameHook.Ensure();
         }
 
         [SerializeField] private RenderMode m_RenderMode;
@@ -96,7 +96,7 @@ namespace UnityEngine
             return new Rect(x0, y0, x1 - x0, y1 - y0);
         }
 
-        /// <summary>Sizes the root canvases and lays out what changed; the UI driver calls it at the end of every frame.</summary>
+        /// <summary>Sizes the root canvases and lays out what changed; the engine hook calls it at the end of every frame.</summary>
         public static void ForceUpdateCanvases()
         {
             all.RemoveAll(c => c == null);

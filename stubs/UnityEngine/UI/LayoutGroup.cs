@@ -36,7 +36,7 @@ namespace UnityEngine.UI
             base.OnEnable();
             enabledGroups.Add(this);
             laidOut = 0;
-            UIDriver.Ensure();
+            Internal.FrameHook.Ensure();
         }
 
         protected override void OnDisable()
