@@ -1,10 +1,12 @@
-// Stand-in for Unity's UnityEngine.UI.Image: colour and fill amount (0 to 1); the sprite lives in Image.Render.cs.
+// Stand-in for Unity's UnityEngine.UI.Image: its sprite, colour and fill amount (0 to 1).
 namespace UnityEngine.UI
 {
-    public partial class Image : MaskableGraphic
+    public class Image : MaskableGraphic
     {
+        [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1f;
 
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 }

@@ -4,9 +4,10 @@ using System.Linq;
 
 namespace UnityEngine.UI
 {
-    public partial class Text : MaskableGraphic
+    public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = "";
+        [SerializeField] private Font m_Font;
         [SerializeField] private int m_FontSize = 14;
         [SerializeField] private TextAnchor m_Alignment;
         [SerializeField] private bool m_BestFit;
@@ -14,6 +15,7 @@ namespace UnityEngine.UI
         [SerializeField] private int m_MaxSize = 40;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public Font font { get { return m_Font; } set { m_Font = value; } }
         public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
         public bool resizeTextForBestFit { get { return m_BestFit; } set { m_BestFit = value; } }
