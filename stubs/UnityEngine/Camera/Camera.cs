@@ -23,9 +23,6 @@ namespace UnityEngine
         /// <summary>The first enabled camera of an active object tagged MainCamera.</summary>
         public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); } }
 
-        /// <summary>The camera whose frame messages are running; null otherwise.</summary>
-        public static Camera current { get; private set; }
-
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
@@ -104,7 +101,6 @@ namespace UnityEngine
         {
             foreach (var cam in FindObjectsOfType<Camera>().Where(c => c.enabled))
             {
-                current = cam;
                 foreach (var b in cam.gameObject.components.OfType<MonoBehaviour>().ToArray())
                 {
                     if (!b.started || !b.isActiveAndEnabled) continue;
@@ -117,7 +113,6 @@ namespace UnityEngine
                     catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
                     RenderTexture.ReleaseTemporary(src);
                 }
-                current = null;
             }
         }
     }

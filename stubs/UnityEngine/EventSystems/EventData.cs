@@ -11,9 +11,7 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
         /// <summary>Set once the press has been handled: null while pointer-down handlers run, the pressed object on release.</summary>
         public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }

@@ -46,7 +46,6 @@ namespace UnityEngine.EventSystems
         internal static void Press(EventSystem es, PointerEventData data, GameObject over)
         {
             data.eligibleForClick = true;
-            data.delta = Vector2.zero;
             data.dragging = false;
             data.pressPosition = data.position;
             if (es != null) es.SetSelectedGameObject(null);
@@ -73,7 +72,6 @@ namespace UnityEngine.EventSystems
         public static void SendClick(GameObject go)
         {
             var data = new PointerEventData(current) { position = Canvas.ScreenRect(go.transform as RectTransform).center };
-            data.pointerCurrentRaycast = new RaycastResult { gameObject = go };
             Press(current, data, go);
             Release(data, go);
         }

@@ -18,13 +18,10 @@ namespace UnityEngine.EventSystems
         {
             var es = eventSystem;
             if (pointer == null) pointer = new PointerEventData(es);
-            Vector2 pos = Input.mousePosition;
-            pointer.delta = pos - pointer.position;
-            pointer.position = pos;
+            pointer.position = Input.mousePosition;
             var hits = new List<RaycastResult>();
             es.RaycastAll(pointer, hits);
-            pointer.pointerCurrentRaycast = hits.Count > 0 ? hits[0] : new RaycastResult();
-            var over = pointer.pointerCurrentRaycast.gameObject;
+            var over = hits.Count > 0 ? hits[0].gameObject : null;
 
             if (Input.GetMouseButtonDown(0)) EventSystem.Press(es, pointer, over);
             if (Input.GetMouseButtonUp(0)) EventSystem.Release(pointer, over);
