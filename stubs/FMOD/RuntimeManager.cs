@@ -33,7 +33,7 @@ namespace FMODUnity
         }
     }
 
-    public static partial class RuntimeManager
+    public static class RuntimeManager
     {
         static FMOD.Studio.System studioSystem = new FMOD.Studio.System();
 
@@ -73,6 +73,12 @@ namespace FMODUnity
             studioSystem.Load(bankName, File.ReadAllText(path));
         }
 
+        /// <summary>The asset's text is the bank.</summary>
+        public static void LoadBank(TextAsset asset, bool loadSamples = false)
+        {
+            studioSystem.Load(asset.name, asset.text);
+        }
+
         public static void UnloadBank(string bankName)
         {
             studioSystem.Unload(bankName);
@@ -90,10 +96,6 @@ namespace FMODUnity
 
         public static Guid PathToGUID(string path)
         {
-            if (path.StartsWith("{"))
-            {
-                return new Guid(path);
-            }
             foreach (Bank bank in studioSystem.banks.Values)
             {
                 if (bank.events.ContainsKey(path))
