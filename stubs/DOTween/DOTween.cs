@@ -23,9 +23,9 @@ namespace DG.Tweening
             foreach (var t in tweens.ToArray()) if (t.target == targetOrId) t.Kill(complete);
         }
 
-        public static void CompleteAll(bool withCallbacks = false)
+        public static void CompleteAll()
         {
-            foreach (var t in tweens.ToArray()) t.Complete(withCallbacks);
+            foreach (var t in tweens.ToArray()) t.Complete();
         }
 
         internal static void Complete(object target, bool withCallbacks)

@@ -80,7 +80,6 @@ namespace FMOD.Studio
     {
         readonly Bank bank;
         readonly int length;
-        readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
         bool playing;
         bool released;
         double position;
@@ -144,9 +143,9 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
+        /// <summary>A parameter only shapes the sound, and nothing is audible here.</summary>
         public RESULT setParameterValue(string name, float value)
         {
-            parameters[name] = value;
             return RESULT.OK;
         }
 

@@ -25,11 +25,6 @@ namespace UnityEngine.Advertisements
             return TestAdReady;
         }
 
-        public static void Show(ShowOptions showOptions)
-        {
-            Show(null, showOptions);
-        }
-
         public static void Show(string placementId, ShowOptions showOptions)
         {
             ShowResult result = IsReady(placementId) ? ShowResult.Finished : ShowResult.Failed;

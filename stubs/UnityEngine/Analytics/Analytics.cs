@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok }
-
     public static class Analytics
     {
         /// <summary>The stand-in's own: the custom events given so far, cleared by EngineLoop.Reset.</summary>
@@ -15,11 +13,10 @@ namespace UnityEngine.Analytics
             EngineLoop.OnReset += Recorded.Clear;
         }
 
-        public static AnalyticsResult CustomEvent(string customEventName)
+        public static void CustomEvent(string customEventName)
         {
             Recorded.Add(customEventName);
             Debug.Log("Analytics.CustomEvent " + customEventName);
-            return AnalyticsResult.Ok;
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable }
 
     public enum PurchaseProcessingResult { Complete, Pending }
 
