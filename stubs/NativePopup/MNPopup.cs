@@ -9,6 +9,7 @@ public class MNPopup
     /// <summary>The stand-in's own: the popups shown and not yet answered, oldest first; cleared by EngineLoop.Reset.</summary>
     public static readonly List<MNPopup> Open = new List<MNPopup>();
 
+    readonly string title, message;
     readonly List<KeyValuePair<string, Action>> actions = new List<KeyValuePair<string, Action>>();
 
     static MNPopup()
@@ -18,13 +19,9 @@ public class MNPopup
 
     public MNPopup(string title, string message)
     {
-        Title = title;
-        Message = message;
+        this.title = title;
+        this.message = message;
     }
-
-    public string Title { get; private set; }
-
-    public string Message { get; private set; }
 
     public void AddAction(string title, Action callback)
     {
@@ -34,7 +31,7 @@ public class MNPopup
     public void Show()
     {
         Open.Add(this);
-        Debug.Log(string.Format("Popup \"{0}\": {1} [{2}]", Title, Message, string.Join("] [", actions.Select(a => a.Key))));
+        Debug.Log(string.Format("Popup \"{0}\": {1} [{2}]", title, message, string.Join("] [", actions.Select(a => a.Key))));
     }
 
     /// <summary>The stand-in's own: presses the button with this title, which closes the popup and runs its action.</summary>
