@@ -28,7 +28,7 @@ namespace UnityEngine.Networking
         /// <summary>Starts the request; a download handler that holds the content already (a cached bundle) answers without it.</summary>
         public AsyncOperation Send()
         {
-            operation = new UnityWebRequestAsyncOperation();
+            operation = new AsyncOperation();
             var cached = downloadHandler == null ? null : downloadHandler.Cached();
             if (cached != null) EngineLoop.Post(() => Complete(200, cached, null));
             else cancel = Web.Fetch(url, null, null, timeout, Complete);
@@ -56,6 +56,4 @@ namespace UnityEngine.Networking
 
         public void Dispose() { Abort(); }
     }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 }
