@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.AssetBundle, AssetBundleCreateRequest and AssetBundleRequest: bundles in the stand-in's own format (BundleFile.cs), finished at the next frame.
 using System;
 using System.IO;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -9,14 +8,12 @@ namespace UnityEngine
     {
         private BundleFile file;
 
-        /// <summary>Reads a bundle and registers its scenes; null (with the error logged) when the data is no bundle.</summary>
+        /// <summary>Reads a bundle; null (with the error logged) when the data is no bundle.</summary>
         internal static AssetBundle Open(byte[] data, string name)
         {
             try
             {
-                var bundle = new AssetBundle { file = new BundleFile(data), name = name };
-                foreach (var scene in bundle.file.scenes) SceneManager.BundleScenes.Add(scene);
-                return bundle;
+                return new AssetBundle { file = new BundleFile(data), name = name };
             }
             catch (Exception e)
             {
@@ -57,11 +54,10 @@ namespace UnityEngine
             return request;
         }
 
-        /// <summary>Frees the bundle and its scene names; with unloadAllLoadedObjects the assets loaded from it are destroyed too.</summary>
+        /// <summary>Frees the bundle; with unloadAllLoadedObjects the assets loaded from it are destroyed too.</summary>
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (file == null) return;
-            foreach (var scene in file.scenes) SceneManager.BundleScenes.Remove(scene);
             if (unloadAllLoadedObjects) file.DestroyAll();
             file = null;
         }

@@ -1,7 +1,7 @@
 // The asset bundle stand-in's own file format (not Unity's), read by AssetBundle; FORMAT.md beside this file tells how to write one.
 //
 // A bundle file is UTF-8 JSON:
-//   { "scenes": ["SceneName", ...],                       scene names the bundle holds (SceneManager.BundleScenes while loaded)
+//   { "scenes": ["SceneName", ...],                       scene names the bundle holds (not read: SceneManager loads any name)
 //     "assets": { "AssetName": ASSET, ... } }              assets by name (LoadAsset matches the name, case-insensitive)
 // ASSET, any Object but a prefab:  { "type": "Full.Type.Name", "fields": { FIELD: VALUE, ... } }
 // ASSET, a prefab:                 { "type": "UnityEngine.GameObject", GAMEOBJECT }
@@ -26,7 +26,6 @@ namespace UnityEngine
     internal sealed class BundleFile
     {
         private readonly JObject assets;
-        internal readonly string[] scenes;
         private readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
         internal BundleFile(byte[] data)
@@ -34,7 +33,6 @@ namespace UnityEngine
             var root = JObject.Parse(System.Text.Encoding.UTF8.GetString(data));
             assets = root["assets"] as JObject;
             if (assets == null) throw new InvalidDataException("no \"assets\" object");
-            scenes = root["scenes"] == null ? new string[0] : root["scenes"].ToObject<string[]>();
         }
 
         /// <summary>The named asset, made on first use and the same object afterwards; null when the bundle has none.</summary>

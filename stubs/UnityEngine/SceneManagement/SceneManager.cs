@@ -33,9 +33,6 @@ namespace UnityEngine.SceneManagement
         private static SceneData active;
         internal static readonly SceneData DontDestroyScene = new SceneData("DontDestroyOnLoad");
 
-        /// <summary>Scene names held by the asset bundles loaded now; the asset bundle stand-in fills it (no load checks it yet).</summary>
-        internal static readonly HashSet<string> BundleScenes = new HashSet<string>();
-
         internal static SceneData ActiveData
         {
             get
@@ -99,7 +96,6 @@ namespace UnityEngine.SceneManagement
         {
             loaded.Clear();
             requests.Clear();
-            BundleScenes.Clear();
             active = null;
         }
     }
