@@ -150,7 +150,7 @@ namespace UnityEngine
             return type.IsInstanceOfType(go) ? (Object)go : go.GetComponent(type);
         }
 
-        internal static Type FindType(string name)
+        private static Type FindType(string name)
         {
             var type = Type.GetType(name) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
             if (type == null) throw new InvalidDataException("unknown type " + name);

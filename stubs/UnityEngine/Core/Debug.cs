@@ -110,8 +110,6 @@ namespace UnityEngine
         /// <summary>The stand-in's own, test-only: report a development build (off by default, cleared by EngineLoop.Reset).</summary>
         public static bool TestDevelopmentBuild;
 
-        static Debug() { EngineLoop.OnReset += () => TestDevelopmentBuild = false; }
-
         /// <summary>A release build, unless a test says otherwise.</summary>
         public static bool isDebugBuild { get { return TestDevelopmentBuild; } }
 
@@ -119,6 +117,5 @@ namespace UnityEngine
         public static void LogWarning(object message) { unityLogger.Log(LogType.Warning, message); }
         public static void LogError(object message) { unityLogger.Log(LogType.Error, message); }
         public static void LogException(Exception exception) { unityLogger.LogException(exception); }
-
     }
 }

@@ -32,7 +32,7 @@ namespace UnityEngine
             List<MonoBehaviour> fresh;
             while ((fresh = behaviours.Where(b => !b.started && b.awoken && b.isActiveAndEnabled).ToList()).Count > 0)
             {
-                foreach (var b in fresh.Where(b => !b.started))
+                foreach (var b in fresh)
                 {
                     b.started = true;
                     Call(b, "Start");
@@ -90,6 +90,7 @@ namespace UnityEngine
             Time.Reset();
             Application.Reset();
             PlayerPrefs.Reset();
+            Debug.TestDevelopmentBuild = false;
             SceneManagement.SceneManager.Reset();
             OnReset?.Invoke();
         }
