@@ -1,6 +1,6 @@
-// Stand-in for BestHTTP's HTTPRequest/HTTPResponse: a GET sent through HttpClient, its callback run on the main loop.
+// Stand-in for BestHTTP's HTTPRequest/HTTPResponse: a GET sent through the web requests' transport, its callback run on the main loop.
 using System;
-using System.Net.Http;
+using System.Net;
 using UnityEngine;
 
 namespace BestHTTP
@@ -10,8 +10,6 @@ namespace BestHTTP
 
     public class HTTPRequest
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
-
         readonly Uri uri;
         readonly OnRequestFinishedDelegate callback;
 
@@ -23,34 +21,17 @@ namespace BestHTTP
 
         public HTTPRequest Send()
         {
-            Fetch();
-            return this;
-        }
-
-        async void Fetch()
-        {
-            HTTPResponse response = null;
-            Exception error = null;
-            try
-            {
-                using (HttpResponseMessage message = await client.GetAsync(uri).ConfigureAwait(false))
-                {
-                    byte[] data = await message.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    response = new HTTPResponse((int)message.StatusCode, message.ReasonPhrase, data);
-                }
-            }
-            catch (Exception e)
-            {
-                error = e;
-            }
-            EngineLoop.Post(() =>
+            UnityEngine.Networking.Web.Fetch(uri.AbsoluteUri, null, null, 60, (status, data, error) =>
             {
                 if (error != null)
                 {
-                    Debug.LogWarning(string.Format("HTTPRequest {0} failed: {1}", uri, error.Message));
+                    Debug.LogWarning(string.Format("HTTPRequest {0} failed: {1}", uri, error));
+                    callback(this, null);
+                    return;
                 }
-                callback(this, response);
+                callback(this, new HTTPResponse((int)status, ((HttpStatusCode)status).ToString(), data));
             });
+            return this;
         }
     }
 
