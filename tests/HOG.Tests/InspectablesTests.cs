@@ -166,6 +166,22 @@ public class InspectablesTests
     }
 
     [Fact]
+    public void AnUnframedHotSpotFoundFirstLetsTheNextCount()
+    {
+        // The engraving is a plain scratch: no framing, no animation; its response ends at once.
+        var s = Start((scene, data) => scene.Engraving.Set("hasPreFramingAnimation", false));
+        bool allFound = false;
+        Callback onAll = () => allFound = true;
+        Signals.Get<InspectablesAllHotSpotsFound>().AddListener(onAll);
+        Tap(s.Engraving.transform.position);
+        Assert.Equal("1/2", Found(s).text);
+        Tap(s.Clasp.transform.position);
+        Signals.Get<InspectablesAllHotSpotsFound>().RemoveListener(onAll);
+        Assert.Equal("2/2", Found(s).text);
+        Assert.True(allFound);
+    }
+
+    [Fact]
     public void HintComesAfterMissedTapsOrIdleTimeAndRevealsTheNextHotSpot()
     {
         var s = Start();

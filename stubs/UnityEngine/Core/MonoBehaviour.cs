@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         internal bool awoken, started, enabledCalled;
 
-        /// <summary>Runs the routine at once up to its first yield, then on the player loop.</summary>
+        /// <summary>Runs the routine at once up to its first yield, then on the player loop; no handle (null) for a routine that has already ended.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!gameObject.activeInHierarchy)
@@ -19,7 +19,7 @@ namespace UnityEngine
             var co = new Coroutine(this, routine);
             EngineLoop.coroutines.Add(co);
             co.Step();
-            return co;
+            return co.done ? null : co;
         }
 
         public void StopCoroutine(Coroutine routine)
