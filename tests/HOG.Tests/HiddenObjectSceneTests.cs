@@ -252,7 +252,6 @@ public class HiddenObjectSceneTests
             {
                 ScriptableObject.CreateInstance<MasteryHiddenObjectsNode>().Set("difficulty", HiddenObjectDifficulty.Easy).Set("pick", 5),
             });
-            config.QuestsConfig.Set("defaultLootProbabilities", new[] { 1f, 1f, 1f });
             config.UIConfig.IngameScreens.Items.Add(new SceneUIConfigEntry().Set("screen", "GameNotificationPanel").Set("openOnSceneLoaded", true));
         }
 
