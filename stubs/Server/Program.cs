@@ -95,7 +95,9 @@ string Authenticate(System.Collections.Specialized.NameValueCollection query)
         players[loginId] = new Player { EntityId = players.Count + 1 };
     }
     players[loginId].Token = query["login_token"];
-    return JsonSerializer.Serialize(new { login_id = loginId, original_login_id = original });
+    // The code the payment check is sent, made from the account and this login's token.
+    string code = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(loginId + ":" + query["login_token"])));
+    return JsonSerializer.Serialize(new { login_id = loginId, original_login_id = original, code });
 }
 
 void ServeSocket(TcpClient client)
