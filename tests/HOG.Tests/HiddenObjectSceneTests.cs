@@ -131,6 +131,10 @@ public class HiddenObjectSceneTests
         Game.Tap(Scene.Current()[0]);
         Game.Tap(Scene.Current()[0]);
         Assert.True(EngineLoop.Run(() => !Scene.Mode.IsSetup, 0.25f, 400));
+        // Chain's time bonus is 0: the results still count on to the total.
+        HOGResultsDialog results = null;
+        Assert.True(EngineLoop.Run(() => (results = Object.FindObjectOfType<HOGResultsDialog>()) != null, maxFrames: 600));
+        Assert.True(EngineLoop.Run(() => results.Get<TextValueAnimator>("masteryTotalScore").Text.text == "300", 0.1f, 100));
         Scene.Finish();
 
         Assert.Equal(3, missed);

@@ -199,11 +199,9 @@ namespace HOG.UI.HiddenObject
                 // Counters are chained through CompleteAnimation: pick score, then time bonus,
                 // then the Hangman accuracy bonus, then the total. The single particle emitter is
                 // re-parented to whichever counter just finished.
-                objectPointsScore.SetValue(properties.GameSessionInfo.ScoreBreakdownVO.PickScore);
 	            objectPointsScore.CompleteAnimation = () =>
 	            { 
                     objectPointsScore.transform.DOPunchScale(new Vector3(0.2f, 0.2f, 0.2f), 0.5f);
-	                timeBonusScore.SetValue(properties.GameSessionInfo.ScoreBreakdownVO.TimeScore);
 	                particleEmitter.transform.SetParent(objectPointsScore.transform, false);
 	                particleEmitter.Play();
     	            timeBonusScore.CompleteAnimation = () =>
@@ -213,15 +211,17 @@ namespace HOG.UI.HiddenObject
 	                    particleEmitter.Play();
                         if (properties.GameSessionInfo.SessionVO.HOGGameModeType == HOGGameModeType.Hangman)
 	                    {
-	                        accuracyBonusScore.SetValue(properties.GameSessionInfo.ScoreBreakdownVO.BonusScore);
 	                        accuracyBonusScore.CompleteAnimation = AnimateTotalScore;
+	                        accuracyBonusScore.SetValue(properties.GameSessionInfo.ScoreBreakdownVO.BonusScore);
 	                    }
 	                    else
 	                    {
 	                        AnimateTotalScore();
 	                    }
 	                };
+	                timeBonusScore.SetValue(properties.GameSessionInfo.ScoreBreakdownVO.TimeScore);
 	            };
+                objectPointsScore.SetValue(properties.GameSessionInfo.ScoreBreakdownVO.PickScore);
                 HOGAudioManager.Instance.PlayEvent("event:/ingame/result screen/ui_result_small_slide_in", true);
                 // Delay covers one base duration per chained counter plus the pause: with defaults
                 // 2 + 2*3 = 8 seconds, or 2 + 2*4 = 10 for Hangman's extra accuracy row.
@@ -231,7 +231,6 @@ namespace HOG.UI.HiddenObject
 
         private void AnimateTotalScore()
 	    {
-	        masteryTotalScore.SetValue(properties.GameSessionInfo.ScoreBreakdownVO.TotalScore);
             if (accuracyBonusScore.gameObject.activeInHierarchy)
 	        {
 	            accuracyBonusScore.transform.DOPunchScale(new Vector3(0.2f, 0.2f, 0.2f), 0.5f);
@@ -244,6 +243,7 @@ namespace HOG.UI.HiddenObject
                 particleEmitter.transform.SetParent(masteryTotalScore.transform, false);
                 particleEmitter.Play();
             };
+	        masteryTotalScore.SetValue(properties.GameSessionInfo.ScoreBreakdownVO.TotalScore);
 	    }
 
 	    /// <summary>
