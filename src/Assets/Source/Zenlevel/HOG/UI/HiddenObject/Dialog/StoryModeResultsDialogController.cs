@@ -117,7 +117,7 @@ namespace Assets.Source.Zenlevel.HOG.UI.HiddenObject.Dialog
 
                 // On a level up the slider first fills to the end, then restarts from zero in the
                 // completion handler.
-                if (level > lastLevel)
+                if (Mathf.Floor(level) > Mathf.Floor(lastLevel))
                 {
                     currentSliderValue = 1;
                 }
@@ -128,7 +128,7 @@ namespace Assets.Source.Zenlevel.HOG.UI.HiddenObject.Dialog
                 {
                     masteryLevel.SetValue(Mathf.Floor(level), Mathf.Floor(lastLevel));
 
-                    if(level > lastLevel)
+                    if(Mathf.Floor(level) > Mathf.Floor(lastLevel))
                     {
                         masteryLevel.transform.DOPunchScale(new Vector3(0.2f, 0.2f, 0.2f), 0.5f);
                         mastrySlider.SetValue(level - (int)level, 0);
