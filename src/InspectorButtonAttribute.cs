@@ -2,10 +2,10 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// This unity attribute decorates a monobehaviour method with a button in the unity inspector.
+/// This unity attribute decorates a monobehaviour field with a button for a named method in the unity inspector.
 /// When the button is pressed in the editor, it will execute the given method in edit or playmode.
 /// </summary>
-[AttributeUsage(AttributeTargets.Method)]
+[AttributeUsage(AttributeTargets.Field)]
 public class InspectorButtonAttribute : PropertyAttribute
 {
     /// <summary>
