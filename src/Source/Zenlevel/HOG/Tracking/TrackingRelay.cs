@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Zenlevel.HOG.Logging;
 using Zenlevel.HOG.Tracking;
@@ -57,9 +58,7 @@ namespace Source.Zenlevel.HOG.Tracking
         {
             global::Zenlevel.HOG.ASingleton<global::Zenlevel.HOG.Facebook.FacebookManager>.Instance.LogInitiatedCheckoutEvent(contentId, numItems, paymentInfoAvailable, currency, totalPrice);
             Dictionary<string, string> eventValues = new Dictionary<string, string>();
-            // double.ToString uses the current culture, so the decimal separator can differ
-            // between devices.
-            eventValues["af_price"] = totalPrice.ToString();
+            eventValues["af_price"] = totalPrice.ToString(CultureInfo.InvariantCulture);
             eventValues["af_content_id"] = contentId;
             eventValues["af_quantity"] = numItems.ToString();
             eventValues["af_payment_info_available"] = paymentInfoAvailable ? "1" : "0";
@@ -83,11 +82,11 @@ namespace Source.Zenlevel.HOG.Tracking
             global::Zenlevel.HOG.ASingleton<global::Zenlevel.HOG.Facebook.FacebookManager>.Instance.LogPurchasedEvent(numItems, contentType, contentId, currency, price);
 
             Dictionary<string, string> eventValues = new Dictionary<string, string>();
-            // Revenue string follows the device culture, like every price here.
-            eventValues["af_revenue"] = price.ToString();
+            // Revenue string uses the invariant culture, so the decimal separator is always a dot.
+            eventValues["af_revenue"] = price.ToString(CultureInfo.InvariantCulture);
             eventValues["af_content_type"] = contentType;
             eventValues["af_content_id"] = contentId;
-            eventValues["af_price"] = price.ToString();
+            eventValues["af_price"] = price.ToString(CultureInfo.InvariantCulture);
             eventValues["af_quantity"] = numItems.ToString();
             eventValues["af_currency"] = currency;
             AppsFlyer.trackRichEvent("af_purchase", eventValues);
