@@ -53,7 +53,7 @@ namespace Source.Zenlevel.HOG.UI.Component
 			// CompleteAnimation is not raised.
 			if (!gameObject.activeInHierarchy)
 			{
-				this.image.fillAmount = value;
+				Image.fillAmount = value;
 				return;
 			}
 
