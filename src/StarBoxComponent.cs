@@ -61,9 +61,9 @@ public class StarBoxComponent : MonoBehaviour
                 // Only the fractional part is used; for start 2.25 and level 2.4 the last star
                 // fills from 0.25 to 0.4.
                 float fillSum = (level - (int)level) * 100;
-                float startSum = (start - (int)start) * 100;
+                float startSum = start >= i ? (start - (int)start) * 100 : 0;
                 star.FillImage.fillAmount = startSum / 100;
-                if (start <= i && animate)
+                if (start < i + 1 && animate)
                 {
 					seq.Append(star.FillImage.DOFillAmount(fillSum / 100, starFillDuration));
                 }
