@@ -619,6 +619,7 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
         {
             unlock.Timer.OnStateChanging -= this.TimerOnOnStateChanging;
             unlock.Timer.OnTick -= this.TimerOnOnTick;
+            this.hasSetupTimer = false;
         }
 
         this.downloadButton.onClick.RemoveListener(this.OnDownloadButtonClicked);

@@ -789,6 +789,7 @@ public class StoryMapComponent : AStateBasedElement<StoryMapComponentStateConfig
 
         unlock.Timer.OnStateChanging -= TimerOnOnStateChanging;
         unlock.Timer.OnTick -= TimerOnOnTick;
+        hasSetupTimer = false;
 
         chapter = null;
         indexInStorymap = 0;
