@@ -26,7 +26,7 @@ public class VideoAdTimerComponent : MonoBehaviour
     public void Setup(int adTokenId, bool hasReachedCap, bool isChapterBlocker = false, string capLocaString="")
     {
         this.adTokenId = adTokenId;
-        this.hasReachedCap = hasReachedCap;
+        this.hasReachedCap = hasReachedCap || isChapterBlocker;
 
         ///get the timer for this ad token, or the item timer if timer doesn't exist
         videoAdTimerId = -1;
