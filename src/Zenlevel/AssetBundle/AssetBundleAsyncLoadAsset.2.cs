@@ -40,7 +40,7 @@ namespace Zenlevel.AssetBundle
 
 			// If GetAssetBundleRequest returns null, IsDone reports true right away and Finished
 			// raises the failure.
-			this.bundleRequest.allowSceneActivation = false;
+			this.bundleRequest.allowSceneActivation = true;
 		}
 
 		public override void Stop(string error = null)

@@ -14,6 +14,9 @@ namespace Zenlevel.AssetBundle
 
 		protected override void Start()
 		{
+			// A load stopped and then started again frees the bundle its stopped request loaded.
+			if (this.stopped && this.request != null && this.request.assetBundle != null)
+				this.request.assetBundle.Unload(true);
 			this.stopped = false;
 			this.Error = null;
 			this.Progress = 0;
@@ -21,7 +24,7 @@ namespace Zenlevel.AssetBundle
 			try
 			{
 				this.request = UnityEngine.AssetBundle.LoadFromFileAsync(this.path);
-				this.request.allowSceneActivation = false;
+				this.request.allowSceneActivation = true;
 			}
 			catch (Exception e)
 			{
@@ -59,6 +62,9 @@ namespace Zenlevel.AssetBundle
 			if (this.stopped)
 			{
 				this.Error = this.Error ?? string.Format("[AssetBundleAsyncLoadBundleLocalOp] Stopped {0}", this.path);
+				UnityEngine.AssetBundle stoppedBundle = this.request.assetBundle;
+				if (stoppedBundle != null)
+					stoppedBundle.Unload(true);
 				this.request = null;
 				return;
 			}
