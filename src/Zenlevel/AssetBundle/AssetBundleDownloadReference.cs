@@ -379,12 +379,18 @@ namespace Zenlevel.AssetBundle
             for (int i = 0; i < dependencies.Length; i++)
             {
                 var currDependency = dependencies[i];
+                currDependency.OnDownloaded -= DependencyLoaded;
 
                 if(restartDependencies)
                 {
                     currDependency.RestartDownloadAndRaiseProgressCallbacks(forceDownload, false);
+
+                    if(!currDependency.IsDownloaded)
+                    {
+                        dependenciesTbLoaded++;
+                        currDependency.OnDownloaded += DependencyLoaded;
+                    }
                 }
-                else { currDependency.OnDownloaded -= DependencyLoaded; }
             }
         }
 
