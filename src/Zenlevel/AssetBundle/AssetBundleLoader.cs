@@ -354,7 +354,7 @@ namespace Zenlevel.AssetBundle
                     }
 
                     // needs to wait for the dependency to be resolved
-                    if (!download.IsDownloaded || !download.AreAllDependenciesLoaded || download.IsCrashed)
+                    if (!download.IsFailed && (!download.IsDownloaded || !download.AreAllDependenciesLoaded || download.IsCrashed))
                     {
                         continue;
                     }
@@ -446,6 +446,7 @@ namespace Zenlevel.AssetBundle
             };
 
             assetOp.OnLoaded += onLoad;
+            assetOp.OnFailed += (name, error) => callback(Initialized = false);
         }
 
         /// <summary>
