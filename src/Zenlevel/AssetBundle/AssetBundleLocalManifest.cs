@@ -42,9 +42,17 @@ namespace Zenlevel.AssetBundle
 
         public void SetBundle(AssetBundleManifest manifest)
         {
-            // Each call appends without removing an older entry and writes the whole file to disk.
-            this.loadedBundlesNames.Add(manifest.FullName);
-            this.loadedBundlesHashes.Add(manifest.StringHash);
+            // Each call replaces the hash of a stored name or appends a new entry, and writes the whole file to disk.
+            int find = this.loadedBundlesNames.IndexOf(manifest.FullName);
+            if (find >= 0)
+            {
+                this.loadedBundlesHashes[find] = manifest.StringHash;
+            }
+            else
+            {
+                this.loadedBundlesNames.Add(manifest.FullName);
+                this.loadedBundlesHashes.Add(manifest.StringHash);
+            }
             this.Save();
         }
 
