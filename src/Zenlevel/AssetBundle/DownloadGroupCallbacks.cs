@@ -101,6 +101,8 @@ namespace Zenlevel.AssetBundle
 
                 if (OnCrashed != null) { OnCrashed(m, s); }
                 if (OnCrashedAll != null && totalCrashed == bundleAmount) { OnCrashedAll(); }
+                if (OnStoppedAny != null && summedTotals == bundleAmount && totalStopped > 0) { OnStoppedAny(); }
+                if (OnFailedAny != null && summedTotals == bundleAmount && totalFailed > 0) { OnFailedAny(); }
             };
 
             operation.OnCrashed += crashCall;
