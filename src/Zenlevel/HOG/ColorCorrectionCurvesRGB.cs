@@ -30,9 +30,10 @@ public class ColorCorrectionCurvesRGB : MonoBehaviour
             {
                 for(int r = 0; r < lut.width; r++)
                 {
-                    // Dividing by width never reaches 1.0. For width 16, inputs run 0, 0.0625, …
-                    // 0.9375.
-                    Color pixel = new Color(colorCorrectionR.Evaluate((float)r/(float)lut.width), colorCorrectionG.Evaluate((float)g/(float)lut.width), colorCorrectionB.Evaluate((float)b/(float)lut.width));
+                    // Dividing by width - 1 reaches 1.0 at the top entry. For width 16, inputs run 0,
+                    // 1/15, … 1.0.
+                    float step = (float)Mathf.Max(1, lut.width - 1);
+                    Color pixel = new Color(colorCorrectionR.Evaluate((float)r/step), colorCorrectionG.Evaluate((float)g/step), colorCorrectionB.Evaluate((float)b/step));
                     pixels[pixelCount]=pixel;
                     pixelCount++;
                 }
