@@ -111,7 +111,7 @@ namespace Zenlevel.HOG.Config
 			var currentEntryIndex = ASingleton<ConfigManager>.Instance.NarrativeConfig.ChaptersConfig.Chapters.Items.FindIndex (e => {
 				return e.ChapterId == chapter.Id;
 			});
-			if (currentEntryIndex < ASingleton<ConfigManager>.Instance.NarrativeConfig.ChaptersConfig.Chapters.Count - 1) {
+			if (currentEntryIndex >= 0 && currentEntryIndex < ASingleton<ConfigManager>.Instance.NarrativeConfig.ChaptersConfig.Chapters.Count - 1) {
 				return ASingleton<ConfigManager>.Instance.NarrativeConfig.ChaptersConfig.Chapters[currentEntryIndex + 1].Chapter;
 			}
 
