@@ -175,14 +175,18 @@ namespace Zenlevel.HOG.GameMode
 		}
 
 		/// <summary>
-		/// Does nothing when idle. Only tweens on countdownTimer are killed, so the outer sequence
-		/// is not stopped by this call.
+		/// Does nothing when idle. The running sequence is killed as well, so it does not end the
+		/// notification a second time.
 		/// </summary>
 		public void SkipCountdown()
 		{
 			if (busy)
 			{
 				countdownTimer.DOKill();
+				if (currentTween != null)
+				{
+					currentTween.Kill();
+				}
 				AnimationEnd(activeNotification);
 			}
 		}
@@ -222,6 +226,7 @@ namespace Zenlevel.HOG.GameMode
 				ASingleton<HOGAudioManager>.Instance.PlayEvent("event:/ingame/countdown_number", false, new KeyValuePair<string, float>("counter", ++counter));
 				AnimationEnd(vo);
 			});
+			currentTween = s;
 		}
 
 		private void AnimationEnd(GameNotificationVO vo)
@@ -231,7 +236,7 @@ namespace Zenlevel.HOG.GameMode
 			currentTween = null;
 			ASingleton<TimerManager>.Instance.Resume();
 			barTransform.anchoredPosition += Vector2.right * 2000f;
-			gameModeLabel.rectTransform.anchoredPosition += Vector2.left * 2000f;
+			contentTransform.anchoredPosition += Vector2.left * 2000f;
 			blocker.gameObject.SetActive(false);
 			barTransform.gameObject.SetActive(false);
 			contentTransform.gameObject.SetActive(false);
