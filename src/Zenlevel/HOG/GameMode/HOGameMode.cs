@@ -231,7 +231,8 @@ namespace Zenlevel.HOG.GameMode
 			int masteryLevel = 0;
 			// Mastery stays 0 when the location item isn't found; otherwise the fractional mastery
 			// is floored, so 2.9 counts as level 2.
-			if (ModelManager.Instance.ItemDatabase.TryGetItemById(GameSessionController.Instance.GameSessionInfo.SessionVO.LocationItemId, out location))
+			if (GameSessionController.Instance.GameSessionInfo != null &&
+				ModelManager.Instance.ItemDatabase.TryGetItemById(GameSessionController.Instance.GameSessionInfo.SessionVO.LocationItemId, out location))
 			{
 				masteryLevel = Mathf.FloorToInt(location.CalculateMasteryLevel(ModelManager.Instance.Player.GetItemValue(location.Id, PlayerInventoryType.Inventory)));
 			}

@@ -80,7 +80,7 @@ namespace Zenlevel.HOG.GameMode
             ResetScore();
             // Story mode turns the combo off, and with it both booster application and combo
             // scoring.
-            isComboActive = !ASingleton<GameSessionController>.Instance.GameSessionInfo.SessionVO.IsStoryMode;
+            isComboActive = ASingleton<GameSessionController>.Instance.GameSessionInfo != null && !ASingleton<GameSessionController>.Instance.GameSessionInfo.SessionVO.IsStoryMode;
 
             // The booster list is loaded from the item database only once and reused for later
             // sessions.

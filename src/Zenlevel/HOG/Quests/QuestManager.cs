@@ -91,7 +91,7 @@ namespace Zenlevel.HOG.Quests
             // earlier session.
             sessionLoots = null;
             sessionQuests = null;
-            if (GameSessionController.Instance.GameSessionInfo.SessionVO.IsStoryMode)
+            if (GameSessionController.Instance.GameSessionInfo == null || GameSessionController.Instance.GameSessionInfo.SessionVO.IsStoryMode)
             {
                 return;
             }
