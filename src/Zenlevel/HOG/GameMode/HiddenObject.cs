@@ -182,6 +182,7 @@ namespace Zenlevel.HOG.GameMode
 
 			if (!playAnimation)
 			{
+				gameObject.SetActive(false);
 				return;
 			}
 
