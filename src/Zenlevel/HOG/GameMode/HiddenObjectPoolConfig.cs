@@ -297,10 +297,11 @@ namespace Zenlevel.HOG.GameMode
                             destinationList.Add(ho);
                             if (sourceList.Count == 0)
                             {
-                                // Pool j is removed while the j loop is still running, so the pool
-                                // that moved into slot j is skipped on this pass.
+                                // Pool j is removed here; the method returns right after, so the
+                                // shifted pools are not walked again.
                                 objectPoolConfigs[i].ObjectPools.Remove(moveFromPool);
                             }
+                            return;
                         }
                     }
                 }
