@@ -68,10 +68,7 @@ namespace Zenlevel.HOG.GameMode
             // The count is removed and added again after a successful spend because Dictionary.Add
             // would throw on an existing key.
             int usedHintCount = 0;
-            if (usedHints.TryGetValue(hint, out usedHintCount))
-            {
-                usedHints.Remove(hint);
-            }
+            usedHints.TryGetValue(hint, out usedHintCount);
             // A MaxUses of 0 means unlimited uses. Otherwise, for example with MaxUses 3, the
             // fourth request is ignored: no shop opens and nothing is dispatched.
             if ((hint.MaxUses == 0) || (usedHintCount < hint.MaxUses))
@@ -83,6 +80,7 @@ namespace Zenlevel.HOG.GameMode
                 {
                     Signals.Get<HintTriggeredSignal>().Dispatch(hint);
                     usedHintCount++;
+                    usedHints.Remove(hint);
                     usedHints.Add(hint, usedHintCount);
 
                     TriggerDisplayHint(hint);
