@@ -37,9 +37,9 @@ namespace Zenlevel.HOG.GameMode
 
             // Stops at whichever is smaller, the pool size or pick; with 10 objects and pick 4,
             // the first 4 shuffled entries are taken.
-            while (hiddenObjectsPool.Count > shortList.Count && shortList.Count < pick)
+            for (int i = 0; i < hiddenObjectsPool.Count && shortList.Count < pick; i++)
             {
-                shortList.Add(hiddenObjectsPool[shortList.Count]);
+                shortList.Add(hiddenObjectsPool[i]);
             }
 
             return new List<HiddenObject>(shortList);
