@@ -15,7 +15,7 @@ namespace Zenlevel.HOG
     /// <summary>
     /// Game-time timer. A countdown timer returns the remaining time, and the time can go negative
     /// once totalTime has passed. Otherwise it returns elapsed time. After Stop, CurrentTime stays
-    /// frozen at the last time it was sampled.
+    /// frozen at the time Stop was called.
     /// </summary>
     public class HOGTimer
     {
@@ -90,6 +90,10 @@ namespace Zenlevel.HOG
 
 		public void Stop()
 		{
+			if(running)
+			{
+				time = TimerManager.ElapsedGameTime;
+			}
 			running = false;
 			Signals.Get<HOGTimerStoppedSignal>().Dispatch(this);
 		}
