@@ -156,8 +156,8 @@ namespace Zenlevel.HOG.Inventory.Items
 
         public bool TryGetStoryBeatConfigByIndex(int index, out StoryBeat storyBeat)
         {
-            // Only the upper bound is checked; a negative index reaches the list indexer.
-            if (index < storyBeats.Count)
+            // Both bounds are checked before the list indexer is reached.
+            if (index >= 0 && index < storyBeats.Count)
             {
                 storyBeat = storyBeats[index];
                 return true;
@@ -220,12 +220,13 @@ namespace Zenlevel.HOG.Inventory.Items
         public int PackQuantity;
 
         /// <summary>
-        /// Copies every field except PackQuantity, which stays 0 in the copy.
+        /// Copies every field of the template, PackQuantity included.
         /// </summary>
         public CurrencyPack(CurrencyPack template)
         {
             Type = template.Type;
             CurrencyType = template.CurrencyType;
+            PackQuantity = template.PackQuantity;
             Id = template.Id;
             Quantity = template.Quantity;
             ItemName = template.ItemName;
