@@ -1,6 +1,7 @@
 namespace Zenlevel.HOG.Markup
 {
     using System;
+    using System.Globalization;
     using UI;
 
 
@@ -74,13 +75,13 @@ namespace Zenlevel.HOG.Markup
             switch (name)
             {
                 case NAME:
-                    // Convert.ToSingle parses with the current culture and throws on text that is
+                    // Convert.ToSingle parses with the invariant culture and throws on text that is
                     // not a number, which aborts the whole ProcessText call.
-                    Start = Convert.ToSingle(value);
+                    Start = Convert.ToSingle(value, CultureInfo.InvariantCulture);
                     break;
 
                 case "end":
-                    End = Convert.ToSingle(value);
+                    End = Convert.ToSingle(value, CultureInfo.InvariantCulture);
                     break;
 
                 case "ease":
@@ -126,7 +127,7 @@ namespace Zenlevel.HOG.Markup
             // Name is the key the tag was registered under, so this only matches when the
             // registered key is also the attribute name, as in <wait=0.5>.
             if (name == Name)
-                Value = Convert.ToSingle(value);
+                Value = Convert.ToSingle(value, CultureInfo.InvariantCulture);
         }
 
         public override string ToString()
