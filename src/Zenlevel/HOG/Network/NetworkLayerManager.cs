@@ -484,7 +484,8 @@ namespace Zenlevel.HOG.Network
           Reconnect();
         }
       } else {
-        LoggedIn(false);
+        Login = LoginStatus.Failed;
+        Reconnect();
       }
     }
 

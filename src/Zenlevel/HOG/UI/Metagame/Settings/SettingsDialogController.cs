@@ -96,6 +96,7 @@ namespace Zenlevel.HOG.UI.Metagame.Settings
 
 			Signals.Get<LoginSuccessfulSignal>().AddListener(OnLoginSuccessful);
 			Signals.Get<LoginFailedSignal>().AddListener(OnLoginFailed);
+			Signals.Get<LoginCancelledSignal>().AddListener(OnLoginFailed);
 		}
 
 		private void OnLoginFailed(AuthenticationProvider arg1)
@@ -121,6 +122,7 @@ namespace Zenlevel.HOG.UI.Metagame.Settings
 
 			Signals.Get<LoginSuccessfulSignal>().RemoveListener(OnLoginSuccessful);
 			Signals.Get<LoginFailedSignal>().RemoveListener(OnLoginFailed);
+			Signals.Get<LoginCancelledSignal>().RemoveListener(OnLoginFailed);
 		}
 
 		protected override void OnPropertiesSet()
