@@ -221,6 +221,7 @@ namespace Zenlevel.HOG.Profile
 		{
 			Clear();
 			this.data = data;
+			BuildInventoryLookups();
 			Save();
 		}
 
@@ -467,6 +468,7 @@ namespace Zenlevel.HOG.Profile
 			// clear every sent step up to an id.
 			step.TransactionId = NextTransactionId();
 			data.PndTrns.Add(step);
+			Save();
 		}
 
 		public void RemoveTransactionStep(TransactionStep step)
