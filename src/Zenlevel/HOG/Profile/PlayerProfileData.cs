@@ -124,8 +124,8 @@ namespace Zenlevel.HOG.Profile
 			V = other.V;
 			Pid = other.Pid;
 			Pts = other.Pts;
-			PndTrns = new List<TransactionStep>(other.PndTrns);
-			Invs = new List<PlayerInventory>(other.Invs);
+			PndTrns = other.PndTrns != null ? new List<TransactionStep>(other.PndTrns) : new List<TransactionStep>();
+			Invs = new List<PlayerInventory>(other.Inventories);
 			BatmanId = other.BatmanId;
 		}
 
