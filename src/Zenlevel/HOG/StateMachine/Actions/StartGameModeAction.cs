@@ -59,7 +59,7 @@ namespace Zenlevel.HOG.StateMachine.Actions
                     break;
                 case GameModeType.Inspectable:
                     StartInspectable();
-                    break;
+                    return;
                 // Unsupported modes only log a warning and still finish, so the state machine
                 // moves on without starting anything.
                 default:
@@ -67,8 +67,7 @@ namespace Zenlevel.HOG.StateMachine.Actions
                     break;
             }
 
-            // For Inspectable, Finish may run here before the asset has loaded; the callback calls
-            // Finish again once loading is done.
+            // Inspectable returns above; its load callback calls Finish once loading is done.
             Finish();
         }
 
