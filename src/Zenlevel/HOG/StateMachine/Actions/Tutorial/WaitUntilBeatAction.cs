@@ -28,8 +28,8 @@ namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
 		}
 
 		/// <summary>
-		/// Verify clears hasRegistered on success, so in that case the listener is not removed
-		/// here.
+		/// Verify removes the listener and clears hasRegistered on success, so in that case the
+		/// listener is not removed here.
 		/// </summary>
 		public override void OnExit()
 		{
@@ -63,6 +63,10 @@ namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
 		{
 			if (ModelManager.Instance.Player.HasAmount(ChapterId.Value, Beat.Value))
 			{
+				if(hasRegistered)
+				{
+					Signals.Get<TransactionSuccesfulSignal>().RemoveListener(OnTransactionSuccesful);
+				}
 				hasRegistered = false;
 				Finish();
 				return true;
