@@ -174,7 +174,7 @@ namespace Zenlevel.HOG.Timer
         /// </summary>
         private void Finish()
         {
-            TimesExecuted = (int)passedTimeInMs / DurationInMs;
+            TimesExecuted = (int)(passedTimeInMs / DurationInMs);
             State = TimerState.Finished;
             // A scheduled timer restarts right away from the last update time, firing another
             // state change.
