@@ -30,7 +30,10 @@ namespace Zenlevel.HOG.Timer
                 // (0,0),(10,100) and 300 s remaining gives 300*100/600 = 50.
                 if (curr.Key > remainingMinutes)
                 {
-                    // Two points with equal keys would make this zero and throw on division.
+                    if (i == 0)
+                    {
+                        return curr.Value;
+                    }
                     int minutesDiff = curr.Key * 60 - prev.Key * 60;
                     int costDiff = curr.Value - prev.Value;
                     return (int)((remainingSeconds-prev.Key*60) * costDiff / minutesDiff) + prev.Value;
