@@ -26,14 +26,14 @@ namespace Zenlevel.HOG.TutorialSystem
         /// </summary>
         public const int INTRO_TUTORIAL_ID = 338;
 
-        List<string> tutorialFSMNames;
-        Dictionary<string, Tutorial> tutorialsBeingLoaded;
+        List<string> tutorialFSMNames = new List<string>();
+        Dictionary<string, Tutorial> tutorialsBeingLoaded = new Dictionary<string, Tutorial>();
 
         /// <summary>
         /// Holds only FSMs that loaded with a TutorialStateMachineComponent; an entry is removed
         /// when its tutorial finishes.
         /// </summary>
-        Dictionary<int, TutorialStateMachineComponent> tutorialsById;
+        Dictionary<int, TutorialStateMachineComponent> tutorialsById = new Dictionary<int, TutorialStateMachineComponent>();
 
         /// <summary>
         /// Counts load callbacks, including failed prefabs, so completion fires even when a prefab
@@ -219,8 +219,8 @@ namespace Zenlevel.HOG.TutorialSystem
                     continue;
                 }
 
-                // A step whose Tutorial is null throws here, although MarkForLoading tolerates it.
-                if (tutorialConfig.TutorialSteps[i].Tutorial.State != TutorialState.Finished)
+                // A step whose Tutorial is null is passed over, as MarkForLoading tolerates it.
+                if (tutorialConfig.TutorialSteps[i].Tutorial != null && tutorialConfig.TutorialSteps[i].Tutorial.State != TutorialState.Finished)
                 {
                     StartTutorial(tutorialConfig.TutorialSteps[i].Tutorial.Id);
                     break;
