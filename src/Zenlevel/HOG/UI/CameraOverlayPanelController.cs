@@ -47,8 +47,7 @@ namespace Zenlevel.HOG.UI
             Signals.Get<CameraUnhideButtonsSignal>().AddListener(OnUnhideButtons);
             Signals.Get<ObjectFoundSignal>().AddListener(OnFoundObj);
 
-            // This is the only listener not removed in RemoveListeners, so it stays subscribed
-            // after the panel removes its listeners.
+            // Removed in RemoveListeners along with the others.
             Signals.Get<CameraUVHintAvailableSignal>().AddListener(OnUVHintAvailable);
         }
 
@@ -60,6 +59,7 @@ namespace Zenlevel.HOG.UI
             Signals.Get<CameraHideButtonsSignal>().RemoveListener(OnHideButtons);
             Signals.Get<CameraUnhideButtonsSignal>().RemoveListener(OnUnhideButtons);
             Signals.Get<ObjectFoundSignal>().RemoveListener(OnFoundObj);
+            Signals.Get<CameraUVHintAvailableSignal>().RemoveListener(OnUVHintAvailable);
         }
 
         protected override void OnPropertiesSet()
