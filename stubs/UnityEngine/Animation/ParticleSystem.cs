@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.ParticleSystem: its settings (start colour, emission, colour over lifetime) and simulated time held as state; no particles are made.
+// Stand-in for Unity's UnityEngine.ParticleSystem: its settings (start colour, emission, colour over lifetime) and simulated time held as state; it plays or stays paused; no particles are made.
 using System;
 
 namespace UnityEngine
@@ -12,6 +12,9 @@ namespace UnityEngine
         /// <summary>Seconds simulated since the last restart.</summary>
         public float time { get; private set; }
 
+        /// <summary>Whether the system plays on by itself; Simulate leaves it paused.</summary>
+        public bool isPlaying { get; private set; }
+
         public MainModule main { get { return new MainModule { system = this }; } }
         public EmissionModule emission { get { return new EmissionModule { system = this }; } }
         public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule { system = this }; } }
@@ -20,7 +23,17 @@ namespace UnityEngine
         public void Simulate(float t, bool withChildren, bool restart)
         {
             foreach (var ps in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this })
+            {
                 ps.time = (restart ? 0f : ps.time) + t;
+                ps.isPlaying = false;
+            }
+        }
+
+        /// <summary>Plays on from the simulated time, and the systems below when withChildren.</summary>
+        public void Play(bool withChildren)
+        {
+            foreach (var ps in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this })
+                ps.isPlaying = true;
         }
 
         [Serializable]

@@ -122,6 +122,7 @@ namespace Zenlevel.HOG.UI
                     boosterImage.gameObject.SetActive(true);
                     comboParticleFireworks.gameObject.SetActive(true);
                     comboParticleFireworks.Simulate(Time.unscaledDeltaTime, withChildren: true, restart: true);
+                    comboParticleFireworks.Play(true);
                 });
                 sequence.Append(boosterImage.transform.DOScale(Vector3.one, 0.25f).SetEase(Ease.OutBack));
                 sequence.AppendInterval(0.25f);
