@@ -88,8 +88,9 @@ namespace Zenlevel.HOG.UI
 				buttons[i].transform.SetParent(controls.transform, false);
 			}
 
-			// OpenTab returns at once when openTabIndex equals selectedId, so a second CreateTabs
-			// call on the same index does not reopen it.
+			// OpenTab returns at once when openTabIndex equals selectedId, so selectedId is reset
+			// first and a second CreateTabs call on the same index still opens the new tab.
+			selectedId = -1;
 			OpenTab(openTabIndex);
 		}
 
