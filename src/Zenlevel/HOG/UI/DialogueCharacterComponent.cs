@@ -39,6 +39,7 @@ namespace Zenlevel.HOG.UI
 
 		private string expression;
 		private DialogueCharacterConfiguration currentChar;
+		private Sequence expressionSeq;
 
 		public DialogueCharacterConfiguration CurrentChar
 		{
@@ -130,6 +131,10 @@ namespace Zenlevel.HOG.UI
 					this.expression = expression;
 					// Running fades are killed first so a fast second change cannot leave both
 					// images half-faded.
+					if (this.expressionSeq != null)
+					{
+						this.expressionSeq.Kill();
+					}
 					DOTween.Kill(this.charPortrait.material);
 					DOTween.Kill(this.swapCharPortrait.material);
 
@@ -144,7 +149,7 @@ namespace Zenlevel.HOG.UI
 					// Each half of the cross-fade runs for half the configured duration; for
 					// example, 1.0 gives 0.5 s, and the two halves run together.
 					var duration = willAnimate ? this.fadeDuration / 2 : 0;
-					var seq = DOTween.Sequence();
+					var seq = this.expressionSeq = DOTween.Sequence();
 
 					// fade other expression out
 					seq.Join(this.charPortrait.material.DOFloat(0f, "_Fade", duration).SetEase(this.expressionEaseOut));
