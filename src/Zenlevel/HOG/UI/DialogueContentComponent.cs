@@ -57,9 +57,8 @@ namespace Zenlevel.HOG.UI
 
 		public void Flush()
 		{
-			// This uses the field directly, so it only clears a sprite set in the Inspector or
-			// already fetched through Image.
-			this.image.sprite = null;
+			// This uses the Image getter, so it also clears the sprite of the fallback component.
+			this.Image.sprite = null;
 		}
 	}
 }
