@@ -66,6 +66,8 @@ namespace Zenlevel.HOG.UI
 		
 		private bool dragging;
 
+		private Vector3 dragStartPosition = Vector3.zero;
+
 		private void Start()
 		{
 			this.dragging = false;
@@ -80,17 +82,18 @@ namespace Zenlevel.HOG.UI
 				{
 					this.lastPosition = Input.mousePosition;
 				}
-				// The branch runs on the press frame only, so dragging is true for one frame and
-				// EndDrag fires on the very next frame.
+				// The branch runs on the press frame only; the drag lasts while the button stays
+				// held and EndDrag fires on release.
+				this.dragStartPosition = Input.mousePosition;
 				this.BeginDrag(Input.mousePosition);
 				this.dragging = true;
 			}
-			else if (this.dragging)
+			else if (this.dragging && !Input.GetMouseButton(0))
 			{
 				this.dragging = false;
-				// The delta is last minus current, so it points opposite to the pointer's
+				// The delta is start minus current, so it points opposite to the pointer's
 				// movement.
-				this.EndDrag(this.lastPosition - Input.mousePosition);
+				this.EndDrag(this.dragStartPosition - Input.mousePosition);
 			}
 			if (this.dragging)
 			{
@@ -131,7 +134,7 @@ namespace Zenlevel.HOG.UI
 			DragEventTrigger.DragEvent.Direction direction = DragEventTrigger.DragEvent.Direction.Down;
 			if (Mathf.Abs(delta.y) > Mathf.Abs(delta.x))
 			{
-				// A negative delta means the pointer moved up or right, since the delta is last
+				// A negative delta means the pointer moved up or right, since the delta is start
 				// minus current.
 				direction = ((delta.y < 0f) ? DragEventTrigger.DragEvent.Direction.Up : DragEventTrigger.DragEvent.Direction.Down);
 			}
@@ -145,9 +148,9 @@ namespace Zenlevel.HOG.UI
 			{
 				this.OnSwipeDelegate(new DragEventTrigger.DragEvent(direction, delta.sqrMagnitude));
 			}
-			if (OnDragDelegate != null)
+			if (OnEndDragDelegate != null)
 			{
-				OnDragDelegate(new DragEventTrigger.DragEvent(direction, delta.sqrMagnitude));
+				OnEndDragDelegate(new DragEventTrigger.DragEvent(direction, delta.sqrMagnitude));
 			}
 		}
 	}
