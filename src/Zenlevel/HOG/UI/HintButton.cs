@@ -42,6 +42,8 @@ namespace Zenlevel.HOG.UI
             get { return hint; }
             set
             {
+                if (this.hint != null)
+                    ASingleton<TransactionManager>.Instance.RemoveListener(this.hint.Id, OnHintAmountChanged, PlayerInventoryType.Inventory);
                 this.hint = value;
                 // A new hint resets the usage count.
                 this.uses = 0;
