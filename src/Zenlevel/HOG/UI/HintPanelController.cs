@@ -117,6 +117,14 @@ namespace Zenlevel.HOG.UI
         {
             // All per-round state resets here. Stored render states from the last round are
             // dropped without restoring shaders, since those objects belong to the finished round.
+            foreach (PreHintRenderState findOneState in preHintRenderStatesByHiddenObjectFindOne.Values)
+            {
+                Destroy(findOneState.hintArrow);
+            }
+            foreach (PreHintRenderState findManyState in preHintRenderStatesByHiddenObjectFindMany.Values)
+            {
+                Destroy(findManyState.hintArrow);
+            }
             preHintRenderStatesByHiddenObjectFindOne.Clear();
             preHintRenderStatesByHiddenObjectFindMany.Clear();
             isHighlightMultipleHintsActive = false;
