@@ -42,9 +42,10 @@ namespace Zenlevel.HOG.UI.Loading
             SetLoadingState(LoadingScreenState.None);
             // The sprite name is read before the sprite is cleared, so the cached entry can still
             // be removed by its key.
-            var spriteKey = loadingBG.sprite.name;
+            var spriteKey = loadingBG.sprite != null ? loadingBG.sprite.name : null;
             loadingBG.sprite = null;
-            ASingleton<AsyncSpriteProvider>.Instance.RemoveFromCache(spriteKey, true);
+            if (spriteKey != null)
+                ASingleton<AsyncSpriteProvider>.Instance.RemoveFromCache(spriteKey, true);
             // Alpha is reset for the next load because the screen was faded to zero.
             group.alpha = 1;
             // This runs only after the fade-out has finished.
