@@ -96,8 +96,8 @@ namespace Zenlevel.HOG.UI.Metagame.Boosters
             DisplayBoosterComponents();
 
             // Replays start with the game-mode list unless the dialog was already in booster
-            // selection; if the location lookup failed, location is null here.
-            if (properties.GameSessionVo.IsReplay && properties.dialogState != BoosterDialogState.BoosterSelection)
+            // selection or the location lookup failed.
+            if (properties.GameSessionVo.IsReplay && properties.dialogState != BoosterDialogState.BoosterSelection && location != null)
             {
                 properties.dialogState = BoosterDialogState.GameModeSelection;
                 DisplayGameModes(location);
@@ -173,7 +173,7 @@ namespace Zenlevel.HOG.UI.Metagame.Boosters
                 var gameModeType = allGameModes[i];
                 GameModeComponent gameModeComponent;
                 // Existing children are reused by index and new ones created only past the current
-                // count; extra children from a longer earlier list stay as they are.
+                // count; extra children from a longer earlier list are hidden.
                 if (i >= gameModeGroup.transform.childCount)
                 {
                     gameModeComponent = Instantiate(gameModeComponentPrefab) as GameModeComponent;
@@ -182,12 +182,18 @@ namespace Zenlevel.HOG.UI.Metagame.Boosters
                 else
                 {
                     gameModeComponent = gameModeGroup.transform.GetChild(i).GetComponent<GameModeComponent>();
+                    gameModeComponent.gameObject.SetActive(true);
                 }
 
                 // Every mode shows the same energy cost for the location; StartGameSession is
                 // passed as the callback.
                 gameModeComponent.Setup(gameModeType, availabilities[i], StartGameSession,
                     ASingleton<EnergyManager>.Instance.GetLocationEnergyCost(location.Id));
+            }
+
+            for (int i = allGameModes.Count; i < gameModeGroup.transform.childCount; i++)
+            {
+                gameModeGroup.transform.GetChild(i).gameObject.SetActive(false);
             }
         }
 
