@@ -52,12 +52,12 @@ namespace Zenlevel.HOG.UI.Metagame {
             // The guard flag stops double subscription. The direct calls draw the timer at once,
             // before the first tick.
             if(unlock != null && !isListeningToTimerEvents && unlock.Timer != null) {
-                TimerOnOnTick(unlock.Timer);
-                TimerOnOnStateChanging(unlock.Timer);
                 unlock.Timer.OnStateChanging += TimerOnOnStateChanging;
 
                 unlock.Timer.OnTick += TimerOnOnTick;
                 isListeningToTimerEvents = true;
+                TimerOnOnTick(unlock.Timer);
+                TimerOnOnStateChanging(unlock.Timer);
             }
         }
 
@@ -172,6 +172,22 @@ namespace Zenlevel.HOG.UI.Metagame {
             }
         }
 
-        private void Cleanup() { }
+        protected override void OnEnable() {
+            base.OnEnable();
+            if(properties != null && properties.Unlock != null && properties.Unlock.HasTimeBlock) {
+                AddTimeListeners();
+            }
+        }
+
+        protected override void OnDisable() {
+            base.OnDisable();
+            Cleanup();
+        }
+
+        private void Cleanup() {
+            if(isListeningToTimerEvents) {
+                RemoveTimeListeners();
+            }
+        }
     }
 }
