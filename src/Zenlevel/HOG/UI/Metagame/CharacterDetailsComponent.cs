@@ -42,6 +42,7 @@ namespace Zenlevel.HOG.UI.Metagame
 			// content.
 			narrativeBox.StopAllCoroutines();
 			Utils.ClearListContent(narrativeBox.content);
+			canvasGroup.DOKill();
 			canvasGroup.alpha = 0f;
 			
 			canvasGroup.DOFade(1f, 0.5f).OnComplete(() =>
