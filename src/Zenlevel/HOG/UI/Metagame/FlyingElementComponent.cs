@@ -168,6 +168,7 @@ namespace Zenlevel.HOG.UI.Metagame
             // units (a squared distance below 0.5).
             if ((Utils.WithZ(elementVO.Destination.position, canvasZ) - Utils.WithZ(elementToMove.transform.position, canvasZ)).sqrMagnitude < 0.5f)
             {
+                isLerp = true;
                 Finish();
             }
         }
