@@ -273,8 +273,11 @@ namespace Zenlevel.HOG.UI.Metagame
 				masteryWidget.gameObject.SetActive(false);
 			}
 
-			// This runs after both branches, so the mastery widget always ends hidden.
-			masteryWidget.SetActive(false);
+			// This runs after both branches, so the mastery widget ends hidden for beats not cleared.
+			if (!cleared)
+			{
+				masteryWidget.SetActive(false);
+			}
 			
 			playLabel.text = cleared ? Localization.GetLocaText("ui.global.replay") : Localization.GetLocaText("ui.global.play");
 		}
