@@ -376,7 +376,7 @@ namespace Zenlevel.HOG.UI.Metagame
 
         int CurrentChapterIndex()
         {
-            return chapters.FindIndex(e => e.ChapterId == selectedChapter.Id);
+            return chapters.FindIndex(e => selectedChapter != null && e.ChapterId == selectedChapter.Id);
         }
 
         public void NextChapter()
@@ -466,6 +466,7 @@ namespace Zenlevel.HOG.UI.Metagame
         {
             // Clamps to the last beat so a fully cleared chapter (currentBeat == StoryBeatCount)
             // still centres on something; a chapter with zero beats gives -1 and returns below.
+            if (selectedChapter == null) return;
             if (beatIndex >= selectedChapter.StoryBeatCount)
             {
                 beatIndex = selectedChapter.StoryBeatCount - 1;
