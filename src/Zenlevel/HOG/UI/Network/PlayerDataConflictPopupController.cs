@@ -43,7 +43,7 @@ namespace Zenlevel.HOG.UI.Network
         {
             // Called both on reveal and straight after a conflict; the flag is cleared each time,
             // so one conflict shows the popup once.
-            contents.gameObject.SetActive(hasConflict);
+            contents.gameObject.SetActive(hasConflict || contents.gameObject.activeSelf);
             if (hasConflict)
             {
                 transition.Animate(transform, delegate ()
