@@ -57,9 +57,7 @@ namespace Zenlevel.HOG.UI
                 {
                     Destroy(widget.gameObject);
                     Message.gameObject.SetActive(true);
-                    // Appended while the sequence is already running, so the punch plays after the
-                    // steps already queued.
-                    sequence.Append(Message.transform.DOPunchScale(punch, delay / 2.0f, 10, 1));
+                    Message.transform.DOPunchScale(punch, delay / 2.0f, 10, 1);
                 });
             }
             if(Image!=null)
@@ -70,8 +68,7 @@ namespace Zenlevel.HOG.UI
                 {
                     Destroy(widget.gameObject);
                     Image.gameObject.SetActive(true);
-                    sequence.Append(Image.transform.DOPunchScale(punch, delay / 2.0f, 10, 1));
-                    sequence.AppendCallback(() =>
+                    Image.transform.DOPunchScale(punch, delay / 2.0f, 10, 1).OnComplete(() =>
                         {
                             // OnCompleteAction runs only for image bubbles; text-only bubbles
                             // never call it.
