@@ -13,7 +13,7 @@ namespace Zenlevel.HOG.UI
 
 		private Transform				parent;
 
-		public bool						OverwriteExisting { get; set; }
+		public bool						OverwriteExisting { get { return overwriteExisting; } set { overwriteExisting = value; } }
 
 		public Transform				Parent
 		{
@@ -38,7 +38,7 @@ namespace Zenlevel.HOG.UI
 			base.PreProcess();
 
 			// A name that is already registered stops the load unless overwriteExisting is set in
-			// the inspector.
+			// the inspector or through OverwriteExisting.
 			if(UIManager.Instance.IsScreenRegistered(AssetName) && 
 				!overwriteExisting)
 			{
