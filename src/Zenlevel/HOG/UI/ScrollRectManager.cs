@@ -79,7 +79,7 @@ namespace Zenlevel.HOG.UI {
 				this.SavePositions();
 			}
 
-			if (this.ScrollRect.content.childCount > 0) {
+			if (this.ScrollRect.content.childCount > 1) {
 				if (ScrollRect.horizontal)
 				{
 					// This uses startingIndex - 1, so index 0 gives a negative normalized value
@@ -137,12 +137,12 @@ namespace Zenlevel.HOG.UI {
 				{
 					if (this.ScrollRect.horizontal)
 					{
-						this.ScrollRect.horizontalNormalizedPosition = (float)(i) / (float)(this.ScrollRect.content.childCount - 1);
+						this.ScrollRect.horizontalNormalizedPosition = (float)(i) / (float)Mathf.Max(1, this.ScrollRect.content.childCount - 1);
 						this.positions.Add(this.ScrollRect.content.localPosition);
 					}
 					if (this.ScrollRect.vertical)
 					{
-						this.ScrollRect.verticalNormalizedPosition = (float)(i) / (float)(this.ScrollRect.content.childCount - 1);
+						this.ScrollRect.verticalNormalizedPosition = (float)(i) / (float)Mathf.Max(1, this.ScrollRect.content.childCount - 1);
 						this.positions.Add(this.ScrollRect.content.localPosition);
 					}
 				}
