@@ -87,10 +87,10 @@ namespace Zenlevel.HOG.UI {
 
             while (score != value)
             {
-                // The lower clamp is -value, so a count that goes down to a positive target is
-                // clamped at -value, not at the target. The loop ends only when score equals value
+                // The clamp bounds are the start and the target, so a count in either direction
+                // stops on the target. The loop ends only when score equals value
                 // exactly, which the clamp reaches by landing on a bound.
-                score = Mathf.Clamp(score + step * Time.deltaTime, -value, value < from ? from : value);
+                score = Mathf.Clamp(score + step * Time.deltaTime, value < from ? value : from, value < from ? from : value);
                 this.Slider.value = score;
                 yield return null;
             }
