@@ -64,14 +64,14 @@ namespace Zenlevel.HOG.UI.Metagame
             // attach.
             if (unlock != null && !hasTimerRunning && unlock.Timer != null)
             {
-                // Both handlers are invoked once immediately so the label and the done check are
-                // current before the next tick.
-                TimerOnOnTick(unlock.Timer);
-                TimerOnOnStateChanging(unlock.Timer);
                 unlock.Timer.OnStateChanging += TimerOnOnStateChanging;
                 unlock.Timer.OnTick += TimerOnOnTick;
 
                 hasTimerRunning = true;    
+                // Both handlers are invoked once immediately so the label and the done check are
+                // current before the next tick.
+                TimerOnOnTick(unlock.Timer);
+                TimerOnOnStateChanging(unlock.Timer);
             }
 
             

@@ -121,12 +121,12 @@ namespace Zenlevel.HOG.UI.Storymap
         /// </summary>
         private void SetupTimer()
         {
-            TimerOnOnTick(properties.Unlock.Timer);
-            TimerOnOnStateChanging(properties.Unlock.Timer);
             properties.Unlock.Timer.OnStateChanging += TimerOnOnStateChanging;
             properties.Unlock.Timer.OnTick += TimerOnOnTick;
 
             hasTimerRunning = true;
+            TimerOnOnTick(properties.Unlock.Timer);
+            TimerOnOnStateChanging(properties.Unlock.Timer);
         }
 
         /// <summary>
