@@ -59,9 +59,9 @@ namespace Zenlevel.HOG.UI {
             // Equal values skip the loop but still raise CompleteAnimation.
             if (value != from){
 	            while (score != value) {
-	                // As in SliderValueAnimator, the lower bound is -value, so the loop ends when
+	                // The bounds span from and value, so the loop ends when
 	                // the clamp lands on value exactly.
-	                score = Mathf.Clamp(score + step * Time.deltaTime, -value, value < from ? from : value);
+	                score = Mathf.Clamp(score + step * Time.deltaTime, value < from ? value : from, value < from ? from : value);
 	                // The trailing character is appended only while animating. SetValue's direct
 	                // paths write the bare number.
 	                this.Text.text = score.ToString(this.format) + extraTrailingCharacter;
