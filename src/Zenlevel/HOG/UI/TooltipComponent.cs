@@ -272,7 +272,7 @@ namespace Zenlevel.HOG.UI
             // itself without animation.
             if (transform)
             {
-                if (tooltipVo.Transform)
+                if (tooltipVo.Transform || object.ReferenceEquals(tooltipVo.Transform, null))
                 {
                     SetPostion();
                     PointArrow();
@@ -324,8 +324,15 @@ namespace Zenlevel.HOG.UI
 
                 // A world target maps through viewport coordinates from the main camera into the
                 // UI camera's world space, so both cameras share one screen.
-                absPosition = Camera.main.WorldToViewportPoint(absPosition);
-                absPosition = ASingleton<UIManager>.Instance.UICamera.ViewportToWorldPoint(absPosition);
+                if (Camera.main != null)
+                {
+                    absPosition = Camera.main.WorldToViewportPoint(absPosition);
+                    absPosition = ASingleton<UIManager>.Instance.UICamera.ViewportToWorldPoint(absPosition);
+                }
+                else
+                {
+                    absPosition = ASingleton<UIManager>.Instance.UICamera.ScreenToWorldPoint(absPosition);
+                }
             }
 
             var arrowPos = arrow.transform.position;
