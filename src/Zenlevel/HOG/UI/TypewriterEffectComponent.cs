@@ -89,8 +89,11 @@ namespace Zenlevel.HOG.UI
 		{
 			this.letter2ShowIdx = lastTextLetterIdx;
 
-			// StopCoroutine is handed the stored coroutine, which is null when none is running.
-			StopCoroutine(this.coroutine);
+			// The stored coroutine is null when none is running, so it is stopped only when set.
+			if (this.coroutine != null)
+			{
+				StopCoroutine(this.coroutine);
+			}
 			this.coroutine = null;
 
 			this.material.SetFloat("_LetterIdToShow", this.letter2ShowIdx);
