@@ -41,6 +41,7 @@ public static class Utils
 
         dst.ReadPixels(new Rect(0.0f, 0.0f, newWidth, newHeight), 0, 0);
         RenderTexture.active = null;
+        RenderTexture.ReleaseTemporary(rt);
         // Apply uploads the read pixels to the GPU; without it the returned texture draws stale
         // data.
         dst.Apply();
@@ -240,17 +241,26 @@ public static class Utils
         var r = (float)SystemRandom.NextDouble();
 
         var arr = GetRandomArrayIndices(n);
+        var total = 0f;
+        for (var i = 0; i < n; i++) {
+            total += probabilitites[i];
+        }
+        r *= Mathf.Max(1f, total);
         var maxix = -1;
         var maxp = 0f;
         for (var i = 0; i < n; i++) {
             var ix = arr[i];
             var tp = probabilitites[ix];
-            if (tp >= r && tp >= maxp) {
-                maxix = ix;
-                maxp = tp;
+            if (tp <= 0f) {
+                continue;
+            }
+            maxp += tp;
+            maxix = ix;
+            if (r < maxp) {
+                break;
             }
         }
-        return maxix != -1 ? source[maxix] : default(T);
+        return r < maxp ? source[maxix] : default(T);
     }
 
 
@@ -324,7 +334,7 @@ public static class Utils
 
     public static void LoadSpriteIntoImage(this Item item, Image image, string category = null, string variation = null)
     {
-        ASingleton<AsyncSpriteProvider>.Instance.GetSpriteForImage(item.GetSpriteName(category, variation), image);
+        ASingleton<AsyncSpriteProvider>.Instance.GetSpriteForImage(item.GetSpriteName(category ?? "icon", variation), image);
     }
 
     public static Item GetItem(this int id)
