@@ -23,6 +23,7 @@ using Zenlevel.HOG.UI.Loading;
 using Zenlevel.HOG.UI.Metagame;
 using Zenlevel.HOG.UI.Metagame.Boosters;
 using Object = UnityEngine.Object;
+using Task = System.Threading.Tasks.Task;
 
 public class HiddenObjectSceneTests
 {
@@ -44,6 +45,39 @@ public class HiddenObjectSceneTests
     public void ModeWithoutScoreItemHasNone()
     {
         Assert.Equal(-1, new GameModeScoreItemConfiguration(ScriptableObject.CreateInstance<ItemDatabase>())[GameModeType.HiddenObject]);
+    }
+
+    [Fact]
+    public void PoolListingAnObjectTwicePicksItOnce()
+    {
+        var twice = Game.HiddenObject("twice", Vector3.zero);
+        var node = ScriptableObject.CreateInstance<MasteryHiddenObjectsNode>().Set("difficulty", HiddenObjectDifficulty.Easy).Set("pick", 2);
+        node.Populate(new Dictionary<HiddenObjectDifficulty, HiddenObjectPoolContainer>
+        {
+            { HiddenObjectDifficulty.Easy, new HiddenObjectPoolContainer(HiddenObjectDifficulty.Easy, new List<HiddenObject> { twice, twice }) },
+        });
+        List<HiddenObject> picked = null;
+
+        // The draw runs aside so a draw that never ends fails the test instead of holding the run.
+        Assert.True(Task.Run(() => picked = node.GetHiddenObjects()).Wait(2000));
+        Assert.Equal(new[] { twice }, picked);
+    }
+
+    [Fact]
+    public void HintPastItsMaxUsesIsNotSpentAgain()
+    {
+        Scene.Boot();
+        Scene.Hint.Set("maxUses", 1);
+        Game.Credit(Scene.HintItem, 3);
+
+        Scene.Start(HOGGameModeType.Classic);
+        for (int i = 0; i < 3; i++)
+        {
+            Signals.Get<HintConsumedSignal>().Dispatch(Scene.Hint); // the hint button
+        }
+        Scene.Finish();
+
+        Assert.Equal(2, Game.Value(Scene.HintItem));
     }
 
     [Fact]

@@ -51,4 +51,18 @@ public class TransactionTests
         Assert.False(player.HasItem(Gems));
         Assert.Equal(queued, PlayerProfile.Retrieve(ModelManager.Instance.ItemDatabase).PendingTransactions.Count);
     }
+
+    [Fact]
+    public void OverriddenProfileKeepsItsItemsForTheNextTransaction()
+    {
+        Game.Boot();
+        var player = ModelManager.Instance.Player;
+        player.Override(player.GetPlayerProfileDataCopy(true));
+        Assert.Equal(100, player.GetItemValue(Coins));
+
+        var t = new Transaction();
+        t.Debits.Add(new TransactionElement(Coins, 30));
+        Assert.True(TransactionManager.Instance.AttemptTransaction(t));
+        Assert.Equal(70, PlayerProfile.Retrieve(ModelManager.Instance.ItemDatabase).GetItemValue(Coins));
+    }
 }
