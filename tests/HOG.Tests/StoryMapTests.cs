@@ -9,6 +9,7 @@ using Zenlevel.HOG.DownloadManager;
 using Zenlevel.HOG.GameSession;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
+using Zenlevel.HOG.Timer;
 using Zenlevel.HOG.TutorialSystem;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Metagame;
@@ -106,6 +107,24 @@ public class StoryMapTests
 
         Assert.Equal(1, Game.Value(unlock.Id));
         Assert.True(next.IsDownloaded);
+    }
+
+    [Fact]
+    public void ClosedChapterUnlockPopupLeavesTheUnlockToThePlayer()
+    {
+        Game.Boot();
+        var unlock = Game.Item<Unlock>(111, "unlock_chapter2", "unlockTimerType", UnlockTimerType.Chapter, "timerDurationInSec", 2);
+        var timer = TimerManager.Instance.StartTimer(unlock);
+        var popup = ScreenKit.Screen<ChapterUnlockPopupController>("ChapterUnlockPopup");
+        UIManager.Instance.OpenDialog("ChapterUnlockPopup", new ChapterUnlockDialogProperties(unlock, 2));
+        EngineLoop.Run(() => false, 0.1f, 3);
+
+        popup.Close();
+        EngineLoop.Run(() => !popup.gameObject.activeSelf, 0.1f, 50);
+        EngineLoop.Run(() => timer.State != TimerState.Running, 0.1f, 40);
+
+        Assert.Equal(0, Game.Value(unlock.Id));
+        Assert.True(unlock.Timer.IsDone);
     }
 
     [Fact]

@@ -10,8 +10,11 @@ using Zenlevel.HOG;
 using Zenlevel.HOG.Ads;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
+using Zenlevel.HOG.Profile;
 using Zenlevel.HOG.Timer;
+using Zenlevel.HOG.Transactions;
 using Zenlevel.HOG.UI;
+using Zenlevel.HOG.UI.Storymap;
 
 public class TimerTests
 {
@@ -108,5 +111,43 @@ public class TimerTests
         var timer = TimerManager.Instance.GetTimer(111);
         Assert.Equal(start, timer.StartTimeInMs);
         Assert.Equal(TimerState.Running, timer.State);
+    }
+
+    [Fact]
+    public void DailyRewardLeftForAMonthPaysEveryDayMissed()
+    {
+        Game.Boot();
+        Game.Item<TimedItemPack>(140, "daily_coins", "packageContents", Game.Values(Game.Coins, 10), "timerDurationInSec", 86400, "timerType", TimerType.Scheduled);
+        ConfigManager.Instance.TimedRewards.Set("idsList", new[] { 140 });
+        long coins = Game.Value(Game.Coins);
+        // The day's timer as the profile saved it when the player last played, 30 days and a minute ago.
+        var saved = new Transaction { Inventory = PlayerInventoryType.Timers };
+        saved.Overwrites.Add(new TransactionElement(140, TimerManager.Instance.CurrentTimeInMs - 30L * 86400000 - 60000));
+        Assert.True(TransactionManager.Instance.AttemptTransaction(saved));
+
+        TimerManager.Instance.Initialize();
+
+        Assert.Equal(coins + 300, Game.Value(Game.Coins));
+    }
+
+    [Fact]
+    public void FinishedAnalysisIsBoughtWithItsCosts()
+    {
+        Game.Boot();
+        ScreenKit.FlyingElements();
+        var unlock = Game.Item<Unlock>(100, "unlock_analysis", "unlockTimerType", UnlockTimerType.Analysis, "timerDurationInSec", 1, "costs", Game.Values(Game.Coins, 30));
+        TimerManager.Instance.StartTimer(unlock);
+        EngineLoop.Run(() => unlock.Timer.IsDone, 0.1f, 30);
+        long coins = Game.Value(Game.Coins);
+        var popup = ScreenKit.Screen<AnalysisPopupController>("AnalysisPopup");
+        bool bought = false;
+        UIManager.Instance.OpenDialog("AnalysisPopup", new UnlockDialogProperties(unlock, () => bought = true));
+
+        popup.OnBuyButtonClicked();
+        EngineLoop.Run(() => bought, 0.05f, 100);
+
+        Assert.Equal(1, Game.Value(unlock.Id));
+        Assert.Equal(coins - 30, Game.Value(Game.Coins));
+        Assert.True(bought);
     }
 }
