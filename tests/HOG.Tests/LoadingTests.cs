@@ -8,6 +8,7 @@ using UnityEngine.Video;
 using Xunit;
 using Zenlevel.HOG.Audio;
 using Zenlevel.HOG.GameSession;
+using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Scenes;
 using Zenlevel.HOG.UI;
 using Zenlevel.HOG.UI.Loading;
@@ -54,6 +55,25 @@ public class LoadingTests
         Assert.Equal(3, session.LocationItemId);
         Assert.Equal("story_chapter1_1", session.StoryFSMAssetName);
         Assert.True(EngineLoop.Run(() => splash == null, maxFrames: 600));
+    }
+
+    [Fact]
+    public void TapToStartWithoutABackgroundFadesTheSceneScreenOut()
+    {
+        InitScene.Build(Application.persistentDataPath);
+        var loading = LoadingScreen();
+        Assert.True(EngineLoop.Run(() => HOGSceneManager.Instance.CurrentScene == "Metagame", maxFrames: 3000));
+        var scene = loading.Get<SceneLoadingContents>("sceneScreen");
+        // The session's location the item database does not hold: the screen shows with no background.
+        Signals.Get<LocationSetForSessionSignal>().Dispatch(99999);
+        Assert.True(scene.gameObject.activeSelf);
+        Assert.Null(scene.Get<Image>("loadingBG").sprite);
+
+        // The tap to start.
+        scene.Flush();
+        Assert.True(EngineLoop.Run(() => !scene.gameObject.activeSelf, maxFrames: 60));
+        // Set back for the next load just before the started-game signal goes out.
+        Assert.Equal(1f, scene.Get<CanvasGroup>("group").alpha);
     }
 
     [Fact]

@@ -116,6 +116,21 @@ public class NetworkTests
     }
 
     [Fact]
+    public void ConflictBeforeTheSplashIsRevealedStaysShown()
+    {
+        using var server = new Game.Server();
+        var player = Start(server);
+        Assert.True(Game.Wait(() => player.PendingTransactions.Count == 0 && player.ServerTimestamp > 0));
+        player.ServerTimestamp = 1;
+        Game.SetValue(Game.Coins, 7);
+
+        var popup = Conflict();
+        // The intro video ends after the conflict came in, and reveals the splash.
+        Signals.Get<RevealSplashLoadingSignal>().Dispatch();
+        Assert.True(popup.Get<RectTransform>("contents").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void RetriesWithoutServer()
     {
         Start(null);

@@ -117,6 +117,22 @@ public class QuestTests
     }
 
     [Fact]
+    public void ElementSteeredWithoutTweenReportsItsEndOnce()
+    {
+        Game.Boot();
+        ScreenKit.FlyingElements();
+        var place = ScreenKit.UI<RectTransform>("Place", UIManager.Instance.MainCanvas);
+        int finished = 0;
+
+        // A Lifetime of -1 steers the element every frame instead of tweening it; it starts on its place, so it arrives at
+        // once and the place is pinged.
+        Signals.Get<AnimateFlyingElementSignal>().Dispatch(new FlyingElementVO { Origin = place, Destination = place, Lifetime = -1,
+            PingWhenFinished = true, ElementFinishedAnimating = vo => finished++ });
+        EngineLoop.Run(() => false, 1f / 60f, 300);
+        Assert.Equal(1, finished);
+    }
+
+    [Fact]
     public void ClaimedQuestIsRedrawnWhenNoneIsShown()
     {
         const int Bob = 31, Again = 42, Later = 43;

@@ -7,6 +7,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Zenlevel.HOG;
+using Zenlevel.HOG.DialogueSystem;
+using Zenlevel.HOG.DialogueSystem.Actions;
 using Zenlevel.HOG.DialogueSystem.Transitions;
 using Zenlevel.HOG.GameMode;
 using Zenlevel.HOG.GameSession;
@@ -134,6 +136,22 @@ public class StoryTests
         Assert.True(ended.Value);
         Assert.Equal(1, ModelManager.Instance.Player.GetItemValue(Chapter));
         Assert.Equal(300, ModelManager.Instance.Player.GetItemValue(Location));
+    }
+
+    [Fact]
+    public void PhotoInThePhoneChatEndsItsLineSoTheChatGoesOn()
+    {
+        Game.Boot();
+        ScreenKit.Screen<SMSPanelController>("SMSPanel", panel => panel.Set("characterConfiguration", null));
+        UIManager.Instance.ShowPanel("SMSPanel");
+        int finished = 0;
+        Signals.Get<PhoneChatLineFinishedSignal>().AddListener(skip => finished++);
+
+        // A received photo, as a phone chat line with a sprite sends it.
+        var photo = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        Signals.Get<ShowPhoneChatBoxSignal>().Dispatch(new DialogueBoxVO { LocalizationValue = "Look!", MessageType = SMSMessageType.Received, Sprite = photo });
+        EngineLoop.Run(() => false, 1f / 60f, 180);
+        Assert.Equal(1, finished);
     }
 
     [Theory]
