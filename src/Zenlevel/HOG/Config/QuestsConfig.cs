@@ -1,18 +1,25 @@
-using System;
-using UnityEngine;
-using Zenlevel.AssetBundle;
 using Zenlevel.HOG.Inventory.Items;
+using UnityEngine;
 
 namespace Zenlevel.HOG.Config
 {
-    /// <summary>
-    /// Only a default loading screen remains here.
-    /// </summary>
-    [Obsolete("Migrate to shops or dialogues to work with local configs")]
-    [CreateAssetMenu]
-    public class QuestsConfig : ScriptableObject
-    {
-        public Zenlevel.HOG.UI.SceneLoader.ALoadingScreenConfig DefaultLoadingConfig;
-    }
+	[CreateAssetMenu(menuName = "Quests/Config")]
+	public class QuestsConfig : ScriptableObject
+	{
+		public const uint MAX_LOOTS_PER_SESSION = 3;
 
+		[Header("Standard Quest Loot Drop Probabilities")]
+		[SerializeField]
+		private float[] defaultLootProbabilities;
+		public float[] DefaultLootProbabilities { get { return this.defaultLootProbabilities; } }
+
+		[SerializeField]
+		private float[] ltqLootProbabilities;
+		public float[] LTQLootProbabilities { get { return this.ltqLootProbabilities; } }
+
+		[Header("Extra LootsFound")]
+		[SerializeField]
+		private Loot[] extraLoots;
+		public Loot[] ExtraLoots { get { return this.extraLoots; } }
+	}
 }
