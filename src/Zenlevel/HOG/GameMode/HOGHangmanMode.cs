@@ -8,8 +8,8 @@ using Zenlevel.Loca;
 namespace Zenlevel.HOG.GameMode
 {
     /// <summary>
-    /// Letters of the object names are revealed over time. Letters the player already has when an
-    /// object is found add a bonus.
+    /// Letters of the object names are revealed over time. Letters still hidden when an object is
+    /// found add a bonus.
     /// </summary>
     public class HOGHangmanMode : HOGCompetitiveMode
     {
@@ -74,8 +74,8 @@ namespace Zenlevel.HOG.GameMode
 
                 int bonus = 0;
 
-                // Every revealed character counts, repeats included. For example, "apple" with 'p'
-                // revealed scores 2 × LetterBonus.
+                // Every still-hidden character counts, repeats included. For example, "apple" with
+                // 'p' still hidden scores 2 × LetterBonus.
                 for (int i = 0; i < letters.Length; i++)
                 {
                     if (lettersPool.Contains(letters[i]))
