@@ -299,10 +299,10 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
             CheckAds();
 
             int cost = 0;
-            int hcCost = 0;
+            int costItemId = 0;
 
-            // Only the second out value is shown as the price; hcCost is ignored.
-            unlock.GetSkipCost(out hcCost, out cost);
+            // Only the second out value is shown as the price; costItemId is ignored.
+            unlock.GetSkipCost(out costItemId, out cost);
 
             smallPayButton.SetCost(cost);
         }
@@ -487,9 +487,9 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
         timerLabel.text = string.Format("{0:00}:{1:00}:{2:00}", timer.TimeRemaining.Hours + timer.TimeRemaining.Days*24, timer.TimeRemaining.Minutes, timer.TimeRemaining.Seconds);
 
         int cost = 0;
-        int hcCost = 0;
+        int costItemId = 0;
 
-        unlock.GetSkipCost(out hcCost, out cost);
+        unlock.GetSkipCost(out costItemId, out cost);
 
         smallPayButton.SetCost(cost);
     }

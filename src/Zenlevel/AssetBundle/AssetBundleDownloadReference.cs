@@ -93,18 +93,18 @@ namespace Zenlevel.AssetBundle
         /// </summary>
         public bool AreDependenciesLoaded(bool accountScheduledAndInprogress = false)
         {
-            var tbAccountDependenciesDownthatAreBeingDownloadedToo = true;
+            var allLoaded = true;
 
             for (int i = 0; i < dependencies.Length; i++)
             {
                 var currDependency = dependencies[i];
 
-                tbAccountDependenciesDownthatAreBeingDownloadedToo &= accountScheduledAndInprogress ?
+                allLoaded &= accountScheduledAndInprogress ?
                     currDependency.IsDownloadingOrDownloaded : 
                     currDependency.IsDownloaded;
             }
 
-            return tbAccountDependenciesDownthatAreBeingDownloadedToo;
+            return allLoaded;
         }
 
         /// <summary>
@@ -403,14 +403,14 @@ namespace Zenlevel.AssetBundle
             else
             {
                 var quantDependencies = dependencies.Length;
-                float progressMax = 0, currP = 0;
+                float averageProgress = 0, dependenciesProgress = 0;
 
-                for (int i = quantDependencies - 1; i >= 0; i--) { currP += dependencies[i].loadingProgress; }
+                for (int i = quantDependencies - 1; i >= 0; i--) { dependenciesProgress += dependencies[i].loadingProgress; }
 
                 // Example: own progress 0.6 and two dependencies at 1.0 and 0.4 give (0.6 + 1.4) /
                 // 3 ≈ 0.667.
-                progressMax = (progress + currP) / (1f + quantDependencies);
-                loadingProgress = progressMax > 0.99f ? 1f : progressMax;
+                averageProgress = (progress + dependenciesProgress) / (1f + quantDependencies);
+                loadingProgress = averageProgress > 0.99f ? 1f : averageProgress;
             }
 
             RaiseProgress(Manifest, loadingProgress);

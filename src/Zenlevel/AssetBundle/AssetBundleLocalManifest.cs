@@ -25,8 +25,8 @@ namespace Zenlevel.AssetBundle
 
         public bool TryGetBundleHash(string bundleName, out Hash128 hash)
         {
-            int find = this.loadedBundlesNames.IndexOf(bundleName);
-            if (find < 0)
+            int index = this.loadedBundlesNames.IndexOf(bundleName);
+            if (index < 0)
             {
                 hash = AssetBundleManifest.EMPTY_HASH_128;
                 return false;
@@ -34,7 +34,7 @@ namespace Zenlevel.AssetBundle
 
             // Names and hashes are parallel lists that share one index. The first match wins for a
             // repeated name.
-            hash = Hash128.Parse(this.loadedBundlesHashes[find]);
+            hash = Hash128.Parse(this.loadedBundlesHashes[index]);
             return true;
         }
 
@@ -43,10 +43,10 @@ namespace Zenlevel.AssetBundle
         public void SetBundle(AssetBundleManifest manifest)
         {
             // Each call replaces the hash of a stored name or appends a new entry, and writes the whole file to disk.
-            int find = this.loadedBundlesNames.IndexOf(manifest.FullName);
-            if (find >= 0)
+            int index = this.loadedBundlesNames.IndexOf(manifest.FullName);
+            if (index >= 0)
             {
-                this.loadedBundlesHashes[find] = manifest.StringHash;
+                this.loadedBundlesHashes[index] = manifest.StringHash;
             }
             else
             {

@@ -246,21 +246,21 @@ public static class Utils
             total += probabilitites[i];
         }
         r *= Mathf.Max(1f, total);
-        var maxix = -1;
-        var maxp = 0f;
+        var pickedIndex = -1;
+        var cumulative = 0f;
         for (var i = 0; i < n; i++) {
             var ix = arr[i];
             var tp = probabilitites[ix];
             if (tp <= 0f) {
                 continue;
             }
-            maxp += tp;
-            maxix = ix;
-            if (r < maxp) {
+            cumulative += tp;
+            pickedIndex = ix;
+            if (r < cumulative) {
                 break;
             }
         }
-        return r < maxp ? source[maxix] : default(T);
+        return r < cumulative ? source[pickedIndex] : default(T);
     }
 
 

@@ -142,11 +142,11 @@ namespace Zenlevel.HOG.GameMode
 
         protected virtual void CalculateBonus()
         {
-            // With no timer, timeLeft is 0 and the bonus is the curve value at 0.
-            var timeLeft = timer != null ? timer.CurrentTime() : 0;
+            // With no timer, elapsed is 0 and the bonus is the curve value at 0.
+            var elapsed = timer != null ? timer.CurrentTime() : 0;
             // Elapsed time is scaled by MaxTime. For example, 30 s with MaxTime 120 evaluates the
             // curve at 0.25.
-            var timeBonus = hogModeConfig.TimeScoreCurve.Evaluate(timeLeft / hogModeConfig.MaxTime);
+            var timeBonus = hogModeConfig.TimeScoreCurve.Evaluate(elapsed / hogModeConfig.MaxTime);
 
             var totalBonus = timeBonus * hogModeConfig.MaxScoreBonus;
 

@@ -34,9 +34,9 @@ namespace Zenlevel.HOG.Timer
                     {
                         return curr.Value;
                     }
-                    int minutesDiff = curr.Key * 60 - prev.Key * 60;
+                    int secondsDiff = curr.Key * 60 - prev.Key * 60;
                     int costDiff = curr.Value - prev.Value;
-                    return (int)((remainingSeconds-prev.Key*60) * costDiff / minutesDiff) + prev.Value;
+                    return (int)((remainingSeconds-prev.Key*60) * costDiff / secondsDiff) + prev.Value;
                 }
                 prev = curr;
 

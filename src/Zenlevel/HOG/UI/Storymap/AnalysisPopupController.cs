@@ -94,11 +94,11 @@ namespace Zenlevel.HOG.UI.Storymap
             else if (!properties.Unlock.Timer.IsDone)
             {
                 //skip
-                int skipCost;
-                int amountOwned;
-                properties.Unlock.GetSkipCost(out skipCost, out amountOwned);
+                int skipItemId;
+                int skipPrice;
+                properties.Unlock.GetSkipCost(out skipItemId, out skipPrice);
 
-                priceButton.Setup(true, Localization.GetLocaText("analysis.unlock.skip"), skipCost, amountOwned);
+                priceButton.Setup(true, Localization.GetLocaText("analysis.unlock.skip"), skipItemId, skipPrice);
                 startButton.gameObject.SetActive(false);
                 priceButton.gameObject.SetActive(true);
             }
@@ -168,10 +168,10 @@ namespace Zenlevel.HOG.UI.Storymap
             if (!hasTimerRunning)
                 return;
 
-            int skipCost;
-            int amountOwned;
-            properties.Unlock.GetSkipCost(out skipCost, out amountOwned);
-            priceButton.SetCost(amountOwned);
+            int skipItemId;
+            int skipPrice;
+            properties.Unlock.GetSkipCost(out skipItemId, out skipPrice);
+            priceButton.SetCost(skipPrice);
         }
 
         public void SkipTimer()
@@ -197,10 +197,10 @@ namespace Zenlevel.HOG.UI.Storymap
 
             FlyingElementVO currencyVO = new FlyingElementVO();
             currencyVO.PingWhenFinished = true;
-            int skipCost;
-            int amountOwned;
-            properties.Unlock.GetSkipCost(out skipCost, out amountOwned);
-            currencyVO.AmountDelta = amountOwned;
+            int skipItemId;
+            int skipPrice;
+            properties.Unlock.GetSkipCost(out skipItemId, out skipPrice);
+            currencyVO.AmountDelta = skipPrice;
             currencyVO.Destination = priceButton.GetComponent<RectTransform>();
             currencyVO.ElementFinishedAnimating += delegate(FlyingElementVO vo)
             {
