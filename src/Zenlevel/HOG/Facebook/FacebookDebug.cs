@@ -23,21 +23,21 @@ namespace Zenlevel.HOG.Facebook
 				FB.API("/me/friends", HttpMethod.GET, delegate(IGraphResult result)
 				{
 					// The callback reads "data" with no check for an error result, so a failed
-					// call or a missing "data" key leaves list null and the foreach below throws.
-					IList list = result.ResultDictionary["data"] as IList;
+					// call or a missing "data" key leaves friends null and the foreach below throws.
+					IList friends = result.ResultDictionary["data"] as IList;
 					net.zenlevel.batman.hog.com.module.ranking.RequestRankingModule requestRankingModule = new net.zenlevel.batman.hog.com.module.ranking.RequestRankingModule();
-					List<long> list2 = new List<long>();
-					foreach (object item in list)
+					List<long> friendIds = new List<long>();
+					foreach (object item in friends)
 					{
 						HogLog.Log((item as IDictionary)["id"].ToString());
 						HogLog.Log((item as IDictionary)["name"].ToString());
 						// long.Parse throws on an id that is not numeric, which ends the loop
 						// partway through.
-						list2.Add(long.Parse((item as IDictionary)["id"].ToString()));
+						friendIds.Add(long.Parse((item as IDictionary)["id"].ToString()));
 					}
 					// The ranking module gets the friend ids and a location, but this method never
 					// sends it.
-					requestRankingModule.friends = list2;
+					requestRankingModule.friends = friendIds;
 					requestRankingModule.location = 3;
 				});
 			}

@@ -127,17 +127,17 @@ namespace Zenlevel.HOG.GameMode
 				gameModeLabel.color = gameModeIcon.color;
 				if (vo.GameModeType == HOGGameModeType.TimeLimit)
 				{
-					Location outItem;
-					if (ASingleton<ModelManager>.Instance.ItemDatabase.TryGetItemById<Location>(vo.LocationId, out outItem))
+					Location location;
+					if (ASingleton<ModelManager>.Instance.ItemDatabase.TryGetItemById<Location>(vo.LocationId, out location))
 					{
-						float num = outItem.CalculateMasteryLevel(ASingleton<ModelManager>.Instance.Player.GetItemValue(vo.LocationId, PlayerInventoryType.Inventory));
+						float masteryLevel = location.CalculateMasteryLevel(ASingleton<ModelManager>.Instance.Player.GetItemValue(vo.LocationId, PlayerInventoryType.Inventory));
 						// The mastery level is floored and clamped into the TimeLimits range. For
 						// example, 2.7 gives index 2, and with three limits a mastery of 5 still
 						// gives index 2. Negative values give 0.
-						float num2 = ASingleton<ConfigManager>.Instance.HOGModeConfig.TimeLimits[(int)Mathf.Clamp(Mathf.Floor(num), 0, ASingleton<ConfigManager>.Instance.HOGModeConfig.TimeLimits.Length - 1)];
+						float timeLimit = ASingleton<ConfigManager>.Instance.HOGModeConfig.TimeLimits[(int)Mathf.Clamp(Mathf.Floor(masteryLevel), 0, ASingleton<ConfigManager>.Instance.HOGModeConfig.TimeLimits.Length - 1)];
 						// The font size placeholder is half the label size, so a 40 pt label gets
 						// a 20 pt suffix.
-						gameModeLabel.text = Localization.GetLocaText("screen.notification", new KeyValuePair<string, string>[] { new KeyValuePair<string, string>("%gametype%", Localization.GetLocaText(Utils.GetLocaId(vo.GameModeType), null)), new KeyValuePair<string, string>("%timelimit%", num2.ToString()), new KeyValuePair<string, string>("%fontsize%", (gameModeLabel.fontSize / 2).ToString()), new KeyValuePair<string, string>("%seconds%", Localization.GetLocaText("time.seconds", null)) });
+						gameModeLabel.text = Localization.GetLocaText("screen.notification", new KeyValuePair<string, string>[] { new KeyValuePair<string, string>("%gametype%", Localization.GetLocaText(Utils.GetLocaId(vo.GameModeType), null)), new KeyValuePair<string, string>("%timelimit%", timeLimit.ToString()), new KeyValuePair<string, string>("%fontsize%", (gameModeLabel.fontSize / 2).ToString()), new KeyValuePair<string, string>("%seconds%", Localization.GetLocaText("time.seconds", null)) });
 					}
 				}
 				else
@@ -205,11 +205,11 @@ namespace Zenlevel.HOG.GameMode
 			countdownTimer.GetComponent<CanvasGroup>().alpha = 1f;
 			countdownTimer.transform.localScale = Vector3.one;
 			// If Seconds is zero or negative, no ticks are added and only the scale-out plays.
-			for (int num = vo.Seconds; num > 0; num--)
+			for (int secondsLeft = vo.Seconds; secondsLeft > 0; secondsLeft--)
 			{
 				// Copied into a local per iteration so each callback shows its own value. With
 				// Seconds = 3 the label reads 03, 02, 01, 00.
-				int sec = num - 1;
+				int sec = secondsLeft - 1;
 				countdownTimer.fillAmount = 1f;
 				Tween t = countdownTimer.DOFillAmount(0f, countdownInterval).OnComplete(delegate
 				{

@@ -47,11 +47,11 @@ namespace Zenlevel.HOG.Logging
 			}
 			else if (CurrentChannels.Count > names.Length)
 			{
-				int num = CurrentChannels.Count - 1;
+				int lastIndex = CurrentChannels.Count - 1;
 				while (CurrentChannels.Count > names.Length)
 				{
-					CurrentChannels.RemoveAt(num);
-					num--;
+					CurrentChannels.RemoveAt(lastIndex);
+					lastIndex--;
 				}
 			}
 			// Tags are rebuilt on every enable, so edits made to ChannelTags in the inspector do

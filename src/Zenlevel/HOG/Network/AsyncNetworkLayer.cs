@@ -158,8 +158,8 @@ namespace Zenlevel.HOG.Network {
 					}
 				}
 
-				var m2 = client.GetStream();
-				m2.BeginRead(bufferUsedForReading, 0, readBufferSize, OnRead, new AsyncContextIO(m2, bufferUsedForReading, exceptionHandler));
+				var stream = client.GetStream();
+				stream.BeginRead(bufferUsedForReading, 0, readBufferSize, OnRead, new AsyncContextIO(stream, bufferUsedForReading, exceptionHandler));
 			}
 
 			lock (readStreamLock) {
@@ -281,8 +281,8 @@ namespace Zenlevel.HOG.Network {
 			try {
 				aci.Client.EndConnect(ar);
 				state = AsyncNetworkState.Connected;
-				var lm = aci.Client.GetStream();
-				lm.BeginWrite(initialLibcomByte, 0, initialLibcomByte.Length, OnWrite, new AsyncContextIO(lm, initialLibcomByte, exceptionHandler));
+				var stream = aci.Client.GetStream();
+				stream.BeginWrite(initialLibcomByte, 0, initialLibcomByte.Length, OnWrite, new AsyncContextIO(stream, initialLibcomByte, exceptionHandler));
 			} catch (System.Exception e) {
 				// The fallback calls Connect with ipv6 false, which also stores false. A failure
 				// there reports ConnectionError, and later reconnects keep IPv4.

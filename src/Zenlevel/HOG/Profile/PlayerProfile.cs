@@ -261,18 +261,18 @@ namespace Zenlevel.HOG.Profile
 		/// </summary>
 		private void BuildInventoryLookups()
 		{
-			int num = Enum.GetValues(typeof(PlayerInventoryType)).Length;
-			inventories = new List<Dictionary<int, PlayerProfileItem>>(num);
-			dirtyInventories = new List<bool>(num);
-			if (data.Inventories.Count < num)
+			int inventoryTypeCount = Enum.GetValues(typeof(PlayerInventoryType)).Length;
+			inventories = new List<Dictionary<int, PlayerProfileItem>>(inventoryTypeCount);
+			dirtyInventories = new List<bool>(inventoryTypeCount);
+			if (data.Inventories.Count < inventoryTypeCount)
 			{
-				for (int i = data.Inventories.Count; i < num; i++)
+				for (int i = data.Inventories.Count; i < inventoryTypeCount; i++)
 				{
 					HogLog.LogRelease($"Player didn't have inventory for {(PlayerInventoryType)i}! Adding.", LogChannel.Profile);
 					data.Inventories.Add(new PlayerInventory());
 				}
 			}
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < inventoryTypeCount; j++)
 			{
 				inventories.Add(BuildItemLookup(data.Inventories[j].Items));
 				dirtyInventories.Add(item: false);
@@ -577,11 +577,11 @@ namespace Zenlevel.HOG.Profile
 		{
 			Dictionary<int, PlayerProfileItem> dictionary = inventories[(int)inventoryType];
 			itemArray = new PlayerProfileItem[dictionary.Count];
-			int num = 0;
+			int index = 0;
 			foreach (KeyValuePair<int, PlayerProfileItem> item in dictionary)
 			{
-				itemArray[num] = item.Value;
-				num++;
+				itemArray[index] = item.Value;
+				index++;
 			}
 			// Clears the flag once the array matches the dictionary.
 			dirtyInventories[(int)inventoryType] = false;

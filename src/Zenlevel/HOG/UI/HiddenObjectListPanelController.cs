@@ -107,9 +107,9 @@ namespace Zenlevel.HOG.UI
 			objEntries = new List<HiddenObjectListEntry>();
 			// Registers the container under the same id as HIDDEN_OBJECT_LIST_ENTRY_CONTAINER_ID
 			// so other systems can find it.
-			UIRegistryComponent uIRegistryComponent = listContainer.gameObject.AddComponent<UIRegistryComponent>();
-			uIRegistryComponent.ElementId = "HiddenObjectList";
-			uIRegistryComponent.Register();
+			UIRegistryComponent registryComponent = listContainer.gameObject.AddComponent<UIRegistryComponent>();
+			registryComponent.ElementId = "HiddenObjectList";
+			registryComponent.Register();
 		}
 
 		protected virtual void OnGameModeStarted(GameModeType type, IGameModeStartupData data)
@@ -156,19 +156,19 @@ namespace Zenlevel.HOG.UI
 		private void StartupHOG(IGameModeStartupData data)
 		{
 			// Any other startup data type is logged and leaves the list empty.
-			HOGameModeData hOGameModeData = data as HOGameModeData;
-			if (hOGameModeData == null)
+			HOGameModeData gameModeData = data as HOGameModeData;
+			if (gameModeData == null)
 			{
 				Debug.LogError("[HiddenObjectListPanel] The passed in game data is not for hidden object game mode!");
 				return;
 			}
-			int num = 0;
-			foreach (HiddenObject currentObject in hOGameModeData.CurrentObjects)
+			int index = 0;
+			foreach (HiddenObject currentObject in gameModeData.CurrentObjects)
 			{
 				HiddenObjectListEntry hiddenObjectListEntry = AddObject(currentObject);
 				// Every entry gets a separator except the last one.
-				hiddenObjectListEntry.DisplaySeparator(num != hOGameModeData.CurrentObjects.Count - 1);
-				num++;
+				hiddenObjectListEntry.DisplaySeparator(index != gameModeData.CurrentObjects.Count - 1);
+				index++;
 			}
 		}
 
