@@ -32,8 +32,8 @@ public class ColorCorrectionCurvesRGB : MonoBehaviour
                 {
                     // Dividing by width - 1 reaches 1.0 at the top entry. For width 16, inputs run 0,
                     // 1/15, … 1.0.
-                    float step = (float)Mathf.Max(1, lut.width - 1);
-                    Color pixel = new Color(colorCorrectionR.Evaluate((float)r/step), colorCorrectionG.Evaluate((float)g/step), colorCorrectionB.Evaluate((float)b/step));
+                    float step = Mathf.Max(1, lut.width - 1);
+                    Color pixel = new Color(colorCorrectionR.Evaluate(r/step), colorCorrectionG.Evaluate(g/step), colorCorrectionB.Evaluate(b/step));
                     pixels[pixelCount]=pixel;
                     pixelCount++;
                 }

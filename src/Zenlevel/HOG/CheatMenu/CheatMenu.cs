@@ -467,7 +467,7 @@ namespace Zenlevel.HOG.CheatMenu
 				bg.GetComponent<Image>().color = Color.green;
 				bg.transform.SetParent(ret.transform, false);
 
-				toggle.graphic = bg.GetComponent<Image>() as Graphic;
+				toggle.graphic = bg.GetComponent<Image>();
 
 				ret.AddComponent<Outline>();
 				ret.AddComponent<Shadow>();

@@ -35,7 +35,7 @@ namespace Zenlevel.HOG.UI
 
         private void Awake()
         {
-            this.owner = (RectTransform)this.GetComponent<RectTransform>();
+            this.owner = this.GetComponent<RectTransform>();
             this.originalSize = owner.sizeDelta;
         }
 

@@ -137,12 +137,12 @@ namespace Zenlevel.HOG.UI {
 				{
 					if (this.ScrollRect.horizontal)
 					{
-						this.ScrollRect.horizontalNormalizedPosition = (float)(i) / (float)Mathf.Max(1, this.ScrollRect.content.childCount - 1);
+						this.ScrollRect.horizontalNormalizedPosition = (float)(i) / Mathf.Max(1, this.ScrollRect.content.childCount - 1);
 						this.positions.Add(this.ScrollRect.content.localPosition);
 					}
 					if (this.ScrollRect.vertical)
 					{
-						this.ScrollRect.verticalNormalizedPosition = (float)(i) / (float)Mathf.Max(1, this.ScrollRect.content.childCount - 1);
+						this.ScrollRect.verticalNormalizedPosition = (float)(i) / Mathf.Max(1, this.ScrollRect.content.childCount - 1);
 						this.positions.Add(this.ScrollRect.content.localPosition);
 					}
 				}
