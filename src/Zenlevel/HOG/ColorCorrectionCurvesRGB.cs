@@ -50,8 +50,8 @@ public class ColorCorrectionCurvesRGB : MonoBehaviour
         Color[] pixels = new Color[lut.width];
         for(int e = 0; e < lut.width; e++)
         {
-            float user = (float)e/(float)lut.width;
-            Color col = new Color(colorCorrectionR.Evaluate(user), colorCorrectionG.Evaluate(user), colorCorrectionB.Evaluate(user));
+            float input = (float)e/(float)lut.width;
+            Color col = new Color(colorCorrectionR.Evaluate(input), colorCorrectionG.Evaluate(input), colorCorrectionB.Evaluate(input));
             pixels[e]=col;
         }
 
