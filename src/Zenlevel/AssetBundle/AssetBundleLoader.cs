@@ -536,11 +536,11 @@ namespace Zenlevel.AssetBundle
             // store registered variants for current user
             for(int i=0;i<uberManifest.Manifests.Length;i++)
             {
-                var download = uberManifest.Manifests[i];
-                if (download.Variant == null) {
+                var manifest = uberManifest.Manifests[i];
+                if (manifest.Variant == null) {
                     continue;
                 }
-                RegisterVariant(download.Name, download.Variant);
+                RegisterVariant(manifest.Name, manifest.Variant);
             }
 
             for (int i = 0; i < builtInManifest.BundleNames.Length; i++)
@@ -664,8 +664,8 @@ namespace Zenlevel.AssetBundle
 
         static Hash128 GetRemoteBundleHash(string simplebundleName)
         {
-            var remoteHash = GetAssetBundleManifest(simplebundleName);
-            return remoteHash == null ? AssetBundleManifest.EMPTY_HASH_128 : remoteHash.Hash;
+            var remoteManifest = GetAssetBundleManifest(simplebundleName);
+            return remoteManifest == null ? AssetBundleManifest.EMPTY_HASH_128 : remoteManifest.Hash;
         }
 
         static void RegisterVariant(string bundleName, string bundleVariant)
