@@ -331,9 +331,9 @@ namespace Zenlevel.HOG.UI
                 Vector3 arrowAnchor = new Vector3(centerX + tMin * (x - centerX), centerX + tMin * (y - centerY));
                 rectTransform.anchorMin = arrowAnchor;
                 rectTransform.anchorMax = arrowAnchor;
-                // 57.29578 converts radians to degrees, turning the arrow from its anchor toward
+                // Rad2Deg converts radians to degrees, turning the arrow from its anchor toward
                 // the object's viewport position.
-                rectTransform.rotation = Quaternion.Euler(0f, 0f, 57.29578f * Mathf.Atan2(y - arrowAnchor.y, x - arrowAnchor.x));
+                rectTransform.rotation = Quaternion.Euler(0f, 0f, Mathf.Rad2Deg * Mathf.Atan2(y - arrowAnchor.y, x - arrowAnchor.x));
             }
             else
             {

@@ -60,9 +60,9 @@ namespace Zenlevel.HOG.UI.Network
             localTimestamp.text = local.GetTimeVerboseDate();
             serverTimestamp.text = server.GetTimeVerboseDate();
 
-            // With tutorial 338 unfinished the local save counts as a new game: its date is
+            // With the intro tutorial unfinished the local save counts as a new game: its date is
             // replaced by a label and no side is marked latest.
-            if (!TutorialManager.Instance.IsTutorialFinished(338)) //new game, hide the rocket icon
+            if (!TutorialManager.Instance.IsTutorialFinished(TutorialManager.INTRO_TUTORIAL_ID)) //new game, hide the rocket icon
             {
                 latest.gameObject.SetActive(false);
                 localTimestamp.text = Localization.GetLocaText("ui.batman.conflict.newgame");
