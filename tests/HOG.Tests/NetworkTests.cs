@@ -104,6 +104,9 @@ public class NetworkTests
         Game.SetValue(Game.Coins, 7);
 
         var popup = Conflict();
+        // The intro video ends after the conflict came in, and reveals the splash: the popup stays.
+        Signals.Get<RevealSplashLoadingSignal>().Dispatch();
+        Assert.True(popup.Get<RectTransform>("contents").gameObject.activeSelf);
         popup.KeepLocalData();
         Assert.Empty(player.PendingTransactions);
         Assert.True(Game.Wait(() => NetworkLayerManager.Instance.CanSendPendingInventoryTransactions && player.ServerTimestamp > 1));
@@ -113,21 +116,6 @@ public class NetworkTests
         popup.RestoreFromServerData();
         Assert.True(Game.Wait(() => restored));
         Assert.Equal(7, player.GetItemValue(Game.Coins));
-    }
-
-    [Fact]
-    public void ConflictBeforeTheSplashIsRevealedStaysShown()
-    {
-        using var server = new Game.Server();
-        var player = Start(server);
-        Assert.True(Game.Wait(() => player.PendingTransactions.Count == 0 && player.ServerTimestamp > 0));
-        player.ServerTimestamp = 1;
-        Game.SetValue(Game.Coins, 7);
-
-        var popup = Conflict();
-        // The intro video ends after the conflict came in, and reveals the splash.
-        Signals.Get<RevealSplashLoadingSignal>().Dispatch();
-        Assert.True(popup.Get<RectTransform>("contents").gameObject.activeSelf);
     }
 
     [Fact]
