@@ -230,14 +230,14 @@ public class StoryMapChapterComponent : AStateBasedElement<StoryMapChapterCompon
     {
         this.download.Refresh();
 
-        // Any finished download switches the card to Play, even while the chapter is still locked;
-        // only the button's visibility checks the unlock.
+        // Only a finished download of an unlocked chapter switches the card to Play; a locked
+        // chapter's card keeps its timer blocker.
         var realDownloaded = this.download.DownloadStats == ChapterDownloadBlock.DownloadState.Downloaded;
         var chapterUnlocked = this.nextChapter.IsUnlocked();
         var chapterDownloaded = chapterUnlocked && realDownloaded;
         downloadButton.gameObject.SetActive(!chapterDownloaded);
 
-        if (realDownloaded)
+        if (chapterDownloaded)
         {
             SetScreenState(StorybeatChapterState.Play);
             downloadingGroup.SetActive(false);

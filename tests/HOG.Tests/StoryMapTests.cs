@@ -98,6 +98,10 @@ public class StoryMapTests
         NextChapters(unlock, Game.Item<Unlock>(113, "unlock_chapter3"));
         var card = Map().Get<StoryMapChapterComponent>("storyMapChapter");
         card.ClickChapterbeat();
+        var block = HOGDownloadManager.GetChapterBlock(Chapter2);
+        block.StartDownload(false);
+        EngineLoop.Run(() => block.IsDownloaded, 0.05f, 200);
+        Assert.Equal(StorybeatChapterState.TimerBlocker, card.Get<StorybeatChapterState>("currentState"));
         EngineLoop.Run(() => unlock.Timer.IsDone, 0.1f, 30);
         var next = HOGDownloadManager.GetChapterBlock(Chapter2 + 2);
         Assert.False(next.IsDownloading);
