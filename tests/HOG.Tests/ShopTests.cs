@@ -70,6 +70,7 @@ public class ShopTests
         var shop = OpenShop(ShopCategory.Money, ShopCategory.Coins, ShopCategory.Money);
         var card = Card(shop);
         Assert.Equal("gems_for_coins", card.CurrentShopItemPack.ItemName);
+        Assert.False(card.Get<GameObject>("videoAdButton").activeSelf);
         bool bought = false;
         Zenlevel.HOG.Messaging.Signals.Get<ShopPurchaseSignal>().AddListener(pack => bought = true);
 

@@ -151,9 +151,6 @@ namespace Zenlevel.HOG.UI
             // item is still locked.
             itemImage.material = originalMaterial;
             iconButton.interactable = true;
-            // This re-enables the ad button for every pack type, after the earlier SetActive by
-            // IsVideoAdPack.
-            videoAdButton.SetActive(true);
             lockedIcon.SetActive(false);
 
             //------- effects of the shop item pack -------
