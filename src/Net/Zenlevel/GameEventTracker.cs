@@ -876,10 +876,10 @@ namespace Net.Zenlevel
             }
             else
             {
-                // On resume a new play session begins: the beat count and start time are reset
-                // before the login is tracked. scenesFinished is not reset, so it keeps growing
-                // across resumes.
+                // On resume a new play session begins: the beat and scene counts and the start
+                // time are reset before the login is tracked.
                 beatsFinished = 0;
+                scenesFinished = 0;
                 sessionStartTime = Time.unscaledTime;
                 TrackLogin();
             }
