@@ -58,13 +58,6 @@ namespace DG.Tweening
             Evaluate(0, 0f, false);
         }
 
-        public void Kill(bool complete = false)
-        {
-            if (parent != null) return;
-            if (complete) Complete();
-            active = false;
-        }
-
         /// <summary>Jumps to the end (not for infinite loops); withCallbacks also fires a sequence's inner callbacks.</summary>
         public void Complete(bool withCallbacks = false)
         {
@@ -179,6 +172,17 @@ namespace DG.Tweening
                 else if (callbacks) item.callback();
             }
             lastPosition = position;
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>An extension, as in DOTween, so that killing a tween that was never made does nothing.</summary>
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null || t.parent != null) return;
+            if (complete) t.Complete();
+            t.active = false;
         }
     }
 

@@ -120,8 +120,9 @@ namespace Zenlevel.HOG.UI.Metagame
             {
                 timerLabel.text = Localization.GetLocaText("storymap.chapter.unlock.next");
                 
-                // Each call starts two more infinite tweens without killing earlier ones; Setup
-                // runs again after unlocks and timer completion.
+                // Setup runs again after unlocks and timer completion, so the pair of infinite
+                // tweens already running is killed before a new pair starts.
+                AnimateCircle(false);
                 AnimateCircle(true);
             }
             else if (unlock.Timer != null)
