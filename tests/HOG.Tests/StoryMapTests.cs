@@ -100,7 +100,7 @@ public class StoryMapTests
         card.ClickChapterbeat();
         var block = HOGDownloadManager.GetChapterBlock(Chapter2);
         block.StartDownload(false);
-        EngineLoop.Run(() => block.IsDownloaded, 0.05f, 200);
+        Assert.True(EngineLoop.Run(() => block.IsDownloaded, 0.05f, 200));
         Assert.Equal(StorybeatChapterState.TimerBlocker, card.Get<StorybeatChapterState>("currentState"));
         EngineLoop.Run(() => unlock.Timer.IsDone, 0.1f, 30);
         var next = HOGDownloadManager.GetChapterBlock(Chapter2 + 2);
