@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -90,7 +91,10 @@ public class CheatTests
         Game.Boot();
         new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         var inspector = new GameObject("Inspector").AddComponent<GameObjectSocketInspector>();
+        new GameObject("Label").AddComponent<Text>().text = "found";
         EngineLoop.Frame(1f / 60f);
+        // Only this device may ask.
+        Assert.Equal(IPAddress.Loopback, ((IPEndPoint)inspector.Get<TcpListener>("listener").LocalEndpoint).Address);
         using (var client = new TcpClient("127.0.0.1", 12666))
         {
             var reader = new StreamReader(client.GetStream());
@@ -105,6 +109,7 @@ public class CheatTests
             };
 
             Assert.Equal("{\"value\":7}", ask("Managers,GameEventTracker,loginCountItemId"));
+            Assert.Equal("{\"value\":\"found\"}", ask("Label,Text,text"));
             Assert.Equal("Game Object Nowhere not found on the scene!", ask("Nowhere"));
         }
         Object.Destroy(inspector.gameObject);

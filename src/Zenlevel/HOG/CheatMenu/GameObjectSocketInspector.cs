@@ -46,16 +46,19 @@ namespace Zenlevel.HOG.CheatMenu
 
 		protected void Update ()
 		{
-			while (requests.Count > 0) {
-				FindGameVariable (requests.Dequeue ());
+			// The client threads enqueue while this dequeues, so both hold the queue's lock.
+			lock (requests) {
+				while (requests.Count > 0) {
+					FindGameVariable (requests.Dequeue ());
+				}
 			}
 		}
 
 		void DoListen ()
 		{
-			// Creates TcpListener to Port 12666
+			// Creates TcpListener to Port 12666, on this device only
 			try {
-				listener = new TcpListener (IPAddress.Any, PORT_NUM);
+				listener = new TcpListener (IPAddress.Loopback, PORT_NUM);
 				lock (listener) {
 					// Start TcpListener
 					listener.Start ();
@@ -214,6 +217,7 @@ namespace Zenlevel.HOG.CheatMenu
 		private bool IsPrimitive (object obj)
 		{
 			return obj is int
+				|| obj is string
 				|| obj is bool
 				|| obj is float
 				|| obj is long
@@ -437,7 +441,10 @@ namespace Zenlevel.HOG.CheatMenu
 							fields.Add (request [i]);
 						}
 						req.Fields = fields;
-						ASingleton<GameObjectSocketInspector>.Instance.Requests.Enqueue (req);
+						var requests = ASingleton<GameObjectSocketInspector>.Instance.Requests;
+						lock (requests) {
+							requests.Enqueue (req);
+						}
 
 					
 					} else {
