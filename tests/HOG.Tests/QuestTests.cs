@@ -130,6 +130,12 @@ public class QuestTests
             PingWhenFinished = true, ElementFinishedAnimating = vo => finished++ });
         EngineLoop.Run(() => false, 1f / 60f, 300);
         Assert.Equal(1, finished);
+
+        // A destination id that is not registered falls back to the origin.
+        Signals.Get<AnimateFlyingElementSignal>().Dispatch(new FlyingElementVO { Origin = place, DestinationId = "Nowhere", Lifetime = -1,
+            ElementFinishedAnimating = vo => finished++ });
+        EngineLoop.Run(() => false, 1f / 60f, 10);
+        Assert.Equal(2, finished);
     }
 
     [Fact]
@@ -149,6 +155,24 @@ public class QuestTests
         Assert.True(redrawn.HasStateActive(QuestState.Unlocked));
         Assert.False(redrawn.HasStateActive(QuestState.Claimed));
         Assert.DoesNotContain(redrawn, pool.Get<System.Collections.Generic.Dictionary<QuestState, System.Collections.Generic.List<Quest>>>("pools")[QuestState.Claimed]);
+    }
+
+    [Fact]
+    public void StoredStatesAreReconciledIntoOneListEntryEach()
+    {
+        const int Bob = 31, Open = 42, Shut = 43;
+        Game.Boot();
+        Game.Item<Character>(Bob, "bob", "quests", new[] { Open, Shut }, "unlockedBy", -1);
+        Game.Item<Quest>(Open, "bob_open");
+        Game.Item<Quest>(Shut, "bob_shut", "unlockRequirements", Game.Values(Gems, 1));
+        Game.SetValue(Open, (long)QuestState.Locked);
+        QuestManager.Instance.Initialize();
+
+        var pool = QuestManager.Instance.GetCharacterPool(Bob);
+        Assert.Equal(Open, pool.GetVisibleQuests().Single().Id);
+        var pools = pool.Get<System.Collections.Generic.Dictionary<QuestState, System.Collections.Generic.List<Quest>>>("pools");
+        Assert.Equal(Open, pools[QuestState.Unlocked].Single().Id);
+        Assert.Equal(Shut, pools[QuestState.Locked].Single().Id);
     }
 
     [Fact]

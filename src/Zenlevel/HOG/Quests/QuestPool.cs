@@ -114,17 +114,18 @@ namespace Zenlevel.HOG.Quests
 					}
 				}
 
-				// Reread because Lock or Unlock may have rewritten the state.
+				// Reread because Lock or Unlock may have rewritten the state; the lists they already
+				// added q to are skipped.
 				s = q.AllStates;
 				foreach (KeyValuePair<QuestState, List<Quest>> pool in pools)
 				{
-					if (!QuestUtils.IsActive(s, pool.Key))
+					if (!QuestUtils.IsActive(s, pool.Key) || pool.Value.Contains(q))
 						continue;
 
 					pools[pool.Key].Add(q);
 				}
 
-				if (QuestUtils.IsAnyActive(s, QuestState.Visible))
+				if (QuestUtils.IsAnyActive(s, QuestState.Visible) && !visibles.Contains(q))
 				{
 					visibles.Add(q);
 				}
@@ -303,13 +304,13 @@ namespace Zenlevel.HOG.Quests
 				// Active quests go first, then MadeAvailable ones.
 				quests.Sort((Quest x, Quest y) =>
 				{
-					if (x.HasStateActive(QuestState.Active))
+					if (x.HasStateActive(QuestState.Active) && !y.HasStateActive(QuestState.Active))
 						return -1;
-					if (y.HasStateActive(QuestState.Active))
+					if (y.HasStateActive(QuestState.Active) && !x.HasStateActive(QuestState.Active))
 						return 1;
-					if (x.HasStateActive(QuestState.MadeAvailable))
+					if (x.HasStateActive(QuestState.MadeAvailable) && !y.HasStateActive(QuestState.MadeAvailable))
 						return -1;
-					if (y.HasStateActive(QuestState.MadeAvailable))
+					if (y.HasStateActive(QuestState.MadeAvailable) && !x.HasStateActive(QuestState.MadeAvailable))
 						return 1;
 					return 0;
 				});

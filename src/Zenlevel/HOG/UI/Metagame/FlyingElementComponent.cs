@@ -30,6 +30,12 @@ namespace Zenlevel.HOG.UI.Metagame
         {
             gameObject.SetActive(true);
             canvasZ = UIManager.Instance.MainCanvas.transform.position.z;
+            // A destination that could not be found falls back to the origin, as the panel's
+            // currency animations do.
+            if (vo.Destination == null)
+            {
+                vo.Destination = vo.Origin;
+            }
             elementVO = vo;
             // With no Origin set, the element keeps its current position as its start. origPos is
             // not updated in that case.
