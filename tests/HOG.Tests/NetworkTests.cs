@@ -1,5 +1,7 @@
 // The network jobs from the host's Init scene against the server stand-in (started here on free ports, stopped after):
-// the guest's login, the transactions it sends and sends again, a data conflict settled either way, and retries without a server.
+// the guest's login, the transactions it sends and sends again, a data conflict settled either way, retries without a server, and a link the server closes.
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 using Zenlevel.HOG.Messaging;
@@ -116,6 +118,21 @@ public class NetworkTests
         popup.RestoreFromServerData();
         Assert.True(Game.Wait(() => restored));
         Assert.Equal(7, player.GetItemValue(Game.Coins));
+    }
+
+    [Fact]
+    public void ServerClosingTheLinkDisconnects()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var layer = new AsyncNetworkLayer(net.zenlevel.batman.hog.com.module.ModuleFactory.get(), new HogDispatcher());
+        layer.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, ipv6: false);
+        using (var link = listener.AcceptTcpClient())
+        {
+            link.GetStream().ReadByte();
+        }
+        Assert.True(Game.Wait(() => { layer.Update(); return layer.State == AsyncNetworkState.Disconnected; }, 3));
+        listener.Stop();
     }
 
     [Fact]

@@ -322,6 +322,9 @@ namespace Zenlevel.HOG.Network {
 
 			try {
 				int read = ai.Stream.EndRead(ar);
+				// Zero bytes means the server closed the connection; Update closes it.
+				if (read == 0)
+					state = AsyncNetworkState.ConnectionError;
 				lock (readStreamLock) {
 					// Appends at the end. Update restores its own read position from
 					// readStreamPosition, so the two do not interfere.
