@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.UI;
 
 public class UIManagerTests
@@ -38,11 +39,14 @@ public class UIManagerTests
         Assert.True(first.IsVisible);
         Assert.False(second.gameObject.activeSelf);
 
+        int firstClosed = 0;
+        Signals.Get<DialogClosedSignal>().AddListener(dialog => firstClosed += ReferenceEquals(dialog, first) ? 1 : 0);
         EventSystem.SendClick(firstAccept.gameObject);
         Assert.Same(second, UIManager.Instance.CurrentDialog);
         Assert.True(first.gameObject.activeSelf);
         Assert.True(EngineLoop.Run(() => !first.gameObject.activeSelf && !dialogs.ScreenTransitionInProgress));
         Assert.Equal(0f, first.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(1, firstClosed);
 
         UIManager.Instance.OpenDialog("Third");
         Assert.False(second.IsVisible);

@@ -171,7 +171,7 @@ namespace Zenlevel.HOG.UI
 				this.AddTransition(screen);
 				screen.Hide(true);
 				this.CurrentDialog = null;
-				Signals.Get<DialogClosedSignal>().Dispatch(screen);
+				// DialogClosedSignal goes out once, when the out-transition finishes.
 				if (this.dialogQueue.Count > 0)
 				{
 					this.ShowNextInQueue();
