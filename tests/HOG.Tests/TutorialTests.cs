@@ -5,6 +5,8 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Zenlevel.HOG.GameMode;
+using Zenlevel.HOG.GameSession;
 using Zenlevel.HOG.Inventory.Items;
 using Zenlevel.HOG.Messaging;
 using Zenlevel.HOG.Model;
@@ -46,9 +48,10 @@ public class TutorialTests
             { "$type": "{{T}}MakeTransactionAction", "Item": {{Coins}}, "Quantity": 5, "TransactionType": "Add", "Inventory": "Notifications" } ],
             "Transitions": [ { "FsmEvent": { "Name": "FINISHED" }, "ToState": "Check" } ] },
           { "Name": "Check", "Actions": [
+            { "$type": "{{T}}WaitForSessionEndAction", "OnSuccess": { "Name": "WON" } },
             { "$type": "{{T}}CheckItemAction", "Item": {{Coins}}, "Quantity": 5, "Inventory": "Notifications", "IsEqual": { "Name": "PAID" } } ],
             "Transitions": [ { "FsmEvent": { "Name": "PAID" }, "ToState": "Paid" } ] },
-          { "Name": "Paid" } ] } } },
+          { "Name": "Paid", "Transitions": [ { "FsmEvent": { "Name": "WON" }, "ToState": "Reward" } ] } ] } } },
         { "type": "Zenlevel.HOG.StateMachine.TutorialStateMachineComponent", "fields": { "tutorialId": {{NextStep}} } } ] } } }
     """;
 
@@ -83,6 +86,10 @@ public class TutorialTests
         Assert.Equal(NextStep, TutorialManager.Instance.CurrentTutorialId);
         var next = GameObject.Find("tutorial_next").GetComponent<PlayMakerFSM>();
         Assert.True(EngineLoop.Run(() => next.Fsm.ActiveStateName == "Paid", maxFrames: 10));
+        // A session that ends once the step has left its waiting state does not move it.
+        GameSessionController.Instance.Set("<GameSessionInfo>k__BackingField", new GameSessionInfo(new GameSessionVO(Game.Location1, "Location1")) { ScoreBreakdownVO = new ScoreBreakdownVO() });
+        Signals.Get<GameSessionEndedSignal>().Dispatch(true);
+        Assert.Equal("Paid", next.Fsm.ActiveStateName);
         Assert.Equal(5, ModelManager.Instance.Player.GetItemValue(Coins, PlayerInventoryType.Notifications));
         Assert.True(TutorialManager.Instance.IsTutorialAtState(NextStep, TutorialState.Started));
         Assert.Null(GameObject.Find("tutorial_close"));

@@ -13,10 +13,6 @@ namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
 
         private bool registered = false;
 
-		/// <summary>
-		/// There is no OnExit, so the listener stays until a session end arrives, even if the state
-		/// is left first.
-		/// </summary>
 		public override void OnEnter()
 		{
 		    if (!registered)
@@ -34,6 +30,16 @@ namespace Zenlevel.HOG.StateMachine.Actions.Tutorial
 	        Signals.Get<GameSessionEndedSignal>().RemoveListener(OnGameSessionEnded);
 	        registered = false;
 	        Fsm.Event(success ? OnSuccess : OnFailure);
+	    }
+
+	    /// <summary>
+	    /// The listener is removed on exit whether or not a session ended, so a later session end
+	    /// cannot fire into another state.
+	    /// </summary>
+	    public override void OnExit()
+	    {
+	        Signals.Get<GameSessionEndedSignal>().RemoveListener(OnGameSessionEnded);
+	        registered = false;
 	    }
 	}
 }
