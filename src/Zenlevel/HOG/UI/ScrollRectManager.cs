@@ -82,13 +82,13 @@ namespace Zenlevel.HOG.UI {
 			if (this.ScrollRect.content.childCount > 1) {
 				if (ScrollRect.horizontal)
 				{
-					// This uses startingIndex - 1, so index 0 gives a negative normalized value
-					// and index 1 shows the first child. With 5 children, index 3 gives 0.5.
-					this.ScrollRect.horizontalNormalizedPosition = (float)(this.startingIndex - 1) / (float)(this.ScrollRect.content.childCount - 1);
+					// startingIndex is zero-based like the child index: with 5 children, index 2
+					// gives 0.5.
+					this.ScrollRect.horizontalNormalizedPosition = (float)(this.startingIndex) / (float)(this.ScrollRect.content.childCount - 1);
 				}
 				else if (ScrollRect.vertical)
 				{
-					this.ScrollRect.verticalNormalizedPosition = (float)(this.startingIndex - 1) / (float)(this.ScrollRect.content.childCount - 1);
+					this.ScrollRect.verticalNormalizedPosition = (float)(this.startingIndex) / (float)(this.ScrollRect.content.childCount - 1);
 				}
 			}
 		}
@@ -110,11 +110,11 @@ namespace Zenlevel.HOG.UI {
 				// update normalized position
 				if (ScrollRect.horizontal)
 				{
-					this.ScrollRect.horizontalNormalizedPosition = (float)(this.startingIndex - 1) / (float)(this.ScrollRect.content.childCount - 1);
+					this.ScrollRect.horizontalNormalizedPosition = (float)(this.startingIndex) / (float)(this.ScrollRect.content.childCount - 1);
 				}
 				else if (ScrollRect.vertical)
 				{
-					this.ScrollRect.verticalNormalizedPosition = (float)(this.startingIndex - 1) / (float)(this.ScrollRect.content.childCount - 1);
+					this.ScrollRect.verticalNormalizedPosition = (float)(this.startingIndex) / (float)(this.ScrollRect.content.childCount - 1);
 				}
 			}
 		}

@@ -102,14 +102,14 @@ namespace Zenlevel.HOG.Inventory.Items
             }
 
             // Items are sorted by the field's value through reflection; equal values compare as 0,
-            // and types without a branch fall back to string order.
+            // and types without a branch fall back to string order, a null value as an empty string.
             if (sortBy != null)
             {
                 allItems.Sort(delegate(Item p1, Item p2)
                 {
                     object f1 = sortBy.GetValue(p1);
                     object f2 = sortBy.GetValue(p2);
-                    if (f1.Equals(f2))
+                    if (Equals(f1, f2))
                     {
                         return 0;
                     }
@@ -131,7 +131,7 @@ namespace Zenlevel.HOG.Inventory.Items
                     }
                     else
                     {
-                        return f1.ToString().CompareTo(f2.ToString());
+                        return Convert.ToString(f1).CompareTo(Convert.ToString(f2));
                     }
                 });
             }
@@ -258,8 +258,8 @@ namespace Zenlevel.HOG.Inventory.Items
             Item templateItem;
             if (TryGetItemById(itemId, out templateItem))
             {
-                // Sets Quantity on the stored database item itself, not on a copy, so every holder
-                // of that reference sees the change.
+                // The quantity is set on a copy, so the stored database item keeps its own.
+                templateItem = UnityEngine.Object.Instantiate(templateItem);
                 templateItem.Quantity = quantity;
             }
             else
